@@ -1,0 +1,15 @@
+using System;
+
+namespace Common.ExternalKeyboardBoxFormProcessors
+{
+    public interface IExternalKeyboardBoxFormProcessor
+    {
+        event EventHandler<ExternalKeyboardBoxFormProcessorArgs> CommandEvent;
+        void Process(byte key);
+    }
+
+    /// <summary>
+    /// Commands the operator keypad box can ask for.
+    /// </summary>
+    public enum ExternakLeyboardBoxFormProcessorActions { Print, Cancel, Repeat, CloseBox, ProductSelect }
+}

@@ -1,0 +1,12 @@
+using GuiLib.Scale;
+
+namespace GuiLib
+{
+    public interface IScaleListener
+    {
+        /// <summary>
+        /// Called whenever the scale reports a different weight reading.
+        /// </summary>
+        void OnWeightChanged( WeightChangedEventArgs weightChangedEventArgs );
+    }
+}

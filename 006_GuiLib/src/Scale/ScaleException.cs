@@ -1,0 +1,14 @@
+using System;
+
+namespace GuiLib.Scale
+{
+	/// <summary>
+	/// Exception carrying only a message.
+	/// </summary>
+	public class ScaleException : Exception
+	{
+		public ScaleException(string message):base(message)
+		{}
+		
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Windows.Forms;
+
+namespace SimplePacking.DataBase
+{
+    public class DataGridViewDataTimeCell : DataGridViewTextBoxCell
+    {
+        public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
+        {
+            base.InitializeEditingControl(rowIndex, initialFormattedValue,
+                dataGridViewCellStyle);
+            DateTimeCellEditor ctl =
+                DataGridView.EditingControl as DateTimeCellEditor;
+
+            // The range is widened first so any stored date can be assigned below without going
+            // out of range.
+            ctl.MinDate = DateTime.MinValue;
+            ctl.MaxDate = DateTime.MaxValue;
+            // An empty cell opens the editor at the current time.
+            if (DBNull.Value == Value || Value == null)
+            {
+                ctl.Value = System.DateTime.Now;
+            }
+            else
+                ctl.Value = (DateTime)this.Value;
+
+        }
+
+        public override Type EditType
+        {
+            get
+            {
+                return typeof(DateTimeCellEditor);
+            }
+        }
+
+        public override Type ValueType
+        {
+            get
+            {
+                return typeof(DateTime);
+            }
+        }
+        public override object Clone()
+        {
+            // Returns a fresh cell, so the values of the cell being cloned are not kept.
+            return new DataGridViewDataTimeCell();
+        }
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
+        {
+            DateTime value;
+            // Text that fails to parse becomes DateTime.MinValue instead of raising a data error.
+            DateTime.TryParse((string)formattedValue, out value);
+            return value;
+        }
+
+        protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter valueTypeConverter, System.ComponentModel.TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
+        {
+            if (value == null || value == DBNull.Value)
+            {
+                return string.Empty;
+            }
+            DateTime date = (DateTime)value;
+            // Without a column format, 5 March 2024 14:07 shows as 05.03.2024 14:07:00.
+            return date.ToString(string.IsNullOrEmpty(cellStyle.Format) ? "dd.MM.yyyy HH:mm:ss" : cellStyle.Format);
+        }
+    }
+}
