@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# The README's test command: builds everything and runs the tests (under Mono, with a virtual display).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+dotnet build SimplePacking.slnx
+if [ -z "${DISPLAY:-}" ]; then
+  Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &
+  trap 'kill $! 2>/dev/null || true' EXIT
+  export DISPLAY=:99
+fi
+dotnet test SimplePacking.slnx --no-build
