@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
     public enum StableState
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading;
 using Intermec.Printer.Communication;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
     /// <summary>
     /// Owns one serial port and one thread that polls the chosen scale plugin every 50 ms and
@@ -31,9 +31,9 @@ namespace GuiLib.Scale
             if (string.IsNullOrEmpty(scaleId)) return;
             Log.Print("ScaleControl.ctor begin");
 
-            // Needs ScaleEnumerator.Instanse.Enumerate() to have run already. Before that, the
-            // plugin list is null and this throws.
-            m_iscale = ScaleEnumerator.Instanse.GetScaleById(scaleId);
+            // The first lookup enumerates the plugins. An id that matches no plugin leaves m_iscale
+            // null, and the emulator check below then throws.
+            m_iscale = ScaleEnumerator.GetScaleById(scaleId);
 
             var portList = Intermec.Printer.Communication.SerialPort.GetPortNames();
             var actualPort = portList.FirstOrDefault(x => x == scalePort);
@@ -41,7 +41,7 @@ namespace GuiLib.Scale
             // stream. Any other scale is left idle.
             if (actualPort == null)
             {
-                if (GuiLib.ScalePlugins.Emulator.Scale.EmulatorId != m_iscale.Id)
+                if (ScalePlugins.Emulator.Scale.EmulatorId != m_iscale.Id)
                 {
                     return;
                 }

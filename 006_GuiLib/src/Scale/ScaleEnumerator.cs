@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
     /// <summary>
     /// Finds the scale plugins in this assembly and looks them up by Id.
@@ -11,7 +11,7 @@ namespace GuiLib.Scale
     {
         private static ScaleEnumerator mS_Enumerator;
 
-        private List<IScale> mS_scales;
+        private static List<IScale> mS_scales;
 
         public ScaleEnumerator()
         {
@@ -33,7 +33,7 @@ namespace GuiLib.Scale
         /// Creates one instance of every type in this assembly that implements IScale, using its
         /// parameterless constructor. Each call replaces the list with new instances.
         /// </summary>
-        public List<IScale> Enumerate()
+        public static List<IScale> Enumerate()
         {
             mS_scales = new List<IScale>();
             var isinterface = typeof(IScale);
@@ -48,7 +48,7 @@ namespace GuiLib.Scale
             return mS_scales;
         }
 
-        public int Count
+        public static int Count
         {
             get
             {
@@ -60,14 +60,15 @@ namespace GuiLib.Scale
         /// <summary>
         /// A string that is not a valid Guid makes the Guid constructor throw FormatException.
         /// </summary>
-        public IScale GetScaleById(string guidString)
+        public static IScale GetScaleById(string guidString)
         {
             if (string.IsNullOrEmpty(guidString)) return null;
             return GetScaleById(new Guid(guidString));
         }
 
-        public IScale GetScaleById(Guid guid)
+        public static IScale GetScaleById(Guid guid)
         {
+            if (mS_scales == null) Enumerate();
             // Returns null when nothing matches.
             return mS_scales.FirstOrDefault(x => x.Id == guid);
         }

@@ -1,6 +1,6 @@
 using System;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
 	/// <summary>
 	/// Exception carrying only a message.

@@ -1,6 +1,6 @@
 using System;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
 	/// <summary>
 	/// Carries the reading passed to WeightChanged. It can be null when the scale has no valid

@@ -1,6 +1,6 @@
 using System;
 
-namespace GuiLib.Scale
+namespace BSScaleLib
 {
 	/// <summary>
 	/// One reading from a scale: value, stability, net or gross, and unit. Any field not set stays
@@ -13,6 +13,10 @@ namespace GuiLib.Scale
 		public WeightType WeightType { get; set; }
 		public WeightUnit WeightUnit { get; set; }
 		/// <summary>
+		/// The scale's count of weighings, for scales that number them; 0 otherwise.
+		/// </summary>
+		public ulong Revision { get; set; }
+		/// <summary>
 		/// Returns a separate copy, so a reader can keep it while the polling thread replaces its
 		/// own.
 		/// </summary>
@@ -24,6 +28,7 @@ namespace GuiLib.Scale
 				StableState = this.StableState,
 				WeightType = this.WeightType,
 				WeightUnit = this.WeightUnit,
+				Revision = this.Revision,
 			};
 		}
 
@@ -58,7 +63,7 @@ namespace GuiLib.Scale
 		}
 
 		/// <summary>
-		/// Compares all four fields. The cast throws InvalidCastException when obj is not a
+		/// Compares all five fields. The cast throws InvalidCastException when obj is not a
 		/// WeightInfo.
 		/// </summary>
 		public override bool Equals(object obj)
@@ -66,7 +71,7 @@ namespace GuiLib.Scale
 			if(obj == null) return false;
 			if (ReferenceEquals(this, obj)) return true;
 			var other = (WeightInfo) obj;
-			return (Weight == other.Weight) && (StableState == other.StableState) && (WeightType == other.WeightType) && (WeightUnit == other.WeightUnit);
+			return (Weight == other.Weight) && (StableState == other.StableState) && (WeightType == other.WeightType) && (WeightUnit == other.WeightUnit) && (Revision == other.Revision);
 		}
 
 		/// <summary>

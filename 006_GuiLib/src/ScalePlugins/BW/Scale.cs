@@ -3,9 +3,9 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
-namespace GuiLib.ScalePlugins.BW
+namespace BSScaleLib.ScalePlugins.BW
 {
     /// <summary>
     /// CAS BW plugin. It sends 'D' and reads back one line of 20 characters.

@@ -3,10 +3,10 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
 
-namespace GuiLib.ScalePlugins.CI
+namespace BSScaleLib.ScalePlugins.CI
 {
     /// <summary>
     /// CAS CI plugin. It sends a zero byte and reads one line of 20 characters.

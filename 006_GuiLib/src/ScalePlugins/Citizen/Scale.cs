@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
-namespace GuiLib.ScalePlugins.Citizen
+namespace BSScaleLib.ScalePlugins.Citizen
 {
     /// <summary>
     /// Polls the scale about every 200 ms with a "[W]" request and parses each fixed-width

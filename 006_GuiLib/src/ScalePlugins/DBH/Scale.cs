@@ -3,10 +3,10 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
 
-namespace GuiLib.ScalePlugins.DBH
+namespace BSScaleLib.ScalePlugins.DBH
 {
     /// <summary>
     /// CAS DB-1H/AD plugin. It sends ENQ, expects ACK (6), then sends 0x11 and reads a 15-byte

@@ -3,10 +3,10 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
 
-namespace GuiLib.ScalePlugins.EDH
+namespace BSScaleLib.ScalePlugins.EDH
 {
     /// <summary>
     /// CAS ED-H plugin. The scale sends on its own and nothing is written to it.
