@@ -17,7 +17,7 @@ using System.Threading.Tasks;
 
 namespace HonestSign
 {
-    public class HonestSign
+    public class HonestSign : IHonestSign
     {
         private const string m_serverProduct = "https://ismp.crpt.ru";
         private const string m_serverSandbox = "https://markirovka.sandbox.crptech.ru";
@@ -52,7 +52,7 @@ namespace HonestSign
         public List<CisTypeItem> CisTypeItems { get; private set; }
         public List<CertificateType> CertificateTypes { get; private set; }
         public List<DropoutReason> DropoutReasonItems { get; private set; }
-        public List<OrderStatus> OrdersStatuses { get; private set; }
+        public List<Models.OrderStatus> OrdersStatuses { get; private set; }
         public List<ReportStatus> ReportsStatuses { get; private set; }
 
         public HonestSign()
@@ -195,14 +195,14 @@ namespace HonestSign
                 new DropoutReason("OWN_USE_EXCISE","Использование для собственных нужд с уплатой акциза")
             };
 
-            OrdersStatuses = new List<OrderStatus>()
+            OrdersStatuses = new List<Models.OrderStatus>()
             {
-                new OrderStatus("CREATED","Заказ создан"),
-                new OrderStatus("PENDING","Заказ ожидает подтверждения ГИС МТ"),
-                new OrderStatus("DECLINED","Заказ не подтверждён в ГИС МТ"),
-                new OrderStatus("APPROVED","Заказ подтверждён в ГИС МТ"),
-                new OrderStatus("READY","Заказ готов"),
-                new OrderStatus("CLOSED","Заказ закрыт")
+                new Models.OrderStatus("CREATED","Заказ создан"),
+                new Models.OrderStatus("PENDING","Заказ ожидает подтверждения ГИС МТ"),
+                new Models.OrderStatus("DECLINED","Заказ не подтверждён в ГИС МТ"),
+                new Models.OrderStatus("APPROVED","Заказ подтверждён в ГИС МТ"),
+                new Models.OrderStatus("READY","Заказ готов"),
+                new Models.OrderStatus("CLOSED","Заказ закрыт")
             };
 
             ReportsStatuses = new List<ReportStatus>()
@@ -348,6 +348,12 @@ namespace HonestSign
             }
         }
 
+        public Task<MarkingCodesOrderResponse> CreateAnOrderForTheIssueOfMarkingCodesAsync(string token, MarkingCodesOrderReques orderForTheIssueOfMarkingCodesReques)
+        {
+            Settings.Token = token;
+            return CreateAnOrderForTheIssueOfMarkingCodesAsync(orderForTheIssueOfMarkingCodesReques);
+        }
+
         private string GetWebExceptionData(WebException webException)
         {
             try
@@ -435,6 +441,12 @@ namespace HonestSign
             {
                 throw new HonestSignException(exp.Message, exp);
             }
+        }
+
+        public Task<MarkingCodesFromOrderResponse> GetMarkingCodesFromTheOrderAsync(string orderId, int qty, string token, string gtin)
+        {
+            Settings.Token = token;
+            return GetMarkingCodesFromTheOrderAsync(orderId, qty, gtin);
         }
 
         public async Task<string> GetTokenAsync(UUIDAndDataResponse uUIDAndDataResponse)

@@ -16,6 +16,10 @@ namespace HonestSign
         Rejected, // Отказано
         Ready, // Готов
         Completed, // Выполнен
+        Created, // Создан
+        Sent, // Отправлен
+        Received, // КМ получены
+        Error, // Ошибка
     }
 
     // Product group (код номенклатурной группы)
