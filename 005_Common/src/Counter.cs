@@ -91,6 +91,21 @@ namespace Common
         public decimal Value
         {
             get { return m_value; }
+            set { m_value = value; }
+        }
+
+        private decimal? m_prevStartValue;
+
+        /// <summary>
+        /// The start value to go back to when a box, pallet or operator begins; StartValue itself
+        /// until set.
+        /// </summary>
+        [Browsable(false)]
+        [XmlIgnore]
+        public decimal PrevStartValue
+        {
+            get { return m_prevStartValue ?? m_startValue; }
+            set { m_prevStartValue = value; }
         }
 
         #region Actions

@@ -24,6 +24,7 @@ namespace Common
         public const string OperatorSetName = "Operator";
         public const string UserRequestSetName = "UserRequest";
         public const string SystemSetName = "System";
+        public const string NomenclatureSetName = "Nomenclature";
 
         public const string ProductsTableName = "Products";
         public const string OperatorsTableName = "Operators";
@@ -42,6 +43,13 @@ namespace Common
         private readonly ObservableCollection<Counter> m_containterCounters;
         private readonly ObservableCollection<Counter> m_operatorCounters;
         private readonly ObservableCollection<Counter> m_userCounters;
+
+        private readonly ObservableCollection<Variable> m_nomenclatureVariables = new ObservableCollection<Variable>();
+        private readonly ObservableCollection<Counter> m_productCounters = new ObservableCollection<Counter>();
+        private readonly Dictionary<int, ObservableCollection<Counter>> m_runtimeProductCounters =
+            new Dictionary<int, ObservableCollection<Counter>>();
+        private readonly ObservableCollection<DynamicVariable> m_dynamicVariables = new ObservableCollection<DynamicVariable>();
+        private readonly Dictionary<string, byte[]> m_fontsDB = new Dictionary<string, byte[]>();
 
         public readonly NumericVariable PortionCount;
         public readonly NumericVariable BoxWeight;
@@ -541,6 +549,73 @@ namespace Common
             get { return m_userCounters; }
         }
 
+        /// <summary>
+        /// The counters each product gets its own copy of (formula group "Product").
+        /// </summary>
+        [XmlIgnore]
+        public ObservableCollection<Counter> ProductCounters
+        {
+            get { return m_productCounters; }
+        }
+
+        /// <summary>
+        /// The copies of ProductCounters made so far, by product Id. They are not saved with the
+        /// project and are dropped by Load.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<int, ObservableCollection<Counter>> RuntimeProductCounters
+        {
+            get { return m_runtimeProductCounters; }
+        }
+
+        /// <summary>
+        /// A product's first call copies ProductCounters (starting from their StartValue); later
+        /// calls return the same copies.
+        /// </summary>
+        public IEnumerable<Counter> GetOrCreateCountersForProduct(int productId)
+        {
+            ObservableCollection<Counter> counters;
+            if (!m_runtimeProductCounters.TryGetValue(productId, out counters))
+            {
+                counters = new ObservableCollection<Counter>(m_productCounters.Select(c => Counter.FromXElement(c.Serialize())));
+                m_runtimeProductCounters.Add(productId, counters);
+            }
+            return counters;
+        }
+
+        [XmlIgnore]
+        public ObservableCollection<Variable> NomenclatureVariables
+        {
+            get { return m_nomenclatureVariables; }
+        }
+
+        /// <summary>
+        /// Values for DVAR; not saved with the project.
+        /// </summary>
+        [XmlIgnore]
+        public ObservableCollection<DynamicVariable> DynamicVariables
+        {
+            get { return m_dynamicVariables; }
+        }
+
+        /// <summary>
+        /// Font files by name, deployed with the project package; not saved in the project XML.
+        /// </summary>
+        [XmlIgnore]
+        public Dictionary<string, byte[]> FontsDB
+        {
+            get { return m_fontsDB; }
+        }
+
+        // ВЕС И КОД НОМЕНКЛАТУРЫ ИЗ ШТРИХКОДА (позиции с 1, сохраняются атрибутами проекта)
+
+        public bool IsWeightAndProductCodeFromBarcode { get; set; }
+        public int ProductCodePosition { get; set; }
+        public int ProductCodeLength { get; set; }
+        public int WeightPosition { get; set; }
+        public int WeightLength { get; set; }
+        public int NumberOfDecimalPlaces { get; set; }
+
         public void Load(string fileName)
         {
             // System variables are not cleared here. They are built once in the constructor and
@@ -557,6 +632,9 @@ namespace Common
             m_containterCounters.Clear();
             m_operatorCounters.Clear();
             m_userCounters.Clear();
+            m_nomenclatureVariables.Clear();
+            m_productCounters.Clear();
+            m_runtimeProductCounters.Clear();
 
             XDocument xDoc;
             using (var reader = File.OpenText(fileName))
@@ -630,6 +708,7 @@ namespace Common
                 ParseVariables(varsElement, ContainterSetName, m_containterVariables);
                 ParseVariables(varsElement, OperatorSetName, m_operatorVariables);
                 ParseVariables(varsElement, UserRequestSetName, m_userRequestVariables);
+                ParseVariables(varsElement, NomenclatureSetName, m_nomenclatureVariables);
             }
 
             var countersElement = element.Element("Counters");
@@ -639,6 +718,7 @@ namespace Common
                 ParseCounters(countersElement, ContainterSetName, m_containterCounters);
                 ParseCounters(countersElement, OperatorSetName, m_operatorCounters);
                 ParseCounters(countersElement, UserRequestSetName, m_userCounters);
+                ParseCounters(countersElement, "Product", m_productCounters);
             }
 
             var dataSetElement = element.Element("DataSet");
@@ -852,7 +932,8 @@ namespace Common
             userVariablesElement.Add(m_userRequestVariables.Select(v => v.Serialize()));
 
             variablesElements.Add(portionVariablesElement, boxVariablesElement, containerVariablesElement,
-                                  operatorVariablesElement, userVariablesElement);
+                                  operatorVariablesElement, userVariablesElement,
+                                  new XElement(NomenclatureSetName, m_nomenclatureVariables.Select(v => v.Serialize())));
 
             // сохранение счетчиков
             var countersElements = new XElement("Counters");
@@ -866,7 +947,8 @@ namespace Common
             userCountersElement.Add(m_userCounters.Select(c => c.Serialize()));
 
             countersElements.Add(boxCountersElement, containerCountersElement,
-                                 operatorCountersElement, userCountersElement);
+                                 operatorCountersElement, userCountersElement,
+                                 new XElement("Product", m_productCounters.Select(c => c.Serialize())));
 
             // Load looks up each child by name, so the order of these elements in the file does
             // not matter to it.

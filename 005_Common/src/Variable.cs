@@ -72,6 +72,11 @@ namespace Common
         OnPropertyChanged("Value");
 			}
 		} 
+
+    /// <summary>
+    /// Saved by name with the other properties.
+    /// </summary>
+    public VariableScope Scope { get; set; }
     #endregion Public & Internal Properties
 
     #region Public & Internal Methods

@@ -1,5 +1,6 @@
 namespace Common.Label
 {
+	[DrawingType(Name = "Image")]
 	public class ImageLabelItem : DynamicLabelItemEx
 	{
 		protected override string ElementName => "Image";
@@ -14,6 +15,7 @@ namespace Common.Label
 		/// </summary>
 		public bool IsSvgSymbol { get; set; }
 
+		[DrawingProperty(TargetProperty = "FileName")]
 		public string ImageFileName { get; set; }
 
 		public string ImageBase64 { get; set; }

@@ -50,7 +50,7 @@ namespace Common.WeightProcessors
 			}
 		}
 
-		public BizerbaLikeWeightProcessor(decimal minWeight, decimal tolerance)
+		public BizerbaLikeWeightProcessor(decimal minWeight, decimal tolerance = 0m)
 		{
 			m_minWeight = minWeight;
 			m_tolerance = tolerance;

@@ -20,6 +20,7 @@ namespace Common.Formula
 		private static IVariableResolver mS_variableResolver;
 		private static IWeightResolver mS_weightResolver;
 		private static IFieldResolver mS_fieldResolver;
+		private static ICRPTResolver mS_crptResolver;
 
 		/// <summary>
 		/// Установить резолвер переменных
@@ -46,6 +47,14 @@ namespace Common.Formula
 		public static void SetFieldResolver(IFieldResolver fieldResolver)
 		{
 			mS_fieldResolver = fieldResolver;
+		}
+
+		/// <summary>
+		/// Установить резолвер кодов маркировки и динамических переменных
+		/// </summary>
+		public static void SetCRPTResolver(ICRPTResolver crptResolver)
+		{
+			mS_crptResolver = crptResolver;
 		}
 
 		private static List<FunctionInfo> mS_functions;
@@ -350,6 +359,43 @@ namespace Common.Formula
 
 			// First argument is the field name, second the table name.
 			args.Result = mS_fieldResolver.Resolve((string)parameters[0], (string)parameters[1]);
+		}
+
+		#endregion
+
+		#region Коды маркировки и динамические переменные
+
+		[FunctionDescription("Получить код маркировки из загруженной таблицы кодов")]
+		[FunctionName("CRPTGET")]
+		[FunctionParametersCountAttrbute(2)]
+		[FunctionExample("CRPTGET(ИДЕНТИФИКАТОР_ТАБЛИЦЫ, НОМЕР_КОДА)")]
+		public static void GetCode(FunctionArgs args)
+		{
+			object[] parameters = args.EvaluateParameters();
+			if (parameters.Length != 2)
+				ThrowArgumentsCount("CRPTGET");
+
+			for (int i = 0; i < 2; i++)
+				if (!(parameters[i] is int || parameters[i] is decimal || parameters[i] is double))
+					ThrowArgumentsType("CRPTGET", i + 1, "Число");
+
+			args.Result = mS_crptResolver.GetCode(Convert.ToInt32(parameters[0]), Convert.ToInt32(parameters[1]));
+		}
+
+		[FunctionDescription("Получить значение динамической переменной")]
+		[FunctionName("DVAR")]
+		[FunctionParametersCountAttrbute(1)]
+		[FunctionExample("DVAR('ИМЯ_ПЕРЕМЕННОЙ')")]
+		public static void GetDynamicVariable(FunctionArgs args)
+		{
+			object[] parameters = args.EvaluateParameters();
+			if (parameters.Length != 1)
+				ThrowArgumentsCount("DVAR");
+
+			if (!(parameters[0] is string))
+				ThrowArgumentsType("DVAR", 1, "Строка");
+
+			args.Result = mS_crptResolver.ResolveDynamicVariable((string)parameters[0]);
 		}
 
 		#endregion

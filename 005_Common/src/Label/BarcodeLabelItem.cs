@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Common.Utils;
+using Range = Common.Utils.Range; // not System.Range
 
 namespace Common.Label {
     /// <summary>

@@ -84,7 +84,12 @@ namespace Common.Label
             /// <summary>
             /// Выравнивание объекта по правому верхнему краю
             /// </summary>
-            RightTop
+            RightTop,
+
+            // The printer's names for the same nine values; files keep loading either name.
+            BottomLeft = LeftBottom, BottomCentered = CenterBottom, BottomRight = RightBottom,
+            LeftCentered = LeftMiddle, Centered = CenterMiddle, RightCentered = RightMiddle,
+            TopLeft = LeftTop, TopCentered = CenterTop, TopRight = RightTop
         }
 
         /// <summary>
