@@ -145,6 +145,8 @@ namespace Common
             m_systemVariables.Add(BoxCount);
             m_systemVariables.Add(ContainerWeight);
             m_systemVariables.Add(ContainerCount);
+            // Totals start at 0, not at MinValue; the Registrator only adds to them.
+            m_systemVariables.ToList().ForEach(v => v.Value = 0m);
 
             // Building the system variables does not count as an unsaved change, and neither does
             // creating the empty project.
