@@ -5,7 +5,7 @@ using Intermec.Printer;
 using Intermec.Printer.UI;
 using System.Threading;
 using Intermec.Printer.Communication;
-using GuiLib.Scale;
+using BSScaleLib;
 
 namespace GuiLib
 {
@@ -29,7 +29,7 @@ namespace GuiLib
         private static Thread mS_thread = null;
         private static StackItem mS_currentStackItem = null;
         private static List<ScannerControl> mS_scannerControls = new List<ScannerControl>();
-        private static List<GuiLib.Scale.ScaleControl> mS_scaleControls = new List<GuiLib.Scale.ScaleControl>();
+        private static List<BSScaleLib.ScaleControl> mS_scaleControls = new List<BSScaleLib.ScaleControl>();
         private static bool mS_usbHostChangedThreadExit = false;
 
         private static Theme mS_theme = new Theme();
@@ -187,7 +187,7 @@ namespace GuiLib
                 Log.Print("Close scales");
                 lock (mS_restartScaleLockObject)
                 {
-                    foreach (GuiLib.Scale.ScaleControl ctl in mS_scaleControls)
+                    foreach (BSScaleLib.ScaleControl ctl in mS_scaleControls)
                     {
                         try
                         {
@@ -296,7 +296,7 @@ namespace GuiLib
             lock (mS_restartScaleLockObject)
             {
                 Log.Print("Application.RestartScale begin");
-                foreach (GuiLib.Scale.ScaleControl ctl in mS_scaleControls)
+                foreach (BSScaleLib.ScaleControl ctl in mS_scaleControls)
                 {
                     try
                     {
@@ -316,7 +316,7 @@ namespace GuiLib
                 // control per serial port.
                 if (mS_scaleId == "b24f5945-4511-485a-b853-e722d38f1252")
                 {
-                    GuiLib.Scale.ScaleControl ctl = new GuiLib.Scale.ScaleControl(mS_scaleId, string.Empty);
+                    BSScaleLib.ScaleControl ctl = new BSScaleLib.ScaleControl(mS_scaleId, string.Empty);
 
                     ctl.WeightChanged += OnScaleControl_WeightChanged;
 
@@ -330,7 +330,7 @@ namespace GuiLib
                     {
                         try
                         {
-                            GuiLib.Scale.ScaleControl scaleCtl = new GuiLib.Scale.ScaleControl(mS_scaleId, port);
+                            BSScaleLib.ScaleControl scaleCtl = new BSScaleLib.ScaleControl(mS_scaleId, port);
 
                             scaleCtl.WeightChanged += OnScaleControl_WeightChanged;
 
@@ -347,7 +347,7 @@ namespace GuiLib
             }
         }
 
-        private static void OnScaleControl_WeightChanged(object sender, GuiLib.Scale.WeightChangedEventArgs e)
+        private static void OnScaleControl_WeightChanged(object sender, BSScaleLib.WeightChangedEventArgs e)
         {
             // Device events go only to the loop of the topmost form or dialog. With nothing on
             // screen they are dropped.
@@ -417,7 +417,7 @@ namespace GuiLib
                 throw new InvalidOperationException("Application2 already started");
 
             PrinterInfo.Init();
-            ScaleEnumerator.Instanse.Enumerate();
+            ScaleEnumerator.Enumerate();
             // PM series printers get a larger font, and it is set before the UI thread starts
             // using the theme.
             if (IsPMSeries)

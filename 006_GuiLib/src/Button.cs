@@ -1,7 +1,7 @@
 using System;
 using Intermec.Printer;
-using Intermec.Printer.UI.Canvas;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Keypad;
 using Rectangle = Intermec.Printer.UI.Canvas.Rectangle;
 
 namespace GuiLib

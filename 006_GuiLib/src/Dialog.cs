@@ -1,5 +1,5 @@
-using Intermec.Printer.UI.Canvas;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Keypad;
 using System.Linq;
 
 namespace GuiLib {

@@ -1,8 +1,8 @@
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Keypad;
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using GuiLib.Scale;
+using BSScaleLib;
 
 namespace GuiLib {
 	/// <summary>

@@ -1,6 +1,6 @@
 using Intermec.Printer;
-using Intermec.Printer.UI.Canvas;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Keypad;
 using Intermec.Printer.Status;
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Canvas;
 
 namespace GuiLib {
 	/// <summary>

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Intermec.Printer;
-using Intermec.Printer.UI.Canvas;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Keypad;
 
 namespace GuiLib
 {

@@ -1,4 +1,4 @@
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Keypad;
 
 namespace GuiLib
 {

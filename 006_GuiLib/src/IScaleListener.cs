@@ -1,4 +1,4 @@
-using GuiLib.Scale;
+using BSScaleLib;
 
 namespace GuiLib
 {

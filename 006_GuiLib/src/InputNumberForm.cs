@@ -1,5 +1,5 @@
 using System.Globalization;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Keypad;
 
 namespace GuiLib
 {

@@ -1,5 +1,5 @@
 using Intermec.Printer;
-using Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Canvas;
 using System.Collections.Generic;
 
 namespace GuiLib

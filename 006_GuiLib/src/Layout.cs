@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Intermec.Printer.UI.Keypad;
+using static Intermec.Printer.UI.Keypad;
 
 namespace GuiLib
 {

@@ -1,6 +1,6 @@
 using Intermec.Printer;
 using Intermec.Printer.UI;
-using Intermec.Printer.UI.Canvas;
+using static Intermec.Printer.UI.Canvas;
 
 namespace GuiLib
 {

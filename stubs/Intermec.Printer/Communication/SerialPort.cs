@@ -1,6 +1,7 @@
-// Stands in for the Intermec printer SDK's serial port (Intermec.Printer.Communication.SerialPort):
-// the printer's RS-232 port, here this machine's serial ports through System.IO.Ports.
+// Stands in for the Intermec printer SDK (a device): Intermec.Printer.Communication.SerialPort, the printer's serial
+// ports. Here they are this machine's serial ports (/dev/ttyS*, /dev/ttyUSB*) through System.IO.Ports.
 using System.IO;
+using System.Linq;
 
 namespace Intermec.Printer.Communication
 {
@@ -15,7 +16,9 @@ namespace Intermec.Printer.Communication
 
         public static string[] GetPortNames()
         {
-            return System.IO.Ports.SerialPort.GetPortNames();
+            if (!Directory.Exists("/dev"))
+                return new string[0];
+            return Directory.GetFiles("/dev", "ttyS*").Concat(Directory.GetFiles("/dev", "ttyUSB*")).OrderBy(p => p).ToArray();
         }
 
         /// <summary>The port's stream; it takes ReadTimeout/WriteTimeout and throws TimeoutException when they pass.</summary>
