@@ -4,3 +4,17 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p /home/user
+
+# The printer's native libraries and programs that the code opens by absolute path: tiny stand-ins built from
+# stubs/native, and the printer's libdl by its old name linked to this machine's libdl.
+mkdir -p /system/usr/lib /system/usr/bin /system/etc
+gcc -shared -fPIC -O2 -o /system/usr/lib/libwebsupport.so.0.0.0 native/libwebsupport.c
+ln -sf libwebsupport.so.0.0.0 /system/usr/lib/libwebsupport.so
+gcc -shared -fPIC -O2 -o /system/usr/lib/libimage.so.0.0.0 native/libimage.c
+gcc -shared -fPIC -O2 -o /system/usr/lib/libidlprinter.so native/libidlprinter.c
+gcc -O2 -o /system/usr/bin/pwauth native/pwauth.c
+# the printer's accounts that the program switches between (TimeServer.cs)
+printf 'itadmin:pass\nuser:\n' > /system/etc/pwauth.users
+# a machine with a real beep keeps it
+[ -e /usr/bin/beep ] || gcc -O2 -o /usr/bin/beep native/beep.c
+ln -sf "$(readlink -f "$(gcc -print-file-name=libdl.so.2)")" /lib/libdl-2.10.1.so
