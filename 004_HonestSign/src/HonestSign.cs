@@ -77,6 +77,8 @@ namespace HonestSign
                 m_server = m_serverProduct;
                 m_serverSuz = m_serverProductSuz;
             }
+            if (!string.IsNullOrEmpty(Settings.Server))
+                m_server = m_serverSuz = Settings.Server;
         }
 
         private void LoadPuttingIntoCirculations()
@@ -225,7 +227,7 @@ namespace HonestSign
                 new CertificateType("STATE_REGISTRATION_CERTIFICATE","Свидетельство о государственной регистрации")
             };
 
-            m_settingsFileDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SimplePacking") + @"\configs\";
+            m_settingsFileDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SimplePacking", "configs");
             if (!Directory.Exists(m_settingsFileDir))
             {
                 Directory.CreateDirectory(m_settingsFileDir);

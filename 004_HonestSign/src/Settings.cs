@@ -35,5 +35,10 @@ namespace HonestSign
         /// Выбранная ранее товарная группа
         /// </summary>
         public ProductGroupItem ProductGroup { get; set; }
+        /// <summary>
+        /// Address of one server serving both the auth and the orders calls instead of the fixed hosts (empty: the fixed hosts)
+        /// </summary>
+        [field: System.Runtime.Serialization.OptionalField]
+        public string Server { get; set; }
     }
 }
