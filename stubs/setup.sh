@@ -18,3 +18,4 @@ printf 'itadmin:pass\nuser:\n' > /system/etc/pwauth.users
 # a machine with a real beep keeps it
 [ -e /usr/bin/beep ] || gcc -O2 -o /usr/bin/beep native/beep.c
 ln -sf "$(readlink -f "$(gcc -print-file-name=libdl.so.2)")" /lib/libdl-2.10.1.so
+bash HonestSignServer/make-cert.sh
