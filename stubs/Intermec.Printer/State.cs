@@ -3,8 +3,11 @@ namespace Intermec.Printer
 {
     public enum State
     {
+        /// <summary>A print job went through.</summary>
         Ok = 0,
-        Success = Ok,
-        LabelTaken = 1,
+        /// <summary>A feed went through.</summary>
+        Success = 1,
+        /// <summary>A print job went through and its label has been taken.</summary>
+        LabelTaken = 2,
     }
 }
