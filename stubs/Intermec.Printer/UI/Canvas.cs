@@ -95,7 +95,7 @@ namespace Intermec.Printer.UI
             }
         }
 
-        /// <summary>The topmost visible object under the point that takes presses, if it is one that takes them.</summary>
+        /// <summary>The topmost visible Text or Rectangle under the point, or null.</summary>
         internal Base HitTest(int x, int y)
         {
             var objects = VisibleObjects();
