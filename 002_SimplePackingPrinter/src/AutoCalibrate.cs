@@ -4,7 +4,6 @@ using BusinessSolutions.Intermec.Gui.Controls;
 using BusinessSolutions.Intermec.Gui.Forms;
 using BSLogs;
 using Intermec.Printer;
-using LabelPrinterModule;
 using SimplePackingPrinter.Print;
 using SimplePackingPrinter.Storage;
 

@@ -136,7 +136,7 @@ namespace SimplePackingPrinter
 
                 // ExecLoop runs the menu modally and returns only when it closes. Its Updated
                 // flags decide what gets reset here.
-                var form = new BoxMenuForm(m_project, terminateApplicationOnClosing: true);
+                var form = new BoxMenuForm(m_project, forceDisablePallets: true);
                 Application.ExecLoop(form);
                 Update();
                 if (form.OperatorUpdated || form.VariablesUpdated || form.CountersUpdated || form.TaraUpdated)

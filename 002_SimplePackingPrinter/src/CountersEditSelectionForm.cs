@@ -2,7 +2,6 @@ using System;
 using BusinessSolutions.Intermec.Gui.Controls;
 using BusinessSolutions.Intermec.Gui.Forms;
 using Common;
-using Common.UserCounter;
 
 namespace SimplePackingPrinter
 {

@@ -1,7 +1,7 @@
 using System;
 using GuiLib;
 using Application2 = GuiLib.Application2;
-using GuiLib.Scale;
+using BSScaleLib;
 
 namespace SimplePackingPrinter
 {
@@ -40,7 +40,7 @@ namespace SimplePackingPrinter
 				m_scaleButton.Text = Button.FormatButton("Весы:", "Весы не выбраны");
 				return;
 			}
-			IScale scale = ScaleEnumerator.Instanse.GetScaleById (id);
+			IScale scale = ScaleEnumerator.GetScaleById (id);
 			if (scale == null) {
 				m_scaleButton.Text = Button.FormatButton("Весы:", "Весы не выбраны");
 				return;

@@ -1,6 +1,6 @@
 using System;
 using GuiLib;
-using GuiLib.EventLoop;
+using static GuiLib.EventLoop;
 using Intermec.Printer;
 
 namespace SimplePackingPrinter
@@ -65,7 +65,7 @@ namespace SimplePackingPrinter
 			// Done may be raised off the GUI thread; the result is queued on the event loop so
 			// DialogResult and ExitDialog run there.
 			ActionEventArgs actionArgs = new ActionEventArgs (() => HandleExtractorDoneEvent (args));
-			Application2.EventLoop.Push (this, actionArgs, EventType.ACTION);
+			Application2.EventLoop.Push (this, actionArgs, EventType.Action);
 		}
 
 		void OnExtractorProgress (object sender, ProgressEventArgs args)

@@ -194,6 +194,14 @@ namespace SimplePackingPrinter
             m_thread.Start();
         }
 
+        /// <summary>
+        /// Stops a running extraction; Done then reports it as failed.
+        /// </summary>
+        public void Abort()
+        {
+            m_thread.Abort();
+        }
+
         public static bool ProjectInstalled()
         {
             return File.Exists(ProjectFilePath);

@@ -6,7 +6,6 @@ using BusinessSolutions.Intermec.Gui.Controls;
 using System.Net;
 using BusinessSolutions.Intermec.Gui.Forms;
 using Common;
-using Common.LogicObjects;
 using System.Collections.Generic;
 using BSLogs;
 

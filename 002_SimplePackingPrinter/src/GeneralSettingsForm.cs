@@ -1,6 +1,6 @@
 using System;
 using GuiLib;
-using GuiLib.Scale;
+using BSScaleLib;
 using System.Linq;
 
 namespace SimplePackingPrinter

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using GuiLib;
-using GuiLib.ListView;
+using static GuiLib.ListView;
 
 namespace SimplePackingPrinter
 {

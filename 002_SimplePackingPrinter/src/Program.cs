@@ -5,9 +5,9 @@ using System.Threading;
 using System.Reflection;
 using BSLogs;
 using BSScaleLib;
-using JalteTo.Intermec.Scanner;
-using JalteTo.Intermec.Gui;
-using JalteTo.Intermec.Gui.Events;
+using BusinessSolutions.Intermec.Scanner;
+using BusinessSolutions.Intermec.Gui;
+using BusinessSolutions.Intermec.Gui.Events;
 using Intermec.Printer.Communication;
 
 namespace SimplePackingPrinter

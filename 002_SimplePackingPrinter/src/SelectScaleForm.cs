@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GuiLib;
-using GuiLib.ListView;
-using GuiLib.Scale;
+using static GuiLib.ListView;
+using BSScaleLib;
 
 namespace SimplePackingPrinter
 {
@@ -18,7 +18,7 @@ namespace SimplePackingPrinter
 		{
 			// The first entry has no Tag, so choosing it clears the scale id.
 			return from x in new ListViewItem[] {new ListViewItem ("Отсутствутют")}.Concat (
-					   from x in ScaleEnumerator.Instanse.Enumerate ()
+					   from x in ScaleEnumerator.Enumerate ()
 					   select new ListViewItem (x.GetFriendlyName ()) {
 						   Tag = x
 					   })

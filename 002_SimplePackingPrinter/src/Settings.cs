@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using BusinessSolutions.Intermec.Gui.Forms;
 using BSLogs;
 using BSScaleLib;
-using BusinessSolutions.Intermec.Scanner.Suppeliers;
 
 namespace SimplePackingPrinter
 {

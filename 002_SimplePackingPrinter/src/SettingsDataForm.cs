@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using GuiLib;
-using GuiLib.ListView;
+using static GuiLib.ListView;
 using System.IO;
 
 namespace SimplePackingPrinter

@@ -4,10 +4,10 @@ using System.Data;
 using System.Linq;
 using Common;
 using BSLogs;
-using JalteTo.Intermec.Gui;
-using JalteTo.Intermec.Gui.Controls;
-using JalteTo.Intermec.Gui.Events;
-using JalteTo.Intermec.Gui.Forms;
+using BusinessSolutions.Intermec.Gui;
+using BusinessSolutions.Intermec.Gui.Controls;
+using BusinessSolutions.Intermec.Gui.Events;
+using BusinessSolutions.Intermec.Gui.Forms;
 using SimplePackingPrinter.Data;
 using SimplePackingPrinter.Print;
 

@@ -217,7 +217,7 @@ namespace SimplePackingPrinter.Print
                 var @base = target as Drawing.Base;
                 var labelItem = source as LabelItem;
                 @base.Point = new Point(labelItem.X, labelItem.Y);
-                @base.Alignment = labelItem.Alignment;
+                @base.Alignment = ToDrawingAlignment(labelItem.Alignment);
             }
             {
                 var labelItem = source as BarcodeLabelItem;
