@@ -19,3 +19,9 @@ printf 'itadmin:pass\nuser:\n' > /system/etc/pwauth.users
 [ -e /usr/bin/beep ] || gcc -O2 -o /usr/bin/beep native/beep.c
 ln -sf "$(readlink -f "$(gcc -print-file-name=libdl.so.2)")" /lib/libdl-2.10.1.so
 bash HonestSignServer/make-cert.sh
+
+# The FTP server the printer exchanges projects and logs with: vsftpd on 127.0.0.1, with the account FTP.cs logs in as.
+id sp >/dev/null 2>&1 || useradd -m -d /srv/ftp-sp -s /bin/bash sp
+echo 'sp:<ftp-password>' | chpasswd
+mkdir -p /var/run/vsftpd/empty
+pgrep -x vsftpd >/dev/null || vsftpd "$PWD/ftp/vsftpd.conf"
