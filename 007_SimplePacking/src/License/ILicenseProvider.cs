@@ -5,6 +5,8 @@ using System.Windows.Forms;
 
 namespace SimplePacking.License
 {
+    using License = global::Common.License;
+
     /// <summary>
     /// Manages licences: add, remove, bind with a request code, and sign data.
     /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using SimplePacking.Exceptions;
-using SimplePacking.Common.Json;
 using SimplePacking.Properties;
 
 namespace SimplePacking.License

@@ -1,8 +1,6 @@
 using DevExpress.Utils;
 using DevExpress.XtraBars;
 using Common.Label;
-using Common.Label.Code.Orientation;
-using Common.Label.DSMarker;
 using BSLogs;
 using System;
 using System.Collections.Generic;
@@ -10,12 +8,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 using DevExpress.XtraEditors;
-using HonestSign.Helpers.GoodsCodesParsers;
 using Common;
 
 namespace SimplePacking.Label.Sticker.Views.Texts
 {
-  public class TextBoxLabelItemView
+  public class TextBoxLabelItemView : BaseView
   {
     private Pen m_pen;
     private Font m_font;
@@ -25,8 +22,81 @@ namespace SimplePacking.Label.Sticker.Views.Texts
     private int m_boxWidth = -1;
     private int m_boxLineWidth = -1;
 
-    public TextBoxLabelItemView(Project project, TextBoxLabelItem textBoxLabelItem)
+    private readonly TextBoxLabelItem m_item;
+
+    public TextBoxLabelItemView(Project project, TextBoxLabelItem textBoxLabelItem) : base(project, textBoxLabelItem)
     {
+      m_item = textBoxLabelItem;
+    }
+
+    [System.ComponentModel.Category("Текст"), System.ComponentModel.DisplayName("Формула"), System.ComponentModel.Editor(typeof(SimplePacking.Formula.FormulaUIEditor), typeof(System.Drawing.Design.UITypeEditor))]
+    public string Formula
+    {
+      get => m_item.Formula;
+      set => m_item.Formula = value;
+    }
+
+    [System.ComponentModel.Category("Текст"), System.ComponentModel.DisplayName("Шрифт"), System.ComponentModel.TypeConverter(typeof(TextLabelItem.Fonts))]
+    public string FontName
+    {
+      get => m_item.FontName;
+      set => m_item.FontName = value;
+    }
+
+    [System.ComponentModel.Category("Текст"), System.ComponentModel.DisplayName("Высота шрифта, пт")]
+    public int FontHeight
+    {
+      get => m_item.Height;
+      set => m_item.Height = value;
+    }
+
+    [System.ComponentModel.Category("Текст"), UnitDisplayName("Ширина блока"), System.ComponentModel.TypeConverter(typeof(PointToUnitTypeConverterX))]
+    public int BoxWidth
+    {
+      get => m_item.BoxWidth;
+      set => m_item.BoxWidth = Math.Max(value, MinWidth);
+    }
+
+    [System.ComponentModel.Category("Текст"), UnitDisplayName("Высота блока"), System.ComponentModel.TypeConverter(typeof(PointToUnitTypeConverterY))]
+    public int BoxHeight
+    {
+      get => m_item.BoxHeight;
+      set => m_item.BoxHeight = value;
+    }
+
+    protected override Size ContentSize => new Size(m_item.BoxWidth, m_item.BoxHeight);
+
+    /// <summary>
+    /// The formula's value, wrapped at spaces inside the box, in the item's font; the font height
+    /// is in points.
+    /// </summary>
+    protected override void DrawContent(Graphics g)
+    {
+      if (m_font == null || m_fontName != m_item.FontName || m_fontHeight != m_item.Height)
+      {
+        m_font?.Dispose();
+        m_fontName = m_item.FontName;
+        m_fontHeight = m_item.Height;
+        m_font = MakeFont(m_fontName, m_fontHeight * Utils.GetDpiY() / 72f);
+      }
+      var state = g.Save();
+      g.ScaleTransform(m_item.WidthMagnification, m_item.HeightMagnification);
+      g.DrawString(m_item.Value, m_font, mS_brush, new RectangleF(0, 0, m_item.BoxWidth / (float)m_item.WidthMagnification, m_item.BoxHeight / (float)m_item.HeightMagnification));
+      g.Restore(state);
+    }
+
+    /// <summary>
+    /// Style words at the end of a printer font name ("Univers Bold") become the font style.
+    /// </summary>
+    private static Font MakeFont(string name, float emSizePixels)
+    {
+      var style = FontStyle.Regular;
+      if (name.EndsWith(" Bold"))
+      {
+        style = FontStyle.Bold;
+        name = name.Substring(0, name.Length - 5);
+      }
+      return new Font(name, emSizePixels, style, GraphicsUnit.Pixel);
     }
 
     public void BeginResize()

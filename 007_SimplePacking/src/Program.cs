@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Common.Label;
+
+namespace SimplePacking
+{
+    public static class Program
+    {
+        /// <summary>
+        /// The marking-codes (Честный знак) client the order forms use; its orders and settings
+        /// are kept under %APPDATA%\SimplePacking\configs.
+        /// </summary>
+        public static global::HonestSign.HonestSign HonestSign { get; private set; }
+
+        /// <summary>
+        /// SimplePacking.exe [project.xml]
+        /// </summary>
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            BSLogs.Logger.RegisterLogger(new BSLogs.ConsoleLogger());
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(CreateMainForm(args.FirstOrDefault()));
+        }
+
+        /// <summary>
+        /// The main window with the given project (a new one for null) opened.
+        /// </summary>
+        public static FluentMainForm CreateMainForm(string projectFileName)
+        {
+            // Label previews show a blank value for a formula that fails instead of throwing.
+            DynamicLabelItem.EditorMode = true;
+            HonestSign = HonestSign ?? new global::HonestSign.HonestSign();
+            return new FluentMainForm(projectFileName);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Configuration;
+
+namespace SimplePacking.Properties
+{
+    /// <summary>
+    /// User settings: the licence provider type (LicenseProvider picks the type whose name holds
+    /// this text) and the licence server login.
+    /// </summary>
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        [UserScopedSetting, DefaultSettingValue("RemoteLicenseProvider")]
+        public string LicenseProvider
+        {
+            get => (string)this[nameof(LicenseProvider)];
+            set => this[nameof(LicenseProvider)] = value;
+        }
+
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string Login
+        {
+            get => (string)this[nameof(Login)];
+            set => this[nameof(Login)] = value;
+        }
+
+        [UserScopedSetting]
+        public string Password
+        {
+            get => (string)this[nameof(Password)];
+            set => this[nameof(Password)] = value;
+        }
+    }
+}
