@@ -17,10 +17,6 @@ namespace DevExpress.XtraBars
     /// </summary>
     public class BarManager : Component, ISupportInitialize
     {
-        public BarManager()
-        {
-        }
-
         public BarManager(IContainer container)
         {
             container.Add(this);
@@ -136,10 +132,6 @@ namespace DevExpress.XtraBars
     public class PopupMenu : Component, ISupportInitialize
     {
         private ContextMenuStrip m_menu;
-
-        public PopupMenu()
-        {
-        }
 
         public PopupMenu(IContainer container)
         {
