@@ -15,8 +15,9 @@ namespace SimplePacking.Label.Sticker
     /// <summary>
     /// The label canvas: the label (the model's size in millimetres, or WidthMM x HeightMM while
     /// the model has none) centred in the control at ScaleVal, turned by the model's direction,
-    /// with the views of the template's items. A click selects the topmost item under the mouse,
-    /// dragging moves it (one undo step), Delete removes it.
+    /// with the views of the template's items. A click selects the smallest item under the mouse
+    /// (so a frame round the label does not hide what it frames), dragging moves it (one undo
+    /// step), Delete removes it.
     /// </summary>
     public class Sticker : UserControl
     {
@@ -326,7 +327,7 @@ namespace SimplePacking.Label.Sticker
             base.OnMouseDown(e);
             Focus();
             var point = ToLabel(e.Location);
-            SelectedView = m_views.LastOrDefault(v => v.Bounds.Contains(point));
+            SelectedView = m_views.Where(v => v.Bounds.Contains(point)).OrderBy(v => v.Bounds.Width * v.Bounds.Height).FirstOrDefault();
             if (SelectedView != null && e.Button == MouseButtons.Left)
             {
                 m_dragging = true;

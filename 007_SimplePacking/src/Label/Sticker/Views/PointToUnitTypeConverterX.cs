@@ -21,7 +21,7 @@ namespace SimplePacking.Label.Sticker.Views
 
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-			return destinationType == typeof(int);
+			return destinationType == typeof(string);
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
