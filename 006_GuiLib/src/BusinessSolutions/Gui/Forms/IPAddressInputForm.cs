@@ -25,8 +25,8 @@ namespace BusinessSolutions.Intermec.Gui.Forms
             frame.Size = new global::Intermec.Printer.Size(ClientRect.Width - margin * 2, lineHeight + 2);
             m_text.Location = new global::Intermec.Printer.Point(1, 1);
             m_text.Size = new global::Intermec.Printer.Size(frame.Size.Width - 2, lineHeight);
-            m_text.Text = IsAddressStart(value ?? string.Empty) ? value : string.Empty;
             frame.Controls.Add(m_text);
+            m_text.Text = IsAddressStart(value ?? string.Empty) ? value : string.Empty;
 
             var grid = new GuiLib.GridLayout(4, 4);
             grid.SuspendLayout();
