@@ -5,11 +5,14 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Common;
 using Common.Formula;
+using Common.Label;
 using SimplePacking.DataBase;
 using SimplePacking.Deploy;
+using SimplePacking.Fonts;
 using SimplePacking.History;
 using SimplePacking.Label;
 using SimplePacking.License;
+using SimplePacking.License.LicenseManagementDialog;
 
 namespace SimplePacking
 {
@@ -46,10 +49,11 @@ namespace SimplePacking
                 new ToolStripMenuItem("Таблицы базы данных...", null, (sender, e) => new DataBaseForm(m_project).Show(this)),
                 new ToolStripMenuItem("Заказы кодов маркировки...", null, (sender, e) => ShowDialog(new MarkingCodesOrdersForm(m_project)))));
             menu.Items.Add(new ToolStripMenuItem("Развертывание", null,
-                new ToolStripMenuItem("Файл пакета...", null, (sender, e) => m_deployToFile.CreatePacket(m_project, this)),
+                new ToolStripMenuItem("Файл пакета...", null, (sender, e) => DeployToFile()),
                 new ToolStripMenuItem("Пакет данных с подписью...", null, (sender, e) => SavePackage(creator => creator.CreateDataPackageAsync(m_project, SettingsDialog.GetCreds().Value))),
                 new ToolStripMenuItem("Пакет данных без подписи...", null, (sender, e) => SavePackage(creator => creator.CreateDemoDataPackageAsync(m_project))),
-                new ToolStripMenuItem("Настройки лицензирования...", null, (sender, e) => ShowDialog(new SettingsDialog()))));
+                new ToolStripMenuItem("Настройки лицензирования...", null, (sender, e) => ShowDialog(new SettingsDialog())),
+                new ToolStripMenuItem("Лицензии...", null, (sender, e) => ShowLicenses())));
             Controls.Add(m_labelEditor);
             Controls.Add(menu);
             MainMenuStrip = menu;
@@ -112,6 +116,27 @@ namespace SimplePacking
             }
             m_project.Save(fileName);
             Text = "Simple Packing - " + fileName;
+        }
+
+        /// <summary>
+        /// The package takes along the font files of the fonts the project's texts name.
+        /// </summary>
+        private void DeployToFile()
+        {
+            var fonts = new FontsService();
+            foreach (var name in m_project.Labels.SelectMany(label => label.Items).OfType<TextLabelItem>().Select(text => text.FontName).Where(fonts.FontFamilies.Contains))
+                m_project.FontsDB[name] = fonts.GetFontDataByName(name);
+            m_deployToFile.CreatePacket(m_project, this);
+        }
+
+        /// <summary>
+        /// The licences of the provider the settings name; its login dialog opens over this window.
+        /// </summary>
+        private void ShowLicenses()
+        {
+            var provider = new LicenseProvider();
+            provider.SetParentForm(this);
+            ShowDialog(new LicensesDialog(provider));
         }
 
         /// <summary>

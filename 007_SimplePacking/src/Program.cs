@@ -11,7 +11,7 @@ namespace SimplePacking
         /// The marking-codes (Честный знак) client the order forms use; its orders and settings
         /// are kept under %APPDATA%\SimplePacking\configs.
         /// </summary>
-        public static global::HonestSign.HonestSign HonestSign { get; private set; }
+        public static global::HonestSign.HonestSign HonestSign { get; internal set; }
 
         /// <summary>
         /// SimplePacking.exe [project.xml]

@@ -1,12 +1,85 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Common.Extensions;
 using SimplePacking;
 using Xunit;
 
+// The tests work windows on one display, one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Designer.Tests
 {
+    /// <summary>
+    /// Works the designer's windows as a user would: runs their message loop until something
+    /// holds, clicks their commands and answers the modal dialogs they open.
+    /// </summary>
+    internal sealed class Ui : IDisposable
+    {
+        public static readonly string Sample = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../007_SimplePacking/samples/project.xml"));
+
+        private readonly System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer { Interval = 50 };
+        private readonly HashSet<Form> m_seen = new HashSet<Form>();
+
+        /// <summary>
+        /// Each dialog that opens goes to answer; one it does not take (returns false), such as a
+        /// message box, is closed and its text kept in Messages.
+        /// </summary>
+        public Ui(Func<Form, bool> answer = null)
+        {
+            // The designer's handlers await; they go on in this thread's message loop.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            m_timer.Tick += (sender, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && m_seen.Add(f)).ToList())
+                {
+                    if (answer != null && answer(form))
+                        continue;
+                    Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) ?? form.Text);
+                    form.Close();
+                }
+            };
+            m_timer.Start();
+        }
+
+        public List<string> Messages { get; } = new List<string>();
+
+        public void Dispose() => m_timer.Dispose();
+
+        public static void RunUntil(Func<bool> done, int seconds = 30)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException();
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>A 127.0.0.1 port nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        public static T Find<T>(Control parent, string name) where T : class => parent.Controls.Find(name, true).FirstOrDefault() as T;
+
+        /// <summary>Clicks the tool-strip command of that name on the form.</summary>
+        public static void Click(Form form, string name)
+            => form.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Name == name).PerformClick();
+    }
+
     public class MainWindowTests
     {
         /// <summary>
@@ -17,8 +90,7 @@ namespace Designer.Tests
         [Fact]
         public void MainWindow_OpensTheProjectAndDrawsItsFirstTemplateInDots()
         {
-            var sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../007_SimplePacking/samples/project.xml");
-            using (var form = Program.CreateMainForm(Path.GetFullPath(sample)))
+            using (var form = Program.CreateMainForm(Ui.Sample))
             {
                 var editor = form.LabelEditor;
                 Assert.Equal("1_portion", editor.LabelTemplate.Name);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -36,6 +37,15 @@ namespace SimplePacking.DataBase
                 m_tables.SelectedIndex = 0;
         }
 
+        /// <summary>
+        /// The product columns that name a row of another table by its Id; -1 names none.
+        /// </summary>
+        private static readonly Dictionary<string, string> ReferencedTables = new Dictionary<string, string>
+        {
+            { "IdProductType", Project.ProductTypesTableName }, { "IdContainerPortion", Project.ContaintersTableName },
+            { "IdContainerBox", Project.ContaintersTableName }, { "IdContainerPallet", Project.ContaintersTableName }
+        };
+
         private void ShowTable(string tableName)
         {
             m_grid.DataSource = null;
@@ -43,7 +53,27 @@ namespace SimplePacking.DataBase
             var table = m_project.DataSet.Tables[tableName];
             m_grid.DataSource = new BindingSource(m_project.DataSet, tableName);
             foreach (DataColumn column in table.Columns)
-                m_grid.Columns.Add(DataGridViewEx.CreateDataGridViewColumn(column));
+                m_grid.Columns.Add(CreateColumn(column));
+        }
+
+        /// <summary>
+        /// A reference is chosen from the referenced table's names; other whole-number columns
+        /// (ids, counts) are the program's own and are not edited.
+        /// </summary>
+        private DataGridViewColumn CreateColumn(DataColumn column)
+        {
+            if (ReferencedTables.TryGetValue(column.ColumnName, out var referenced) && m_project.DataSet.Tables.Contains(referenced))
+            {
+                return new DataGridViewComboBoxResetableColumn
+                {
+                    Name = column.ColumnName, DataPropertyName = column.ColumnName, HeaderText = column.ColumnName,
+                    DataSource = m_project.DataSet.Tables[referenced], ValueMember = "Id", DisplayMember = "Name",
+                    AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill, FillWeight = 70, MinimumWidth = 100
+                };
+            }
+            var gridColumn = DataGridViewEx.CreateDataGridViewColumn(column);
+            gridColumn.ReadOnly = column.DataType == typeof(int);
+            return gridColumn;
         }
     }
 }

@@ -12,7 +12,7 @@ namespace SimplePacking.DataBase
         private DataGridViewCell m_cellTemplate;
         public DataGridViewComboBoxResetableColumn()
         {
-            m_cellTemplate = new DataGridViewComboBoxResetableCell();
+            CellTemplate = new DataGridViewComboBoxResetableCell();
         }
         /// <summary>
         /// Passing false builds cells that keep the full width for the drop-down and draw no clear
@@ -20,7 +20,7 @@ namespace SimplePacking.DataBase
         /// </summary>
         public DataGridViewComboBoxResetableColumn(bool enableResetable)
         {
-            m_cellTemplate = new DataGridViewComboBoxResetableCell()
+            CellTemplate = new DataGridViewComboBoxResetableCell()
             {
                 EnableResetButton = enableResetable
             };
@@ -39,7 +39,9 @@ namespace SimplePacking.DataBase
                 {
                     throw new InvalidCastException("Must be a DataGridViewComboBoxResetableCell");
                 }
-                m_cellTemplate = value;
+                // The base column's own properties (DataSource, DisplayMember, ...) act on the
+                // base template, so it is the same cell.
+                base.CellTemplate = m_cellTemplate = value;
             }
         }
     }

@@ -71,14 +71,15 @@ namespace SimplePacking.DataBase
 
                 // Expected completion is the response's ExpectedCompleteTimestamp, taken as
                 // milliseconds from now, plus one more minute. For example, 120000 gives a time
-                // three minutes from now.
+                // three minutes from now. The server has the order now, so it is Sent; the
+                // orders dialog makes it Ready once that time has passed.
                 MarkingCodesOrder markingCodesOrder = new MarkingCodesOrder() 
                 { OrderId = markingCodesOrderResponse.OrderId,
                     DateTime1 = DateTime.Now,
                     Product = name,
                     GTIN = gtin,
                     Qty = qty,
-                    Status = OrderStatus.Created,
+                    Status = OrderStatus.Sent,
                     DateTime2 = DateTime.Now.AddMilliseconds(markingCodesOrderResponse.ExpectedCompleteTimestamp).AddMinutes(1)
                 };
                 Program.HonestSign.MarkingCodesOrders.Add(markingCodesOrder);

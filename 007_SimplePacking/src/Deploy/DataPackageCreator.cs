@@ -21,7 +21,12 @@ namespace SimplePacking.Deploy
         readonly WebClient m_webClient;
         readonly SHA256 m_sha256;
 
-        const string BaseUrl = "https://license.example/api/license";
+        const string DefaultBaseUrl = "https://license.example/api/license";
+
+        /// <summary>
+        /// The LicenseServer setting, when set, takes the place of the server's scheme, host and port.
+        /// </summary>
+        static string BaseUrl => string.IsNullOrEmpty(Properties.Settings.Default.LicenseServer) ? DefaultBaseUrl : Properties.Settings.Default.LicenseServer.TrimEnd('/') + new Uri(DefaultBaseUrl).AbsolutePath;
 
         public DataPackageCreator()
         {

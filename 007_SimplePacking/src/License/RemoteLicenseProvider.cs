@@ -28,7 +28,7 @@ namespace SimplePacking.License
 
         public RemoteLicenseProvider()
         {
-            m_webClient = new WebClient() { BaseAddress = "https://license-server.example" };
+            m_webClient = new WebClient() { BaseAddress = string.IsNullOrEmpty(Settings.Default.LicenseServer) ? "https://license-server.example" : Settings.Default.LicenseServer };
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ namespace SimplePacking.Properties
 {
     /// <summary>
     /// User settings: the licence provider type (LicenseProvider picks the type whose name holds
-    /// this text) and the licence server login.
+    /// this text), the licence server and its login.
     /// </summary>
     internal sealed class Settings : ApplicationSettingsBase
     {
@@ -15,6 +15,17 @@ namespace SimplePacking.Properties
         {
             get => (string)this[nameof(LicenseProvider)];
             set => this[nameof(LicenseProvider)] = value;
+        }
+
+        /// <summary>
+        /// scheme://host:port that takes the place of the licence servers' own (their paths stay);
+        /// empty for the servers themselves.
+        /// </summary>
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string LicenseServer
+        {
+            get => (string)this[nameof(LicenseServer)];
+            set => this[nameof(LicenseServer)] = value;
         }
 
         [UserScopedSetting, DefaultSettingValue("")]
