@@ -32,7 +32,9 @@ namespace SimplePacking.Fonts
                 files.AddRange(Directory.GetFiles(dir, "*.ttf"));
             }
             dir = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
-            files.AddRange(Directory.GetFiles(dir, "*.ttf"));
+            // Outside Windows the system Fonts folder (~/.fonts under Mono) may be missing.
+            if (Directory.Exists(dir))
+                files.AddRange(Directory.GetFiles(dir, "*.ttf"));
             // Files that fail to load or have no readable name are skipped silently. For a name
             // found in more than one folder, the later folder wins in the name-to-file map.
             files.Distinct().ToList().ForEach(x =>

@@ -152,7 +152,7 @@ namespace SimplePacking.Formula
 		private void AddDynamicVariables(System.Collections.ObjectModel.ObservableCollection<DynamicVariable> dynamicVariables, string groupKey, string groupName)
 		{
 			ListViewGroup lvg = new ListViewGroup(groupKey, groupName);
-			listView_Counters.Groups.Add(lvg);
+			listView_DynamicVariables.Groups.Add(lvg);
 
 			ListViewItem[] items = dynamicVariables.Select(dv => new ListViewItem(new string[] { dv.Name }, lvg) { Tag = dv }).ToArray();
             listView_DynamicVariables.Items.AddRange(items);

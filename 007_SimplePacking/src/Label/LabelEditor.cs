@@ -223,6 +223,13 @@ namespace SimplePacking.Label
                     throw new InvalidOperationException("Project must be attached before set LabelTemplate!");
                 if (value != null && !this.m_project.Labels.Contains(value))
                     throw new ArgumentException("LabelTemplate must be owned by attached project!");
+                // A template set from outside is chosen in the toolbar's chooser, whose change
+                // sets it here again.
+                if (barEditItem_LabelTemplate.EditValue != value)
+                {
+                    barEditItem_LabelTemplate.EditValue = value;
+                    return;
+                }
                 // Детачим старый шаблон 
                 if (this.m_labelTemplate != null)
                 {

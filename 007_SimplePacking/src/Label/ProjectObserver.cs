@@ -70,7 +70,7 @@ namespace SimplePacking.Label
                 SubscribeToDataTable(table);
                 table.AsEnumerable().Select(ItemForDataRow).ToList().ForEach(x => listView_operators.Items.Add(x));
                 
-                m_productsTable = table;
+                m_productsTable = m_project.DataSet.Tables["Products"];
             }
         }
 

@@ -16,13 +16,14 @@ namespace SimplePacking.Label.Sticker
     /// The label canvas: the label (the model's size in millimetres, or WidthMM x HeightMM while
     /// the model has none) centred in the control at ScaleVal, turned by the model's direction,
     /// with the views of the template's items. A click selects the smallest item under the mouse
-    /// (so a frame round the label does not hide what it frames), dragging moves it (one undo
-    /// step), Delete removes it.
+    /// (so a frame round the label does not hide what it frames), dragging moves it and dragging
+    /// the handle at its bottom right corner resizes it (one undo step each), Delete removes it.
     /// </summary>
     public class Sticker : UserControl
     {
         private const int LabelMargin = 20;
         private const int GridStepMM = 5;
+        private const int HandleSize = 8;
         private readonly List<BaseView> m_views = new List<BaseView>();
         private StickerModel m_stickerModel = new StickerModel(0, 0, 0, null);
         private LabelEditor m_labelEditor;
@@ -35,6 +36,7 @@ namespace SimplePacking.Label.Sticker
         private bool m_showGrid;
         private Point? m_mouse;
         private bool m_dragging;
+        private bool m_resizing;
         private PointF m_dragFrom;
 
         public Sticker()
@@ -306,7 +308,10 @@ namespace SimplePacking.Label.Sticker
                         DrawRectangle(g, highlightPen, view.Bounds);
                 }
                 if (SelectedView != null)
+                {
                     DrawRectangle(g, selectionPen, SelectedView.Bounds);
+                    g.FillRectangle(Brushes.DodgerBlue, HandleBounds);
+                }
             }
             g.Restore(state);
 
@@ -322,11 +327,31 @@ namespace SimplePacking.Label.Sticker
             g.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
         }
 
+        /// <summary>
+        /// The resize handle of the selected view, in label pixels.
+        /// </summary>
+        private RectangleF HandleBounds
+        {
+            get
+            {
+                var bounds = SelectedView.Bounds;
+                var size = HandleSize / ScaleVal;
+                return new RectangleF(bounds.Right - size / 2, bounds.Bottom - size / 2, size, size);
+            }
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
             Focus();
             var point = ToLabel(e.Location);
+            if (SelectedView != null && e.Button == MouseButtons.Left && HandleBounds.Contains(point))
+            {
+                m_resizing = true;
+                m_dragFrom = point;
+                SelectedView.BeginResize();
+                return;
+            }
             SelectedView = m_views.Where(v => v.Bounds.Contains(point)).OrderBy(v => v.Bounds.Width * v.Bounds.Height).FirstOrDefault();
             if (SelectedView != null && e.Button == MouseButtons.Left)
             {
@@ -340,13 +365,16 @@ namespace SimplePacking.Label.Sticker
         {
             base.OnMouseMove(e);
             m_mouse = e.Location;
-            if (m_dragging)
+            if (m_dragging || m_resizing)
             {
                 var point = ToLabel(e.Location);
                 int dx = (int)(point.X - m_dragFrom.X), dy = (int)(point.Y - m_dragFrom.Y);
                 if (dx != 0 || dy != 0)
                 {
-                    SelectedView.Move(dx, dy);
+                    if (m_resizing)
+                        SelectedView.Resize(dx, dy);
+                    else
+                        SelectedView.Move(dx, dy);
                     m_dragFrom = new PointF(m_dragFrom.X + dx, m_dragFrom.Y + dy);
                 }
             }
@@ -361,6 +389,11 @@ namespace SimplePacking.Label.Sticker
             {
                 m_dragging = false;
                 FluentMainForm.HistoryManager.EndMacro();
+            }
+            if (m_resizing)
+            {
+                m_resizing = false;
+                SelectedView.EndResize();
             }
         }
 

@@ -129,6 +129,27 @@ namespace SimplePacking.Label.Sticker.Views
         }
 
         /// <summary>
+        /// Grows the content by dx, dy label pixels (the sticker's resize handle); items without a
+        /// size keep theirs.
+        /// </summary>
+        public virtual void Resize(int dx, int dy)
+        {
+        }
+
+        /// <summary>
+        /// A resize on the sticker is one undo step.
+        /// </summary>
+        public virtual void BeginResize()
+        {
+            FluentMainForm.HistoryManager.BeginMacro();
+        }
+
+        public virtual void EndResize()
+        {
+            FluentMainForm.HistoryManager.EndMacro();
+        }
+
+        /// <summary>
         /// The unit names in the grid follow PointToUnitTypeConverterX.Mode; the grid reads them
         /// anew once the cached descriptors are dropped.
         /// </summary>

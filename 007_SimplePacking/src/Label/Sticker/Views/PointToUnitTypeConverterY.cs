@@ -55,11 +55,10 @@ namespace SimplePacking.Label.Sticker.Views
 			switch (Mode)
 			{
 				case Ruler.Modes.Inches:
-					// Truncates toward zero rather than rounding, so values may land one pixel
-					// lower than the X converter gives for the same input.
-					return (int)(Y * Utils.GetDpiY());
+					// Rounds to the nearest pixel, as the X converter does.
+					return (int)Math.Round(Y * Utils.GetDpiY());
 				case Ruler.Modes.Millimetres:
-					return (int)(Y * (Utils.GetDpiY() / 25.4F));
+					return (int)Math.Round(Y * (Utils.GetDpiY() / 25.4F));
 				default:
 					return (int)Y;
 			}

@@ -103,6 +103,14 @@ namespace SimplePacking.Label.Sticker.Views.Barcodes
 
         private bool IsLinear(BitMatrix matrix) => matrix.Height == 1;
 
+        /// <summary>
+        /// The width follows the value and the module; only a linear code's height is free.
+        /// </summary>
+        public override void Resize(int dx, int dy)
+        {
+            Height = Math.Max(1, Height + dy);
+        }
+
         protected override Size ContentSize
         {
             get

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Windows.Forms.Design;
+using System.Windows.Forms;
 using Common;
 using Common.Label;
 
@@ -25,7 +25,7 @@ namespace SimplePacking.Label.Sticker.Views.Images
             m_item = imageLabelItem;
         }
 
-        [Category("Изображение"), DisplayName("Файл"), Editor(typeof(FileNameEditor), typeof(UITypeEditor))]
+        [Category("Изображение"), DisplayName("Файл"), Editor(typeof(ImageFileNameEditor), typeof(UITypeEditor))]
         public virtual string ImageFileName
         {
             get => m_item.ImageFileName;
@@ -53,6 +53,12 @@ namespace SimplePacking.Label.Sticker.Views.Images
         {
             get => ContentSize.Height;
             set => m_item.Height = value;
+        }
+
+        public override void Resize(int dx, int dy)
+        {
+            Width = Math.Max(1, Width + dx);
+            Height = Math.Max(1, Height + dy);
         }
 
         protected Image Image
@@ -91,6 +97,20 @@ namespace SimplePacking.Label.Sticker.Views.Images
             }
             g.DrawRectangle(Pens.Gray, 0, 0, size.Width - 1, size.Height - 1);
             g.DrawString(Path.GetFileName(m_item.ImageFileName ?? m_item.Name), SystemFonts.DefaultFont, Brushes.Gray, 2, 2);
+        }
+
+        /// <summary>
+        /// Picks the picture file (Mono's FileNameEditor opens no dialog).
+        /// </summary>
+        private class ImageFileNameEditor : UITypeEditor
+        {
+            public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) => UITypeEditorEditStyle.Modal;
+
+            public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+            {
+                using (var dialog = new OpenFileDialog { Filter = "Изображения|*.png;*.bmp;*.jpg;*.jpeg;*.gif|Все файлы|*.*" })
+                    return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : value;
+            }
         }
     }
 }

@@ -64,6 +64,21 @@ namespace SimplePacking.Label.Sticker.Views.Shapes
             }
         }
 
+        /// <summary>
+        /// The handle drags the end X1, Y1 when it is the lower right one, else the start.
+        /// </summary>
+        public override void Resize(int dx, int dy)
+        {
+            if (m_item.X1 >= m_item.X)
+                m_item.X1 += dx;
+            else
+                m_item.X += dx;
+            if (m_item.Y1 >= m_item.Y)
+                m_item.Y1 += dy;
+            else
+                m_item.Y += dy;
+        }
+
         public override void Move(int dx, int dy)
         {
             base.Move(dx, dy);

@@ -39,5 +39,11 @@ namespace SimplePacking.Label.Sticker.Views.Shapes
         }
 
         protected override Size ContentSize => new Size(Width, Height);
+
+        public override void Resize(int dx, int dy)
+        {
+            Width = System.Math.Max(1, Width + dx);
+            Height = System.Math.Max(1, Height + dy);
+        }
     }
 }

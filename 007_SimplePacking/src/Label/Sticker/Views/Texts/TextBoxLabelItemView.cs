@@ -66,6 +66,12 @@ namespace SimplePacking.Label.Sticker.Views.Texts
 
     protected override Size ContentSize => new Size(m_item.BoxWidth, m_item.BoxHeight);
 
+    public override void Resize(int dx, int dy)
+    {
+      BoxWidth += dx;
+      BoxHeight = Math.Max(1, BoxHeight + dy);
+    }
+
     /// <summary>
     /// The formula's value, wrapped at spaces inside the box, in the item's font; the font height
     /// is in points.
@@ -99,7 +105,7 @@ namespace SimplePacking.Label.Sticker.Views.Texts
       return new Font(name, emSizePixels, style, GraphicsUnit.Pixel);
     }
 
-    public void BeginResize()
+    public override void BeginResize()
     {
       FluentMainForm.HistoryManager.BeginMacro();
       m_sizeBindings.ForEach(x =>
@@ -108,7 +114,7 @@ namespace SimplePacking.Label.Sticker.Views.Texts
       });
     }
 
-    public void EndResize()
+    public override void EndResize()
     {
       m_sizeBindings.ForEach(x =>
       {
