@@ -39,7 +39,7 @@ namespace SimplePackingPrinter
 		static FontManager()
 		{
 			// The same handle pattern repeats for each library: open, look up symbols, log a
-			// missing one, then close.
+			// missing one. The libraries stay loaded: the delegates point into them.
 			IntPtr handle = dlopen("/system/usr/lib/libimage.so.0.0.0", RTLD_NOW);
 			if (handle != IntPtr.Zero)
 			{
@@ -58,7 +58,6 @@ namespace SimplePackingPrinter
 					Logger.Error("Can't find imgInstallImage in libimage.so");
 				}
 
-				dlclose(handle);
 			}
 			else
 			{
@@ -97,7 +96,6 @@ namespace SimplePackingPrinter
 					Logger.Error("Can't find wsAutoUnInstall in libwebsupport.so");
 				}
 
-				dlclose(handle);
 			}
 			else
 			{

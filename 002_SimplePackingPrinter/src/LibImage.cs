@@ -52,9 +52,7 @@ namespace SimplePackingPrinter
                 }
                 else BSLogs.Logger.Error("Can't find imgUninstallImage in libimage.so");
 
-                // The library handle is released right after taking the function pointers, while
-                // the delegates stay stored for later calls.
-                dlclose(lib);
+                // The library stays loaded: the delegates point into it.
             }
             else BSLogs.Logger.Error("Can't load libimage.so");
         }        
