@@ -7,15 +7,15 @@ namespace SimplePackingPrinter
     public static class FreeSpaceOnHome
     {
         /// <summary>
-        /// Reads the free space of the /home mount from "df -P", whose fourth column is the
-        /// available size in 1024-byte blocks.
+        /// Reads the free space of the file system holding /home from "df -P /home", whose fourth
+        /// column is the available size in 1024-byte blocks.
         /// </summary>
-        private static int GetFreeSpaceOnHome_UsingDF()
+        private static long GetFreeSpaceOnHome_UsingDF()
         {
             var process = Process.Start(new ProcessStartInfo
             {
                 FileName = @"/bin/df",
-                Arguments = "-P",
+                Arguments = "-P /home",
                 RedirectStandardOutput = true,
                 UseShellExecute = false
             });
@@ -30,7 +30,7 @@ namespace SimplePackingPrinter
 
             var infoString = process.StandardOutput.ReadToEnd()
                 .Split('\n')
-                .FirstOrDefault (x => x.Contains ("/home"))
+                .Skip(1).First()
                 .Split(new [] {' '}, System.StringSplitOptions.RemoveEmptyEntries);
 
             // POSIX df output has at least six columns, so fewer than four means the line could
@@ -43,11 +43,10 @@ namespace SimplePackingPrinter
 
             var freeSpaceString = infoString[3];
 
-            int freeSpace;
-            if (int.TryParse(freeSpaceString, out freeSpace))
+            long freeSpace;
+            if (long.TryParse(freeSpaceString, out freeSpace))
             {
-                // Blocks become bytes, e.g. 2048 blocks give 2,097,152; the product is an int, so
-                // the byte count must stay under about 2 GB.
+                // Blocks become bytes, e.g. 2048 blocks give 2,097,152.
                 return freeSpace * 1024;
             }
 
@@ -55,18 +54,16 @@ namespace SimplePackingPrinter
                 message: "Unable to get FreeSpace on home: Can't parse " + freeSpaceString + " as number");
         }
 
-        private static int GetFreeSpaceOnHome_UsingDirectoryInfo()
+        private static long GetFreeSpaceOnHome_UsingDirectoryInfo()
         {
-            // The long byte count is cast to int, so the result is only meaningful below
-            // int.MaxValue bytes.
-            return (int)new System.IO.DriveInfo("/home").TotalFreeSpace;
+            return new System.IO.DriveInfo("/home").TotalFreeSpace;
         }
 
 		/// <summary>
 		/// Which method is used depends on the firmware flag: df when it is set, DriveInfo
 		/// otherwise.
 		/// </summary>
-		public static int GetFreeSpaceOnHome()
+		public static long GetFreeSpaceOnHome()
 		{
             if(PrinterInfo.FirmwareVersion_Late1017)
             {
