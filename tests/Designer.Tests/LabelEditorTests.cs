@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Common;
 using Common.Extensions;
 using Common.Label;
 using SimplePacking;

@@ -273,8 +273,10 @@ namespace SimplePacking.Formula
 				try
 				{
 					// Failures of the checks are ignored here. Their outcome reaches this handler
-					// only through m_hasError.
-					Task.WaitAll(m_tasks.ToArray());
+					// only through m_hasError. The checks report through Invoke, so this thread
+					// keeps handling messages while it waits.
+					while (!Task.WaitAll(m_tasks.ToArray(), 10))
+						Application.DoEvents();
 				}
 				catch { }
 			}
@@ -387,7 +389,8 @@ namespace SimplePacking.Formula
 				{
 					// Pending checks are awaited before the form closes, because their
 					// continuations invoke onto this form.
-					Task.WaitAll(m_tasks.ToArray());
+					while (!Task.WaitAll(m_tasks.ToArray(), 10))
+						Application.DoEvents();
 				}
 				catch { }
 			}
