@@ -147,13 +147,19 @@ namespace Intermec.Printer
             /// <summary>The extent laid out, in dots; a negative width or height runs left or down from the anchor.</summary>
             internal abstract SizeF Extent { get; }
 
+            /// <summary>Whether the anchor is on the bottom edge whatever the vertical part of Alignment.</summary>
+            internal virtual bool AnchoredAtBottom
+            {
+                get { return false; }
+            }
+
             /// <summary>The object's box about its anchor, unturned, with Y going up.</summary>
             internal System.Drawing.RectangleF Box()
             {
                 var extent = Extent;
                 var name = Alignment.ToString();
                 var fx = name.EndsWith("Right") ? 1f : name.EndsWith("Left") ? 0f : 0.5f;
-                var fy = name.StartsWith("Top") ? 1f : name.StartsWith("Bottom") ? 0f : 0.5f;
+                var fy = AnchoredAtBottom || name.StartsWith("Bottom") ? 0f : name.StartsWith("Top") ? 1f : 0.5f;
                 float x0 = -fx * extent.Width, y0 = -fy * extent.Height;
                 float x1 = x0 + extent.Width, y1 = y0 + extent.Height;
                 return System.Drawing.RectangleF.FromLTRB(Math.Min(x0, x1), Math.Min(y0, y1), Math.Max(x0, x1), Math.Max(y0, y1));
@@ -236,6 +242,12 @@ namespace Intermec.Printer
             internal override SizeF Extent
             {
                 get { return new SizeF(BoxWidth, BoxHeight); }
+            }
+
+            /// <summary>Alignment places the text in the box and the anchor along the bottom edge.</summary>
+            internal override bool AnchoredAtBottom
+            {
+                get { return true; }
             }
 
             /// <summary>A box lower than one line of its font cannot be printed (error 1026).</summary>

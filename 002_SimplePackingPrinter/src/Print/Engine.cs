@@ -716,10 +716,10 @@ namespace SimplePackingPrinter.Print
                     CachePDF417BarcodeItem(labelItem, barcode, tmpDrawing, drawing);
                     break;
             }
-            // Every barcode is flipped to a bottom-origin Y and anchored bottom-left, after its
-            // type-specific setup and whatever its type.
+            // Every barcode is flipped to a bottom-origin Y and anchored top-left (as the INT2OF5
+            // frame above expects), after its type-specific setup and whatever its type.
             barcode.Point = new Point(barcode.Point.X, drawing.Height - barcode.Point.Y);
-            barcode.Alignment = Drawing.Alignment.BottomLeft;
+            barcode.Alignment = Drawing.Alignment.TopLeft;
         }
         private void CacheAztecBarcodeItem(BarcodeLabelItem labelItem, Drawing.Barcode barcode, Drawing tmpDrawing, Drawing drawing)
         {
@@ -864,6 +864,8 @@ namespace SimplePackingPrinter.Print
                     }
                     else if (drawingObj is Drawing.Rectangle)
                     {
+                        // The point computed below is the shape's bottom-left corner.
+                        drawingObj.Alignment = Drawing.Alignment.BottomLeft;
                         switch (labelItem.Direction)
                         {
                             case 0:
@@ -888,6 +890,7 @@ namespace SimplePackingPrinter.Print
                     }
                     else if (drawingObj is Drawing.Ellipse)
                     {
+                        drawingObj.Alignment = Drawing.Alignment.BottomLeft;
                         switch (labelItem.Direction)
                         {
                             case 0:
@@ -910,15 +913,16 @@ namespace SimplePackingPrinter.Print
                     }
                     else if (drawingObj is Drawing.Image)
                     {
-                        // Images are forced to bottom-left at direction 0, so only the Y flip
-                        // applies, and the zero sizes take no part in it.
-                        drawingObj.Alignment = Drawing.Alignment.BottomLeft;
+                        // Images are anchored at their top-left corner at direction 0, so only the
+                        // Y flip applies, and the zero sizes take no part in it.
+                        drawingObj.Alignment = Drawing.Alignment.TopLeft;
                         drawingObj.Point = FixPointForImage(drawingObj.Point, 0, drawingObj.Alignment, new Size(0, 0),
                             new Size(0, 0), drawing);
                     }
                     else if (DemoMode && drawingObj is Drawing.Barcode)
                     {
-                        var demoText = new Drawing.Text(drawingObj.Point.X, drawingObj.Point.Y, @"Univers", @"Демо");
+                        var demoText = new Drawing.Text(drawingObj.Point.X, drawing.Height - drawingObj.Point.Y, @"Univers", @"Демо");
+                        demoText.Alignment = Drawing.Alignment.TopLeft;
                         demoText.PartialRendering = true;
                         drawing.AddObject(demoText);
                         continue;
@@ -926,6 +930,11 @@ namespace SimplePackingPrinter.Print
                     else if (drawingObj is Drawing.Barcode)
                     {
                         CacheBarcodeItem(labelItem as BarcodeLabelItem, drawingObj as Drawing.Barcode, tmpDrawing, drawing);
+                    }
+                    else if (drawingObj is Drawing.Text)
+                    {
+                        // Text keeps its own alignment about its point; only Y is flipped.
+                        drawingObj.Point = new Point(drawingObj.Point.X, drawing.Height - drawingObj.Point.Y);
                     }
                     else if (drawingObj is Drawing.Line)
                     {
