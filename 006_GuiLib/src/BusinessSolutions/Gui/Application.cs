@@ -12,8 +12,12 @@ namespace BusinessSolutions.Intermec.Gui
     {
         private static readonly List<Form> mS_forms = new List<Form>();
 
+        /// <summary>
+        /// Starts the display; the program binds its scanner, keyboard and scale itself, so GuiLib opens no ports.
+        /// </summary>
         public static void Init()
         {
+            GuiLib.Application2.MonitorPorts = false;
             GuiLib.Application2.Start();
         }
 
@@ -23,6 +27,7 @@ namespace BusinessSolutions.Intermec.Gui
         /// </summary>
         public static void ExecLoop(Form form)
         {
+            Form.ShownCount++;
             lock (mS_forms)
                 mS_forms.Add(form);
             try

@@ -16,7 +16,14 @@ namespace BusinessSolutions.Intermec.Gui.Forms
         private const int Rows = 5;
         private const char BackKey = '\t';
 
+        /// <summary>
+        /// Counts the forms and dialogs shown; a key released after one was shown over this form was
+        /// pressed there.
+        /// </summary>
+        internal static int ShownCount;
+
         private EventLoop m_eventLoop;
+        private int m_keyDown = -1;
         private Thread m_loopThread;
         private GuiLib.GridLayout m_grid;
 
@@ -162,12 +169,21 @@ namespace BusinessSolutions.Intermec.Gui.Forms
 
         bool GuiLib.IFocusable.OnKeyDown(KeyEventArgs e)
         {
+            int shown = ShownCount;
             DispatchEvent(new KeyEvent((Keys)e.KeyChar));
+            m_keyDown = shown == ShownCount ? e.KeyChar : -1;
             return true;
         }
 
+        /// <summary>
+        /// Only the release of a key pressed on this form reaches it, not that of a key which closed
+        /// a form or dialog shown over it.
+        /// </summary>
         bool GuiLib.IFocusable.OnKeyUp(KeyEventArgs e)
         {
+            if (e.KeyChar != m_keyDown)
+                return true;
+            m_keyDown = -1;
             DispatchEvent(new KeyUpEvent((Keys)e.KeyChar));
             return true;
         }

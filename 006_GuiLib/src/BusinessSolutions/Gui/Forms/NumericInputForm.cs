@@ -23,6 +23,7 @@ namespace BusinessSolutions.Intermec.Gui.Forms
             using (var form = new GuiLib.InputNumberForm(value))
             {
                 form.Caption = caption;
+                Form.ShownCount++;
                 GuiLib.Application2.ExecForm(form);
                 return form.Result == GuiLib.InputNumberForm.OK ? form.Value : value;
             }

@@ -103,6 +103,7 @@ namespace BusinessSolutions.Intermec.Gui.Forms
         /// </summary>
         public static object Show(ICanvasProvider owner, BackgroundWorker worker, bool indeterminate)
         {
+            Form.ShownCount++;
             using (var dialog = new ProgressDialog(worker, indeterminate))
             {
                 GuiLib.Application2.ExecDialog(dialog);
