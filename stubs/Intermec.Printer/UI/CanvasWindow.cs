@@ -110,8 +110,8 @@ namespace Intermec.Printer.UI
 
         /// <summary>
         /// The printer's keys that are no characters: Enter is '\n', Escape the cancel key '\t', Page Up and Page Down
-        /// the page keys '\r' and 14, Shift+Tab and Tab the previous and next field keys 15 and 16, and the arrows the
-        /// Keypad.Keys codes.
+        /// the page keys '\r' and 14, Shift+Tab and Tab the previous and next field keys 15 and 16, the arrows the
+        /// Keypad.Keys codes, and F1 or the context-menu key the menu key (the code after the arrows).
         /// </summary>
         private static bool ControlKey(Keys key, bool shift, out int code)
         {
@@ -126,6 +126,8 @@ namespace Intermec.Printer.UI
                 case Keys.Down: code = (int)Keypad.Keys.Down; return true;
                 case Keys.Left: code = (int)Keypad.Keys.Left; return true;
                 case Keys.Right: code = (int)Keypad.Keys.Right; return true;
+                case Keys.F1:
+                case Keys.Apps: code = (int)Keypad.Keys.Right + 1; return true;
                 default: code = 0; return false;
             }
         }
