@@ -49,6 +49,11 @@ namespace GuiLib
             }
         }
 
+        /// <summary>
+        /// False leaves scanners and scales to the caller: no port is opened here.
+        /// </summary>
+        public static bool MonitorPorts { get; set; } = true;
+
         public static bool IsPMSeries
         {
             get { return PrinterInfo.ProductName.ToLower().Contains("pm"); }
@@ -221,6 +226,8 @@ namespace GuiLib
 
         static void PortsMonitorThread()
         {
+            if (!MonitorPorts)
+                return;
             string[] usbPorts = USBHost.GetPortNames();
             string[] serialPorts = SerialPort.GetPortNames();
             while (!mS_usbHostChangedThreadExit)
