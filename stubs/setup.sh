@@ -3,7 +3,7 @@
 # its native libraries and programs as tiny stand-ins built from stubs/native), and starts the local servers.
 set -euo pipefail
 cd "$(dirname "$0")"
-mkdir -p /home/user
+mkdir -p /home/user/apps
 
 # The printer's native libraries and programs that the code opens by absolute path: tiny stand-ins built from
 # stubs/native, and the printer's libdl by its old name linked to this machine's libdl.

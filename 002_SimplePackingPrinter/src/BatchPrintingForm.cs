@@ -430,6 +430,14 @@ namespace SimplePackingPrinter
                     });
                 }
             }
+
+            // A batch printed to its end is done, so the next start begins a new batch and a
+            // product change needs no confirmation.
+            if (parameters.RequiredLabels <= 0 && m_state == CurrentState.Printing)
+            {
+                m_state = CurrentState.Ready;
+                EventLoop.InvokeAsync(UpdateLabels);
+            }
         }
 
         private void Portion(PrintingThreadParameters parameters)

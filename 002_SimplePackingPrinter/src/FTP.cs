@@ -32,12 +32,19 @@ namespace SimplePackingPrinter
             PrinterInfo.ConfigurationNumber + "_" + PrinterInfo.SerialNumber;
 
         /// <summary>
-        /// The static constructor already talks to the server, so an unreachable server makes the
-        /// first use of the class throw TypeInitializationException.
+        /// The static constructor already talks to the server; a failure is only logged, since each
+        /// transfer checks the folders again.
         /// </summary>
         static FTP()
         {
-            CheckDirectoriesStructure();
+            try
+            {
+                CheckDirectoriesStructure();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+            }
         }
 
         /// <summary>
