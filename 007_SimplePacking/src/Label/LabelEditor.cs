@@ -135,6 +135,8 @@ namespace SimplePacking.Label
             if (m_project != null)
             {
                 m_project.SelectedProductChanged -= this.OnSelectedProductChanged;
+                m_project.SelectedTaraChanged -= this.OnSelectedProductChanged;
+                m_project.SelectedOperatorChanged -= this.OnSelectedProductChanged;
                 m_project.ProjectSettings.PropertyChanged -= this.project_PropertyChanged;
                 m_project.Labels.CollectionChanged -= OnLabelsConnectionChanged;
             }
@@ -150,6 +152,9 @@ namespace SimplePacking.Label
             {
                 this.m_project.ProjectSettings.PropertyChanged += this.project_PropertyChanged;
                 this.m_project.SelectedProductChanged += this.OnSelectedProductChanged;
+                // The chosen tara and operator are shown on the label as well.
+                this.m_project.SelectedTaraChanged += this.OnSelectedProductChanged;
+                this.m_project.SelectedOperatorChanged += this.OnSelectedProductChanged;
                 this.m_project.Labels.CollectionChanged += OnLabelsConnectionChanged;
                 repositoryItemSearchLookUp_LabelTemplates.DataSource = this.m_project.Labels;
                 repositoryItemSearchLookUp_LabelTemplates.PopulateViewColumns();
@@ -281,6 +286,9 @@ namespace SimplePacking.Label
         private void propertyGrid_PropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
             sticker.Invalidate();
+            // A new label size or turn lays the sticker and the rulers out anew.
+            if (propertyGrid.SelectedObject is StickerModel)
+                SetScale((int)Math.Round(sticker.ScaleVal * 100));
         }
 
         private void OnSelectedProductChanged(object sender, EventArgs e)
