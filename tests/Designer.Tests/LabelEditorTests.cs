@@ -43,9 +43,9 @@ namespace Designer.Tests
         }
 
         /// <summary>
-        /// A shape from the toolbar comes in at the label's corner; a click selects it for the grid,
-        /// dragging moves it and dragging its corner handle resizes it, each one undo step; Delete
-        /// takes it out of the template.
+        /// The opened template shows in the toolbar's chooser. A shape from the toolbar comes in at
+        /// the label's corner; a click selects it for the grid, dragging moves it and dragging its
+        /// corner handle resizes it, each one undo step; Delete takes it out of the template.
         /// </summary>
         [Fact]
         public void AddedShape_IsSelectedMovedResizedUndoneAndDeleted()
@@ -53,6 +53,8 @@ namespace Designer.Tests
             using (var form = Program.CreateMainForm(Ui.Sample))
             {
                 var editor = form.LabelEditor;
+                var chooser = Descendants(editor).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripControlHost>()).First().Control;
+                Assert.Contains(Descendants(chooser), control => control.Text == "Порция");
                 var sticker = editor.Sticker;
                 sticker.Size = sticker.GetPreferredSize(Size.Empty);
                 Command(editor, "Прямоугольник");
