@@ -45,7 +45,8 @@ namespace Designer.Tests
         /// <summary>
         /// The opened template shows in the toolbar's chooser. A shape from the toolbar comes in at
         /// the label's corner; a click selects it for the grid, dragging moves it and dragging its
-        /// corner handle resizes it, each one undo step; Delete takes it out of the template.
+        /// corner handle resizes it, each one undo step; Delete takes it out of the template, and undo
+        /// puts it back.
         /// </summary>
         [Fact]
         public void AddedShape_IsSelectedMovedResizedUndoneAndDeleted()
@@ -77,6 +78,8 @@ namespace Designer.Tests
                 typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sticker, new object[] { new KeyEventArgs(Keys.Delete) });
                 Assert.DoesNotContain(rectangle, editor.LabelTemplate.Items);
                 Assert.Same(editor.LabelTemplate.StickerModel, editor.PropertyGrid.SelectedObject);
+                FluentMainForm.HistoryManager.Undo();
+                Assert.Contains(rectangle, editor.LabelTemplate.Items);
             }
         }
 

@@ -127,6 +127,9 @@ namespace SimplePacking.Label
             LabelTemplate.Items.CollectionChanged -= Items_CollectionChanged;
             this.m_labelTemplate.Items.Remove(labelItemRemovedEventArgs.LabelItem);
             LabelTemplate.Items.CollectionChanged += Items_CollectionChanged;
+            // Undo puts the item back into its template.
+            var items = this.m_labelTemplate.Items;
+            FluentMainForm.HistoryManager.Add(() => items.Add(labelItemRemovedEventArgs.LabelItem), () => items.Remove(labelItemRemovedEventArgs.LabelItem));
         }
 
         public void AttactProject(Project project)
@@ -316,6 +319,8 @@ namespace SimplePacking.Label
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 e.NewItems.OfType<LabelItem>().ToList().ForEach(this.PlaceLabelItemIntoControl);
+                var items = (ICollection<LabelItem>)sender;
+                e.NewItems.OfType<LabelItem>().ToList().ForEach(item => FluentMainForm.HistoryManager.Add(() => items.Remove(item), () => items.Add(item)));
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
