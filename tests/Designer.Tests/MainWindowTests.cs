@@ -75,9 +75,9 @@ namespace Designer.Tests
 
         public static T Find<T>(Control parent, string name) where T : class => parent.Controls.Find(name, true).FirstOrDefault() as T;
 
-        /// <summary>Clicks the tool-strip command of that name on the form.</summary>
+        /// <summary>Clicks the tool-strip command of that name (or text) on the form.</summary>
         public static void Click(Form form, string name)
-            => form.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Name == name).PerformClick();
+            => form.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Name == name || item.Text == name).PerformClick();
     }
 
     public class MainWindowTests

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Common;
 using SimplePacking.Clipboard;
+using SimplePacking.History;
 
 namespace SimplePacking.DataBase
 {
@@ -28,6 +29,11 @@ namespace SimplePacking.DataBase
             toolStrip.Items.Add(m_tables);
             toolStrip.Items.Add("Копировать", null, (sender, e) => InAppBuffer.Instanse.Copy());
             toolStrip.Items.Add("Вставить", null, (sender, e) => InAppBuffer.Instanse.Paste());
+            toolStrip.Items.Add("Добавить строку", null, (sender, e) => AddRow());
+            toolStrip.Items.Add("Удалить строку", null, (sender, e) => DeleteRow());
+            // Mono's grid adds and deletes rows without telling (and adds an empty row on the way),
+            // so rows are added and deleted by the commands above, which tell the history.
+            m_grid.AllowUserToAddRows = m_grid.AllowUserToDeleteRows = false;
             Controls.Add(m_grid);
             Controls.Add(toolStrip);
             FluentMainForm.HistoryManager.Watch(m_grid.DataSetChangedNotifyObj);
@@ -54,6 +60,22 @@ namespace SimplePacking.DataBase
             m_grid.DataSource = new BindingSource(m_project.DataSet, tableName);
             foreach (DataColumn column in table.Columns)
                 m_grid.Columns.Add(CreateColumn(column));
+        }
+
+        private void AddRow()
+        {
+            var table = m_project.DataSet.Tables[(string)m_tables.SelectedItem];
+            var row = table.NewRow();
+            table.Rows.Add(row);
+            m_grid.DataSetChangedNotifyObj.OnRowAdded(m_grid, new RowEventArgs(row, table));
+        }
+
+        private void DeleteRow()
+        {
+            if (!(m_grid.CurrentRow?.DataBoundItem is DataRowView view))
+                return;
+            m_grid.DataSetChangedNotifyObj.OnRowDeleted(m_grid, new RowEventArgs(view.Row, view.Row.Table));
+            view.Row.Delete();
         }
 
         /// <summary>

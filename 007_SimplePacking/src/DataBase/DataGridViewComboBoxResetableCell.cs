@@ -208,6 +208,16 @@ namespace SimplePacking.DataBase
             }
             return false;
         }
+        /// <summary>
+        /// The editor left without a choice after a reset gives -1, the value the reset stored.
+        /// </summary>
+        public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
+        {
+            if (m_enableResetButton && string.IsNullOrEmpty(formattedValue as string))
+                return -1;
+            return base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+        }
+
         public override object Clone()
         {
             DataGridViewComboBoxResetableCell cell = (DataGridViewComboBoxResetableCell)base.Clone();

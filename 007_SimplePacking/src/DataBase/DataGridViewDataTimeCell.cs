@@ -11,6 +11,10 @@ namespace SimplePacking.DataBase
                 dataGridViewCellStyle);
             DateTimeCellEditor ctl =
                 DataGridView.EditingControl as DateTimeCellEditor;
+            // Mono's text-box cell always edits with its own shared text box; its text then goes
+            // through ParseFormattedValue.
+            if (ctl == null)
+                return;
 
             // The range is widened first so any stored date can be assigned below without going
             // out of range.
@@ -50,7 +54,8 @@ namespace SimplePacking.DataBase
         {
             DateTime value;
             // Text that fails to parse becomes DateTime.MinValue instead of raising a data error.
-            DateTime.TryParse((string)formattedValue, out value);
+            // It is read in the format it is shown in.
+            DateTime.TryParseExact((string)formattedValue, string.IsNullOrEmpty(cellStyle.Format) ? DateTimeCellEditor.DefaultFormat : cellStyle.Format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out value);
             return value;
         }
 

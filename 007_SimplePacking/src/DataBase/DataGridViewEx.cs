@@ -160,13 +160,15 @@ namespace SimplePacking.DataBase
 
             // The new-row placeholder lies past the table's rows, so it gets no snapshot and its
             // edit is not reported as a cell change.
-            if (0 <= e.RowIndex && e.RowIndex < dt.Rows.Count)
+            // The grid's row is looked up through its bound item: deleted rows stay in the table
+            // until changes are accepted, so the indexes of the two part.
+            if (0 <= e.RowIndex && e.RowIndex < dt.Rows.Count && Rows[e.RowIndex].DataBoundItem is DataRowView view)
             {
                 m_cellChangedEventArgs = new CellChangedEventArgs_Legacy
                 {
                     Cell = this[e.ColumnIndex, e.RowIndex],
                     Column = dataCol,
-                    Row = dt.Rows[e.RowIndex],
+                    Row = view.Row,
                     BeforeValue = this[e.ColumnIndex, e.RowIndex].Value
                 };
             }
@@ -416,6 +418,9 @@ namespace SimplePacking.DataBase
             {
                 BeginEdit(false);
                 CurrentCell.Value = val;
+                // The editor shows the new value, so ending the edit keeps it (Mono's grid commits
+                // the editor's text whether it changed or not).
+                RefreshEdit();
                 EndEdit();
             }
         }

@@ -67,6 +67,10 @@ namespace SimplePacking.DataBase
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
             var control = DataGridView.EditingControl as NumericCellEditor;
+            // Mono's text-box cell always edits with its own shared text box; its text then goes
+            // through ParseFormattedValue.
+            if (control == null)
+                return;
             control.DecimalPlaces = Precision;
             control.Minimum = MinValue;
             control.Maximum = decimal.MaxValue;
@@ -116,7 +120,7 @@ namespace SimplePacking.DataBase
             }
 
             var val = (decimal) value;
-            return Truncate(val, m_precision).ToString(m_format);
+            return Truncate(val, m_precision).ToString(m_format, NumericCellEditor.NumberFormat);
         }
     }
 }

@@ -10,6 +10,10 @@ namespace SimplePacking.DataBase
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
 
             var editor = DataGridView.EditingControl as DataGridViewTextBoxExEditor;
+            // Mono's text-box cell always edits with its own shared text box; its text then goes
+            // through ParseFormattedValue.
+            if (editor == null)
+                return;
 
             // Empty and DBNull values both give an empty editor; any other value must be a string.
             if (DBNull.Value == Value || Value == null)
