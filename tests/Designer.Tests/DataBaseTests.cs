@@ -63,7 +63,7 @@ namespace Designer.Tests
                 Assert.Equal(2, products.Rows.Count);
                 Ui.Click(form, "Удалить строку");
                 Assert.Equal(new object[] { "Сыр Голландский", "Сыр Голландский", -1 }, new[] { products.Rows[0]["Name"], products.Rows[0]["Identifier"], products.Rows[0]["IdProductType"] });
-                Assert.Single(products.Rows.Cast<DataRow>().Where(row => row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached));
+                Assert.Single(products.Rows.Cast<DataRow>(), row => row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached);
 
                 while (FluentMainForm.HistoryManager.CanUndo)
                     FluentMainForm.HistoryManager.Undo();

@@ -75,6 +75,20 @@ namespace Designer.Tests
 
         public static T Find<T>(Control parent, string name) where T : class => parent.Controls.Find(name, true).FirstOrDefault() as T;
 
+        /// <summary>Answers a save-file dialog (Mono's) with the path.</summary>
+        public static bool SaveAs(Form dialog, string path)
+        {
+            if (!(dialog.AcceptButton is Button save) || save.Text != "Save")
+                return false;
+            dialog.Controls.OfType<ComboBox>().Single(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            save.PerformClick();
+            return true;
+        }
+
+        /// <summary>Clicks the main window's menu command.</summary>
+        public static void Menu(Form form, string menu, string command)
+            => form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(item => item.Text == menu).DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == command).PerformClick();
+
         /// <summary>Clicks the tool-strip command of that name (or text) on the form.</summary>
         public static void Click(Form form, string name)
             => form.Controls.OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).Single(item => item.Name == name || item.Text == name).PerformClick();
