@@ -14,7 +14,8 @@ namespace SimplePacking
         public static global::HonestSign.HonestSign HonestSign { get; internal set; }
 
         /// <summary>
-        /// SimplePacking.exe [project.xml]
+        /// SimplePacking.exe [project.xml] [--license-server=http://127.0.0.1:8790]; the second sets
+        /// the LicenseServer setting for this run.
         /// </summary>
         [STAThread]
         public static void Main(string[] args)
@@ -22,7 +23,9 @@ namespace SimplePacking
             BSLogs.Logger.RegisterLogger(new BSLogs.ConsoleLogger());
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(CreateMainForm(args.FirstOrDefault()));
+            foreach (var arg in args.Where(arg => arg.StartsWith("--license-server=")))
+                Properties.Settings.Default.LicenseServer = arg.Substring("--license-server=".Length);
+            Application.Run(CreateMainForm(args.FirstOrDefault(arg => !arg.StartsWith("--"))));
         }
 
         /// <summary>
