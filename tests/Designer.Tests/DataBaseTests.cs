@@ -23,6 +23,9 @@ namespace Designer.Tests
             grid.EndEdit();
         }
 
+        private static System.Collections.Generic.IEnumerable<DataRow> Live(DataTable table)
+            => table.Rows.Cast<DataRow>().Where(row => row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached);
+
         private static DataGridViewEx Open(DataBaseForm form)
         {
             form.Show();
@@ -63,11 +66,13 @@ namespace Designer.Tests
                 Assert.Equal(2, products.Rows.Count);
                 Ui.Click(form, "Удалить строку");
                 Assert.Equal(new object[] { "Сыр Голландский", "Сыр Голландский", -1 }, new[] { products.Rows[0]["Name"], products.Rows[0]["Identifier"], products.Rows[0]["IdProductType"] });
-                Assert.Single(products.Rows.Cast<DataRow>(), row => row.RowState != DataRowState.Deleted && row.RowState != DataRowState.Detached);
+                Assert.Single(Live(products));
 
+                FluentMainForm.HistoryManager.Undo();
+                Assert.Equal("Сыр Пошехонский", products.Rows[1]["Name"]);
                 while (FluentMainForm.HistoryManager.CanUndo)
                     FluentMainForm.HistoryManager.Undo();
-                var restored = products.Rows.Cast<DataRow>().Single(row => row.RowState != DataRowState.Detached);
+                var restored = Live(products).Single();
                 Assert.Equal(new object[] { "Сыр Российский", "4600000000017", 1 }, new[] { restored["Name"], restored["Identifier"], restored["IdProductType"] });
             }
         }

@@ -75,6 +75,9 @@ namespace SimplePacking.DataBase
             if (!(m_grid.CurrentRow?.DataBoundItem is DataRowView view))
                 return;
             m_grid.DataSetChangedNotifyObj.OnRowDeleted(m_grid, new RowEventArgs(view.Row, view.Row.Table));
+            // A row the table has not accepted yet (a loaded project's rows are such) would be
+            // dropped with its values; accepted first, it is only marked deleted and undo restores it.
+            view.Row.AcceptChanges();
             view.Row.Delete();
         }
 
