@@ -37,8 +37,8 @@ namespace Designer.Tests
 
         /// <summary>
         /// The products table: a cell edit, a copy pasted into another cell through the in-app
-        /// buffer, a reference reset with the combo's X, a row added and one deleted; undo takes
-        /// every step back.
+        /// buffer, a reference chosen by name and reset with the combo's X, a row added and one
+        /// deleted; undo takes every step back.
         /// </summary>
         [Fact]
         public void Products_AreEditedPastedResetAddedDeletedAndUndone()
@@ -56,7 +56,13 @@ namespace Designer.Tests
                 InAppBuffer.Instanse.Copy();
                 grid.CurrentCell = grid["Identifier", 0];
                 InAppBuffer.Instanse.Paste();
-                var reset = grid.CurrentCell = grid["IdProductType", 0];
+                project.DataSet.Tables["ProductTypes"].Rows.Add(null, "Колбаса");
+                grid.CurrentCell = grid["IdProductType", 0];
+                grid.BeginEdit(true);
+                ((ComboBox)grid.EditingControl).SelectedIndex = 1;
+                grid.EndEdit();
+                Assert.Equal(2, products.Rows[0]["IdProductType"]);
+                var reset = grid.CurrentCell;
                 grid.BeginEdit(true);
                 var button = grid.GetCellDisplayRectangle(reset.ColumnIndex, 0, false);
                 Assert.True(((IDataGridViewExCell)reset).ProcessClick(new MouseEventArgs(MouseButtons.Left, 1, button.Right - 5, button.Top + 5, 0)));

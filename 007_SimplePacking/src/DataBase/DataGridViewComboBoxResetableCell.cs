@@ -200,6 +200,9 @@ namespace SimplePacking.DataBase
                     DataGridViewComboBoxResetableEdittingControl cbx = DataGridView.EditingControl as DataGridViewComboBoxResetableEdittingControl;
                     if (cbx != null)
                     {
+                        // A combo bound to a list goes back to its first entry on the first -1,
+                        // so it is set twice.
+                        cbx.SelectedIndex = -1;
                         cbx.SelectedIndex = -1;
                         cbx.Invalidate();
                     }
@@ -209,13 +212,36 @@ namespace SimplePacking.DataBase
             return false;
         }
         /// <summary>
-        /// The editor left without a choice after a reset gives -1, the value the reset stored.
+        /// Shows the name of the list's entry that has the value (Mono's combo cell would show the
+        /// value itself); a value no entry has, such as a reset's -1, shows as nothing.
+        /// </summary>
+        protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter valueTypeConverter, System.ComponentModel.TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
+        {
+            if (DataSource == null)
+                return base.GetFormattedValue(value, rowIndex, ref cellStyle, valueTypeConverter, formattedValueTypeConverter, context);
+            return Lookup(ValueMember, value, DisplayMember)?.ToString() ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Reads a name back as its entry's value (Mono's combo cell would keep the name); the
+        /// editor left without a choice after a reset gives -1, the value the reset stored.
         /// </summary>
         public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
         {
             if (m_enableResetButton && string.IsNullOrEmpty(formattedValue as string))
                 return -1;
-            return base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+            return (DataSource == null ? null : Lookup(DisplayMember, formattedValue, ValueMember))
+                ?? base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+        }
+
+        /// <summary>
+        /// The result member of the first list entry whose member equals wanted; null for none.
+        /// </summary>
+        private object Lookup(string member, object wanted, string result)
+        {
+            var entry = (ListBindingHelper.GetList(DataSource) as System.Collections.IList)?.Cast<object>()
+                .FirstOrDefault(item => Equals(System.ComponentModel.TypeDescriptor.GetProperties(item)[member]?.GetValue(item), wanted));
+            return entry == null ? null : System.ComponentModel.TypeDescriptor.GetProperties(entry)[result]?.GetValue(entry);
         }
 
         public override object Clone()
