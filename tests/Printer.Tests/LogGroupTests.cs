@@ -10,7 +10,7 @@ namespace Printer.Tests
 {
     public class LogGroupTests
     {
-        private static void Answer(string text)
+        internal static void Answer(string text)
         {
             var box = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as GuiLib.MessageBox);
             Ui.Sync();

@@ -57,6 +57,8 @@ namespace Printer.Tests
         {
             KeepSettings(() =>
             {
+                File.Delete(FileName);
+                NextStart();
                 Host.Run(host =>
                 {
                     var run = Task.Run(() => new SettingsForm().Show());

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using BusinessSolutions.Intermec.Gui;
+using BusinessSolutions.Intermec.Gui.Controls;
+using BusinessSolutions.Intermec.Gui.Events;
+using BusinessSolutions.Intermec.Gui.Forms;
+using Common;
+using Common.Label;
+using Ionic.Zip;
+using SimplePackingPrinter;
+using Xunit;
+
+namespace Printer.Tests
+{
+    public class BatchPrintingTests
+    {
+        /// <summary>
+        /// A package of one product type whose box takes two portions; the portion's Auto variable is asked when a
+        /// batch starts and after each box.
+        /// </summary>
+        private static string Package(string dir)
+        {
+            var project = new Project { Name = "Сыры" };
+            var tables = project.DataSet.Tables;
+            tables["Products"].Columns.Add("SPPortionCountField", typeof(int));
+            tables["ProductTypes"].Rows.Add(1, "Сыр");
+            tables["Containers"].Rows.Add(1, "Ящик", "B1", 0.2m);
+            tables["Products"].Rows.Add(7, "Гауда", "4600001", 1, null, 1, null, 2);
+            tables["Products"].Rows.Add(8, "Российский", "4600002", 1, null, 1, null, 2);
+            project.PortionVariables.Add(new NumericVariable { Name = "Партия", Value = 5m, Scope = VariableScope.Auto });
+            foreach (var name in new[] { "1_portion", "1_box", "1_container" })
+            {
+                var template = new LabelTemplate { Name = name };
+                template.Items.Add(new TextLabelItem { Formula = "'" + name + "'", X = 10, Y = 10 });
+                project.Labels.Add(template);
+            }
+            project.Save(Path.Combine(dir, "project.xml"));
+            using (var zip = new ZipFile())
+            {
+                zip.AddFile(Path.Combine(dir, "project.xml"), "");
+                zip.Save(Path.Combine(dir, "cheese.spb"));
+            }
+            return Path.Combine(dir, "cheese.spb");
+        }
+
+        private static void Install(string package)
+        {
+            var done = new ManualResetEvent(false);
+            DoneEventArgs result = null;
+            var extractor = new Extractor(package);
+            extractor.Done += (sender, e) => { result = e; done.Set(); };
+            extractor.Extract();
+            Assert.True(done.WaitOne(10000) && result.IsOk);
+        }
+
+        private static IEvent Scan(string code)
+        {
+            return (IEvent)Activator.CreateInstance(typeof(Program).Assembly.GetType("SimplePackingPrinter.ScannerEvent"), code);
+        }
+
+        private static void Close(string caption)
+        {
+            var form = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
+            Ui.Sync();
+            Assert.Equal(caption, form.Caption);
+            Ui.Press(Ui.Back, wait: false);
+        }
+
+        [Fact]
+        public void GroupMarking_PrintsPausesAndContinuesABatchWithItsOwnStateAndJournal()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            var labels = Path.Combine(dir, "labels");
+            AboutTests.OnPrinter("System Settings,Firmware Version = 10.17.016540\nLabel Folder = " + labels + "\n" +
+                                 "Printing,Media,Print Area,Media Width = 480\nPrinting,Media,Print Area,Media Length = 640\n",
+                                 () => SettingsTests.KeepSettings(() =>
+            {
+                Install(Package(dir));
+                Settings.Instance.SaveCounters = true;
+                var main = new Thread(() => Program.Main(new string[0]));
+                main.Start();
+                Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as MainForm);
+                Ui.Sync();
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter, wait: false);
+                LogGroupTests.Answer("Лицензия не найдена! Продолжить в демо режиме?");
+                Close("ПЕРЕМЕННЫЕ. ПОРЦИЯ");
+                var form = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable is Form f && f.GetType().Name == "BatchPrintingForm" ? f : null);
+                Ui.Sync();
+                var grid = form.Controls.OfType<GuiLib.GridLayout>().Single();
+                var buttons = grid.Controls.OfType<Button>().ToList();
+                var left = grid.Controls.OfType<Label>().Last();
+
+                Application.PostEvent(Scan("4600001"));
+                Ui.Sync();
+                Assert.Equal("Гауда", buttons[0].Text);
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter, wait: false);
+                Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as GuiLib.InputNumberForm);
+                Ui.Sync();
+                Ui.Press(16);
+                for (var i = 0; i < 4; i++)
+                    Ui.Press((int)Intermec.Printer.UI.Keypad.Keys.Right);
+                Ui.Press(Ui.Enter);                      // C takes the 1 shown away
+                Ui.Press('3');
+                for (var i = 0; i < 3; i++)
+                    Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter, wait: false);         // Ok
+                Host.Shown(form);
+                Assert.EndsWith(" 3", left.Text);
+
+                // two portions fill the box; a product scanned while its closing is asked pauses the batch
+                for (var i = 0; i < 3; i++)
+                    Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter, wait: false);
+                var box = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as GuiLib.MessageBox);
+                Application.PostEvent(Scan("4600002"));
+                LogGroupTests.Answer("Закрыть ящик?");
+                Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable is GuiLib.MessageBox other && other != box ? other : null);
+                Ui.Sync();
+                Ui.Press(Ui.Down);
+                LogGroupTests.Answer("Печать не завершена! Сменить номенклатуру?");
+                Close("ПЕРЕМЕННЫЕ. ПОРЦИЯ");
+                Host.Shown(form);
+                Assert.Equal(new[] { "Гауда", "ПРОДОЛЖИТЬ ПЕЧАТЬ" }, new[] { buttons[0].Text, buttons[2].Text });
+                Assert.EndsWith(" 1", left.Text);
+
+                Ui.Press(Ui.Enter);
+                Ui.Until(() => buttons[2].Text == "НАЧАТЬ ПЕЧАТЬ" ? form : null);
+                Assert.Equal(4, Directory.GetFiles(labels, "label-*.png").Length);
+                Assert.Equal(new[] { "Событие", "Ok", "Ok", "CreateBox", "Ok" },
+                             File.ReadAllLines(Program.BatchJournalFileName).Select(x => x.Split(';')[1]));
+                Assert.True(File.Exists(Program.BatchStateFileName));
+                Assert.False(File.Exists(Program.JournalFileName));
+
+                Ui.Press(Ui.Back, wait: false);
+                LogGroupTests.Answer("Выйти в главное меню?");
+                Host.Shown(Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as MainForm));
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter, wait: false);
+                LogGroupTests.Answer("Выйти из приложения?");
+                Assert.True(main.Join(10000));
+            }));
+            Directory.Delete(dir, true);
+        }
+    }
+}
