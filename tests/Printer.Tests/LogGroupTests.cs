@@ -30,36 +30,42 @@ namespace Printer.Tests
                 File.WriteAllText(journal, journal);
             File.WriteAllText("/dev/sdz7", "");
             Directory.CreateDirectory("/media/sdz7/data");
-            SettingsTests.KeepSettings(() => Host.Run(host =>
+            try
             {
-                Settings.Instance.ReportByFTP = false;
-                var form = new LogGroupForm();
-                var run = Task.Run(() => Application.ExecLoop(form));
-                Host.Shown(form);
-                Ui.Press(Ui.Down);
-                Ui.Press(Ui.Enter, wait: false);
-                var sticks = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
-                Ui.Sync();
-                var stick = sticks.Items.Select(x => x.ToString()).ToList().IndexOf("sdz7");
-                for (var i = 0; i <= stick; i++)
-                    Ui.Press(16);
-                Ui.Press(Ui.Enter, wait: false);
-                Answer("Лог успешно скопирован");
-                Host.Shown(form);
-                foreach (var journal in journals)
-                    Assert.Equal(journal, File.ReadAllText("/media/sdz7/data/" + Path.GetFileName(journal)));
+                SettingsTests.KeepSettings(() => Host.Run(host =>
+                {
+                    Settings.Instance.ReportByFTP = false;
+                    var form = new LogGroupForm();
+                    var run = Task.Run(() => Application.ExecLoop(form));
+                    Host.Shown(form);
+                    Ui.Press(Ui.Down);
+                    Ui.Press(Ui.Enter, wait: false);
+                    var sticks = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
+                    Ui.Sync();
+                    var stick = sticks.Items.Select(x => x.ToString()).ToList().IndexOf("sdz7");
+                    for (var i = 0; i <= stick; i++)
+                        Ui.Press(16);
+                    Ui.Press(Ui.Enter, wait: false);
+                    Answer("Лог успешно скопирован");
+                    Host.Shown(form);
+                    foreach (var journal in journals)
+                        Assert.Equal(journal, File.ReadAllText("/media/sdz7/data/" + Path.GetFileName(journal)));
 
-                Ui.Press(Ui.Down);
-                Ui.Press(Ui.Enter, wait: false);
-                Answer("Очистить лог?");
-                Answer("Лог очищен");
-                Host.Shown(form);
-                Assert.False(journals.Any(File.Exists));
-                Ui.Press(Ui.Back, wait: false);
-                Assert.True(run.Wait(10000));
-            }));
-            File.Delete("/dev/sdz7");
-            Directory.Delete("/media/sdz7", true);
+                    Ui.Press(Ui.Down);
+                    Ui.Press(Ui.Enter, wait: false);
+                    Answer("Очистить лог?");
+                    Answer("Лог очищен");
+                    Host.Shown(form);
+                    Assert.False(journals.Any(File.Exists));
+                    Ui.Press(Ui.Back, wait: false);
+                    Assert.True(run.Wait(10000));
+                }));
+            }
+            finally
+            {
+                File.Delete("/dev/sdz7");
+                Directory.Delete("/media/sdz7", true);
+            }
         }
     }
 }
