@@ -162,12 +162,19 @@ namespace Common {
             // This has to select the same counter sets as MakeRegistrationItem, or Cancel will not
             // restore every counter that was incremented.
             int.TryParse(m_project.SelectedProduct["Id"].ToString(), out var temp);
-            m_project.GetOrCreateCountersForProduct(temp)
-                .Concat(m_project.BoxCounters)
-                .Concat(m_project.ContainterCounters)
-                .Concat(m_project.OperatorCounters)
-                .Concat(m_project.UserCounters)
-                .ToList().ForEach(x => x.Increment());
+            try {
+                m_project.GetOrCreateCountersForProduct(temp)
+                    .Concat(m_project.BoxCounters)
+                    .Concat(m_project.ContainterCounters)
+                    .Concat(m_project.OperatorCounters)
+                    .Concat(m_project.UserCounters)
+                    .ToList().ForEach(x => x.Increment());
+            }
+            catch {
+                // A counter whose formula fails registers nothing: totals and counters go back.
+                Cancel(result);
+                throw;
+            }
 
             return result;
         }

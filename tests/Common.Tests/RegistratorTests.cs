@@ -40,5 +40,19 @@ namespace Common.Tests
             project.SelectedOperator = project.DataSet.Tables["Operators"].Rows.Add(1, "Иванов", "O1");
             Assert.Equal(100m, operatorCounter.Value);
         }
+
+        [Fact]
+        public void APortionWhoseCounterFormulaFailsLeavesNothingRegistered()
+        {
+            var project = TestProject.Create();
+            var boxCounter = TestProject.Counter("Ящики");
+            project.BoxCounters.Add(boxCounter);
+            project.UserCounters.Add(TestProject.Counter("Смена", "[COUNTER]+1"));
+            var registrator = new Registrator(project);
+
+            Assert.ThrowsAny<System.Exception>(() => registrator.RegisterPortion(0.5m));
+            Assert.Equal(new[] { 0m, 0m, 0m, 100m }, new[] { registrator.PortionCount, registrator.BoxWeight, registrator.ContainerWeight, boxCounter.Value });
+            Assert.Null(registrator.Last());
+        }
     }
 }
