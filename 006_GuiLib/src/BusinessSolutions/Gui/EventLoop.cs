@@ -75,9 +75,16 @@ namespace BusinessSolutions.Intermec.Gui
             return result;
         }
 
+        /// <summary>
+        /// A message that finds the form not yet loaded (or its loop gone) is dropped.
+        /// </summary>
         public void QueueMessage(IEvent msg, bool deferred)
         {
-            InvokeAsync(() => m_form.DispatchEvent(msg), deferred);
+            InvokeAsync(() =>
+            {
+                if (m_form.OnLoopThread)
+                    m_form.DispatchEvent(msg);
+            }, deferred);
         }
 
         /// <summary>

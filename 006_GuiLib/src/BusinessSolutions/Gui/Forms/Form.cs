@@ -24,6 +24,7 @@ namespace BusinessSolutions.Intermec.Gui.Forms
 
         private EventLoop m_eventLoop;
         private int m_keyDown = -1;
+        private int m_shownAtKeyDown;
         private Thread m_loopThread;
         private GuiLib.GridLayout m_grid;
 
@@ -169,9 +170,9 @@ namespace BusinessSolutions.Intermec.Gui.Forms
 
         bool GuiLib.IFocusable.OnKeyDown(KeyEventArgs e)
         {
-            int shown = ShownCount;
+            m_keyDown = e.KeyChar;
+            m_shownAtKeyDown = ShownCount;
             DispatchEvent(new KeyEvent((Keys)e.KeyChar));
-            m_keyDown = shown == ShownCount ? e.KeyChar : -1;
             return true;
         }
 
@@ -181,7 +182,7 @@ namespace BusinessSolutions.Intermec.Gui.Forms
         /// </summary>
         bool GuiLib.IFocusable.OnKeyUp(KeyEventArgs e)
         {
-            if (e.KeyChar != m_keyDown)
+            if (e.KeyChar != m_keyDown || ShownCount != m_shownAtKeyDown)
                 return true;
             m_keyDown = -1;
             DispatchEvent(new KeyUpEvent((Keys)e.KeyChar));

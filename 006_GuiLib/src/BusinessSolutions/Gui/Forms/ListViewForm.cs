@@ -82,7 +82,12 @@ namespace BusinessSolutions.Intermec.Gui.Forms
         private void OnListView_ItemSelected(object sender, GuiLib.ListView.ItemSelectedEventArgs args)
         {
             if (OnListViewItemClick(args.Item.Tag))
+            {
+                // The click may have changed what the objects show (a value edited, a counter reset).
+                foreach (var item in m_listView.Items)
+                    item.Text = item.Tag.ToString();
                 return;
+            }
             SelectedObject = args.Item.Tag;
             Close();
         }
