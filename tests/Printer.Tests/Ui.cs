@@ -41,5 +41,7 @@ namespace Printer.Tests
         public const int Enter = '\n';
         public const int Back = '\t';
         public const int Down = (int)Intermec.Printer.UI.Keypad.Keys.Down;
+        /// <summary>The next field key (Tab), which moves through a list.</summary>
+        public const int Next = 16;
     }
 }

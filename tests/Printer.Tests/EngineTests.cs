@@ -1,0 +1,46 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using Common.Extensions;
+using Common.Label;
+using Intermec.Printer;
+using SimplePackingPrinter.Print;
+using Xunit;
+
+namespace Printer.Tests
+{
+    public class EngineTests
+    {
+        [Fact]
+        public void LabelItemsBecomeDrawingObjectsWhereTheTemplatePutsThem()
+        {
+            var labels = Package.Printer(); // 640 dots long
+            var template = new LabelTemplate { Name = "engine" };
+            template.Items.Add(new RectangleLabelItem { X = 10, Y = 20, Width = 100, Height = 50, LineWidth = 2 });
+            template.Items.Add(new TextLabelItem { Formula = "'Вес'", X = 300, Y = 40, Alignment = LabelItem.AlignmentEnum.TopRight });
+            template.Items.Add(new BarcodeLabelItem { Formula = "'1460000000001'", Type = "INT2OF5", X = 40, Y = 200 });
+            Engine.Instance.DemoMode = false;
+            Engine.Instance.ClearCashe();
+
+            Engine.Instance.Print(template, template.CalculateLabelItemValues(), 1);
+
+            var drawing = (Drawing)typeof(Engine).GetField("m_lastPrinted", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Engine.Instance);
+            var objects = drawing.DrawingObjects;
+            var frame = objects.OfType<Drawing.Rectangle>().First();
+            Assert.Equal(new object[] { 10, 570, Drawing.Alignment.BottomLeft }, new object[] { frame.Point.X, frame.Point.Y, frame.Alignment });
+            var text = objects.OfType<Drawing.Text>().Single();
+            Assert.Equal(new object[] { 300, 600, Drawing.Alignment.TopRight, "Вес" }, new object[] { text.Point.X, text.Point.Y, text.Alignment, text.Data });
+            var itf = objects.OfType<Drawing.Barcode>().Single();
+            Assert.Equal(new object[] { "INT2OF5", "14600000000012", 440, Drawing.Alignment.TopLeft }, new object[] { itf.Type, itf.Data, itf.Point.Y, itf.Alignment });
+            // the ITF-14 bearer frame comes with it
+            Assert.Equal(2, objects.OfType<Drawing.Rectangle>().Count());
+
+            // on the printed label the rectangle's top edge is at Y 20
+            using (var png = new Bitmap(Package.Labels(labels).Single()))
+            {
+                Assert.True(png.GetPixel(60, 20).GetBrightness() < 0.5);
+                Assert.True(png.GetPixel(60, 18).GetBrightness() > 0.5);
+            }
+        }
+    }
+}
