@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -7,8 +8,6 @@ using BusinessSolutions.Intermec.Gui.Controls;
 using BusinessSolutions.Intermec.Gui.Events;
 using BusinessSolutions.Intermec.Gui.Forms;
 using Common;
-using Common.Label;
-using Ionic.Zip;
 using SimplePackingPrinter;
 using Xunit;
 
@@ -16,45 +15,6 @@ namespace Printer.Tests
 {
     public class BatchPrintingTests
     {
-        /// <summary>
-        /// A package of one product type whose box takes two portions; the portion's Auto variable is asked when a
-        /// batch starts and after each box.
-        /// </summary>
-        private static string Package(string dir)
-        {
-            var project = new Project { Name = "Сыры" };
-            var tables = project.DataSet.Tables;
-            tables["Products"].Columns.Add("SPPortionCountField", typeof(int));
-            tables["ProductTypes"].Rows.Add(1, "Сыр");
-            tables["Containers"].Rows.Add(1, "Ящик", "B1", 0.2m);
-            tables["Products"].Rows.Add(7, "Гауда", "4600001", 1, null, 1, null, 2);
-            tables["Products"].Rows.Add(8, "Российский", "4600002", 1, null, 1, null, 2);
-            project.PortionVariables.Add(new NumericVariable { Name = "Партия", Value = 5m, Scope = VariableScope.Auto });
-            foreach (var name in new[] { "1_portion", "1_box", "1_container" })
-            {
-                var template = new LabelTemplate { Name = name };
-                template.Items.Add(new TextLabelItem { Formula = "'" + name + "'", X = 10, Y = 10 });
-                project.Labels.Add(template);
-            }
-            project.Save(Path.Combine(dir, "project.xml"));
-            using (var zip = new ZipFile())
-            {
-                zip.AddFile(Path.Combine(dir, "project.xml"), "");
-                zip.Save(Path.Combine(dir, "cheese.spb"));
-            }
-            return Path.Combine(dir, "cheese.spb");
-        }
-
-        private static void Install(string package)
-        {
-            var done = new ManualResetEvent(false);
-            DoneEventArgs result = null;
-            var extractor = new Extractor(package);
-            extractor.Done += (sender, e) => { result = e; done.Set(); };
-            extractor.Extract();
-            Assert.True(done.WaitOne(10000) && result.IsOk);
-        }
-
         private static IEvent Scan(string code)
         {
             return (IEvent)Activator.CreateInstance(typeof(Program).Assembly.GetType("SimplePackingPrinter.ScannerEvent"), code);
@@ -77,7 +37,14 @@ namespace Printer.Tests
                                  "Printing,Media,Print Area,Media Width = 480\nPrinting,Media,Print Area,Media Length = 640\n",
                                  () => SettingsTests.KeepSettings(() =>
             {
-                Install(Package(dir));
+                // the box takes two portions; the portion's Auto variable is asked when a batch starts and after each box
+                var project = Package.Create(false);
+                var products = project.DataSet.Tables["Products"];
+                products.Columns.Add("SPPortionCountField", typeof(int));
+                foreach (DataRow row in products.Rows)
+                    row["SPPortionCountField"] = 2;
+                project.PortionVariables.Add(new NumericVariable { Name = "Партия", Value = 5m, Scope = VariableScope.Auto });
+                Assert.True(Package.Install(Package.Save(project)).IsOk);
                 Settings.Instance.SaveCounters = true;
                 var main = new Thread(() => Program.Main(new string[0]));
                 main.Start();
