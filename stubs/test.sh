@@ -9,4 +9,11 @@ if [ -z "${DISPLAY:-}" ]; then
   trap 'kill $! 2>/dev/null || true' EXIT
   export DISPLAY=:99
 fi
-dotnet test SimplePacking.slnx --no-build
+log=$(mktemp)
+status=0
+dotnet test SimplePacking.slnx --no-build 2>&1 | tee "$log" || status=$?
+# one closing line for all test assemblies
+awk '/^(Passed|Failed)!/ { gsub(",", ""); for (i = 1; i <= NF; i++) { if ($i == "Failed:") f += $(i+1); if ($i == "Passed:") p += $(i+1) } }
+     END { printf "%d passed, %d failed\n", p, f }' "$log"
+rm -f "$log"
+exit $status
