@@ -24,4 +24,5 @@ bash HonestSignServer/make-cert.sh
 id sp >/dev/null 2>&1 || useradd -m -d /srv/ftp-sp -s /bin/bash sp
 echo 'sp:<ftp-password>' | chpasswd
 mkdir -p /var/run/vsftpd/empty
-pgrep -x vsftpd >/dev/null || vsftpd "$PWD/ftp/vsftpd.conf"
+# (started unless something already answers on 127.0.0.1:21)
+(exec 3<>/dev/tcp/127.0.0.1/21) 2>/dev/null || vsftpd "$PWD/ftp/vsftpd.conf"
