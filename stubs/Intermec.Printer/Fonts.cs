@@ -49,6 +49,15 @@ namespace Intermec.Printer
             }
         }
 
+        /// <summary>The extent of a string drawn with the given format (the display draws without GDI+'s padding).</summary>
+        public static SizeF Measure(string text, Font font, StringFormat format)
+        {
+            lock (Sync)
+            {
+                return MeasureGraphics.MeasureString(text ?? string.Empty, font, PointF.Empty, format);
+            }
+        }
+
         public static SizeF Measure(string text, Font font, int width)
         {
             lock (Sync)

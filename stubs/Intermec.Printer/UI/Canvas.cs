@@ -208,7 +208,9 @@ namespace Intermec.Printer.UI
                 {
                     if (m_size.HasValue)
                         return m_size.Value;
-                    var extent = Fonts.Measure(m_data, Font);
+                    SizeF extent;
+                    using (var format = DisplayFormat())
+                        extent = Fonts.Measure(m_data, Font, format);
                     return new Size((int)Math.Ceiling(extent.Width), (int)Math.Ceiling(extent.Height));
                 }
                 set { m_size = value; Changed(); }
@@ -223,8 +225,16 @@ namespace Intermec.Printer.UI
             {
                 var size = Size;
                 using (var brush = new SolidBrush(Color.ToSystemColor()))
-                using (var format = new StringFormat(StringFormatFlags.NoWrap))
+                using (var format = DisplayFormat())
                     g.DrawString(m_data ?? string.Empty, Font, brush, new RectangleF(Point.X, Point.Y, size.Width, size.Height), format);
+            }
+
+            /// <summary>Text is measured and drawn without GDI+'s padding, so a width measured for it holds all of it.</summary>
+            private static StringFormat DisplayFormat()
+            {
+                var format = (StringFormat)StringFormat.GenericTypographic.Clone();
+                format.FormatFlags |= StringFormatFlags.NoWrap | StringFormatFlags.MeasureTrailingSpaces;
+                return format;
             }
 
             internal override Size? PressArea
