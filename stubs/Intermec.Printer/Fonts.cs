@@ -58,14 +58,6 @@ namespace Intermec.Printer
             }
         }
 
-        public static SizeF Measure(string text, Font font, int width)
-        {
-            lock (Sync)
-            {
-                return MeasureGraphics.MeasureString(text ?? string.Empty, font, width);
-            }
-        }
-
         private static FontFamily Family(string name, PrivateFontCollection installedFonts)
         {
             var installed = installedFonts.Families.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
