@@ -9,12 +9,17 @@ namespace GuiLib.Tests
     [Collection("GuiLib")]
     public class InputNumberFormTests
     {
-        /// <summary>Hands a key to the running form's loop, as the keypad does, and waits until what it set off has run.</summary>
-        private static void Press(int key)
+        /// <summary>
+        /// Hands a key to the running form's loop, as the keypad does, and waits until what it set off has run; not for a
+        /// key that closes the form, whose loop ends before the wait has its turn.
+        /// </summary>
+        private static void Press(int key, bool wait = true)
         {
             var loop = Application2.EventLoop;
             var done = new ManualResetEvent(false);
             loop.Push(null, new KeyEventArgs { KeyChar = key }, EventLoop.EventType.KeyDown);
+            if (!wait)
+                return;
             // a button pressed by the key queues its click behind this, so the wait is queued once more
             loop.Push(null, new ActionEventArgs(() =>
                 loop.Push(null, new ActionEventArgs(() => done.Set()), EventLoop.EventType.Action)), EventLoop.EventType.Action);
@@ -47,7 +52,7 @@ namespace GuiLib.Tests
             Press('5');
             Press('7');                                  // a third decimal
             Press(Keys.Down);                            // Ok
-            Press('\n');
+            Press('\n', wait: false);
 
             Assert.True(run.Wait(10000));
             Assert.Equal(InputNumberForm.OK, form.Result);
