@@ -32,8 +32,10 @@ namespace Designer.Tests
         /// </summary>
         public Ui(Func<Form, bool> answer = null)
         {
-            // The designer's handlers await; they go on in this thread's message loop.
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // The designer's handlers await; they go on in this thread's message loop (the windows made later keep the
+            // context as it is).
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(new ThisThreadContext());
             m_timer.Tick += (sender, e) =>
             {
                 foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && m_seen.Add(f)).ToList())
@@ -48,6 +50,21 @@ namespace Designer.Tests
         }
 
         public List<string> Messages { get; } = new List<string>();
+
+        /// <summary>
+        /// Posts to the message loop of the thread that made it: Mono's WindowsFormsSynchronizationContext posts to
+        /// the thread that first made one, and the tests do not all run on one thread.
+        /// </summary>
+        private sealed class ThisThreadContext : SynchronizationContext
+        {
+            private readonly Control m_control = new Control();
+
+            public ThisThreadContext() => m_control.CreateControl();
+
+            public override void Post(SendOrPostCallback d, object state) => m_control.BeginInvoke(d, state);
+
+            public override void Send(SendOrPostCallback d, object state) => m_control.Invoke(d, state);
+        }
 
         public void Dispose() => m_timer.Dispose();
 
