@@ -234,9 +234,10 @@ namespace SimplePacking.Formula
 				return;
 			}
 
+			string formula = textBox_formula.Text;
 			Task task = Task.Factory.StartNew(() =>
 			{
-				Expression expression = new Expression(textBox_formula.Text, m_compileOptions);
+				Expression expression = new Expression(formula, m_compileOptions);
 				expression.EvaluateFunction += Functions.EvaluateFunction;
 				expression.Evaluate();
 				return expression;
@@ -244,6 +245,9 @@ namespace SimplePacking.Formula
 			{
 				this.Invoke(new Action(() =>
 				{
+					// The checks can end in any order; only the one of the text as it stands now tells.
+					if (formula != textBox_formula.Text)
+						return;
 					// The exception is checked before Result, because reading Result on a faulted
 					// task rethrows.
 					if (t.Exception != null || t.Result.HasErrors())
