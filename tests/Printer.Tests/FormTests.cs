@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using BusinessSolutions.Intermec.Gui;
 using BusinessSolutions.Intermec.Gui.Controls;
@@ -92,6 +93,34 @@ namespace Printer.Tests
             Assert.Equal(new IEvent[] { second }, host.Events);
             Ui.Press(Ui.Back, wait: false);
             Assert.True(hostRun.Wait(10000));
+        }
+
+        private class WaitingForm : Form
+        {
+            public int Answer;
+
+            /// <summary>Waits, as batch printing does, for a thread that hands its work to this form's loop.</summary>
+            protected override bool OnClosing()
+            {
+                var worker = new Thread(() => Answer = EventLoop.InvokeForResult(() => 42));
+                worker.Start();
+                return worker.Join(10000);
+            }
+        }
+
+        [Fact]
+        public void Closing_WaitsForAThreadThatHandsItsWorkToTheLoop()
+        {
+            Host.Run(host =>
+            {
+                var form = new WaitingForm();
+                var run = Task.Run(() => Application.ExecLoop(form));
+                Host.Shown(form);
+                Ui.Press(Ui.Back, wait: false);
+                Assert.True(run.Wait(15000));
+                Assert.Equal(42, form.Answer);
+                Host.Shown(host);
+            });
         }
 
         [Fact]

@@ -40,11 +40,12 @@ namespace BusinessSolutions.Intermec.Gui
         }
 
         /// <summary>
-        /// Runs the function on the loop and waits for it; an exception it throws is thrown here.
+        /// Runs the function on the loop and waits for it (while the form is closing, on this thread); an exception it
+        /// throws is thrown here.
         /// </summary>
         public T InvokeForResult<T>(Func<T> func)
         {
-            if (m_form.OnLoopThread)
+            if (m_form.OnLoopThread || m_form.Closing)
                 return func();
 
             T result = default(T);
@@ -82,7 +83,7 @@ namespace BusinessSolutions.Intermec.Gui
         {
             InvokeAsync(() =>
             {
-                if (m_form.OnLoopThread)
+                if (m_form.OnLoopThread || m_form.Closing)
                     m_form.DispatchEvent(msg);
             }, deferred);
         }

@@ -107,10 +107,24 @@ namespace BusinessSolutions.Intermec.Gui.Forms
         {
         }
 
+        /// <summary>
+        /// True while OnClosing runs: work another thread hands to the loop then runs on that thread, because
+        /// OnClosing may wait for it (batch printing waits for its thread, which may be asking to close a box).
+        /// </summary>
+        internal bool Closing { get; private set; }
+
         public void Close()
         {
-            if (!OnClosing())
-                return;
+            Closing = true;
+            try
+            {
+                if (!OnClosing())
+                    return;
+            }
+            finally
+            {
+                Closing = false;
+            }
             GuiLib.Application2.ExitForm();
             OnClosed();
         }
