@@ -83,7 +83,7 @@ namespace BusinessSolutions.Intermec.Gui
         {
             InvokeAsync(() =>
             {
-                if (m_form.OnLoopThread || m_form.Closing)
+                if (m_form.OnLoopThread)
                     m_form.DispatchEvent(msg);
             }, deferred);
         }
