@@ -4,7 +4,7 @@ using Common;
 
 namespace SimplePackingPrinter
 {
-	public class VariableAndCountersForm: Form
+	public class VariableAndCountersForm: BusinessSolutions.Intermec.Gui.Forms.Form
 	{
 		readonly Project m_project;
 		readonly Button m_variables = new Button () {Text = "ПЕРЕМЕННЫЕ"};
@@ -31,16 +31,12 @@ namespace SimplePackingPrinter
 		{
 			// The editors receive the project's collections, so their edits act on the project
 			// passed in.
-			using (CountersEditorForm form = new CountersEditorForm(m_project.UserCounters)) {
-				Application2.Exec (form);
-			}
+			CountersEditorForm.Show (this, "СЧЕТЧИКИ ПО ЗАПРОСУ", m_project.UserCounters);
 		}
 		
 		void OnVariables_Click (object sender, EventArgs args)
 		{
-			using (VariableCollectionEditorForm form = new VariableCollectionEditorForm(m_project.UserRequestVariables)) {
-				Application2.Exec (form);
-			}
+			VariableCollectionEditorForm.Show (this, "ПЕРЕМЕННЫЕ", m_project.UserRequestVariables);
 		}
 		
 		/// <summary>
