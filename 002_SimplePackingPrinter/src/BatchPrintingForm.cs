@@ -561,10 +561,9 @@ namespace SimplePackingPrinter
             var container = m_registrator.BeginClosePallet();
             try
             {
-                // Pallet labels use the BoxRepeats setting for their copy count.
                 Print.Engine.Instance.Print(parameters.labelTemplatePallet,
                     parameters.labelTemplatePallet.CalculateLabelItemValues(),
-                    m_project.ProjectSettings.BoxRepeats);
+                    m_project.ProjectSettings.ContainerRepeats);
             }
             catch (Exception)
             {

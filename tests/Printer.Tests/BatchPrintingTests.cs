@@ -20,12 +20,13 @@ namespace Printer.Tests
             return (IEvent)Activator.CreateInstance(typeof(Program).Assembly.GetType("SimplePackingPrinter.ScannerEvent"), code);
         }
 
-        private static void Close(string caption)
+        private static ListViewForm Close(string caption, ListViewForm closed = null)
         {
-            var form = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
+            var form = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable is ListViewForm list && list != closed ? list : null);
             Ui.Sync();
             Assert.Equal(caption, form.Caption);
             Ui.Press(Ui.Back, wait: false);
+            return form;
         }
 
         [Fact]
@@ -37,15 +38,22 @@ namespace Printer.Tests
                                  "Printing,Media,Print Area,Media Width = 480\nPrinting,Media,Print Area,Media Length = 640\n",
                                  () => SettingsTests.KeepSettings(() =>
             {
-                // the box takes two portions; the portion's Auto variable is asked when a batch starts and after each box
+                // the box takes two portions and the pallet one box, whose label prints twice; the portion's Auto
+                // variable is asked when a batch starts and after each box and pallet
                 var project = Package.Create(false);
                 var products = project.DataSet.Tables["Products"];
                 products.Columns.Add("SPPortionCountField", typeof(int));
+                products.Columns.Add("SPBoxCountField", typeof(int));
                 foreach (DataRow row in products.Rows)
+                {
                     row["SPPortionCountField"] = 2;
+                    row["SPBoxCountField"] = 1;
+                }
+                project.ProjectSettings.ContainerRepeats = 2;
                 project.PortionVariables.Add(new NumericVariable { Name = "Партия", Value = 5m, Scope = VariableScope.Auto });
                 Assert.True(Package.Install(Package.Save(project)).IsOk);
                 Settings.Instance.SaveCounters = true;
+                Settings.Instance.FastPalletClosing = true;
                 var main = new Thread(() => Program.Main(new string[0]));
                 main.Start();
                 Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as MainForm);
@@ -91,15 +99,15 @@ namespace Printer.Tests
                 Ui.Sync();
                 Ui.Press(Ui.Down);
                 LogGroupTests.Answer("Печать не завершена! Сменить номенклатуру?");
-                Close("ПЕРЕМЕННЫЕ. ПОРЦИЯ");
+                Close("ПЕРЕМЕННЫЕ. ПОРЦИЯ", Close("ПЕРЕМЕННЫЕ. ПОРЦИЯ"));
                 Host.Shown(form);
                 Assert.Equal(new[] { "Гауда", "ПРОДОЛЖИТЬ ПЕЧАТЬ" }, new[] { buttons[0].Text, buttons[2].Text });
                 Assert.EndsWith(" 1", left.Text);
 
                 Ui.Press(Ui.Enter);
                 Ui.Until(() => buttons[2].Text == "НАЧАТЬ ПЕЧАТЬ" ? form : null);
-                Assert.Equal(4, Directory.GetFiles(labels, "label-*.png").Length);
-                Assert.Equal(new[] { "Событие", "Ok", "Ok", "CreateBox", "Ok" },
+                Assert.Equal(6, Directory.GetFiles(labels, "label-*.png").Length);
+                Assert.Equal(new[] { "Событие", "Ok", "Ok", "CreateBox", "CreateContainer", "Ok" },
                              File.ReadAllLines(Program.BatchJournalFileName).Select(x => x.Split(';')[1]));
                 Assert.True(File.Exists(Program.BatchStateFileName));
                 Assert.False(File.Exists(Program.JournalFileName));
