@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Intermec.Printer.Communication
 {
@@ -24,7 +25,7 @@ namespace Intermec.Printer.Communication
 
         public void Open()
         {
-            m_stream = new FileStream(m_portName, FileMode.Open, FileAccess.ReadWrite);
+            m_stream = new DeviceStream(m_portName);
         }
 
         public FileStream GetStream()
@@ -42,6 +43,48 @@ namespace Intermec.Printer.Communication
         public void Dispose()
         {
             Close();
+        }
+
+        /// <summary>
+        /// The device unbuffered; a read waits for data in short polls, so that Close ends a read that waits, as
+        /// unplugging the device does.
+        /// </summary>
+        private class DeviceStream : FileStream
+        {
+            private const short PollIn = 1;
+            private volatile bool m_closed;
+
+            [StructLayout(LayoutKind.Sequential)]
+            private struct PollFd
+            {
+                public int Fd;
+                public short Events;
+                public short Revents;
+            }
+
+            [DllImport("libc", SetLastError = true)]
+            private static extern int poll([In, Out] PollFd[] fds, uint count, int timeout);
+
+            public DeviceStream(string path) : base(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1)
+            {
+            }
+
+            public override int Read(byte[] array, int offset, int count)
+            {
+                var fds = new[] { new PollFd { Fd = SafeFileHandle.DangerousGetHandle().ToInt32(), Events = PollIn } };
+                while (!m_closed)
+                {
+                    if (poll(fds, 1, 100) > 0)
+                        return base.Read(array, offset, count);
+                }
+                return 0;
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                m_closed = true;
+                base.Dispose(disposing);
+            }
         }
     }
 }
