@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using SimplePacking;
@@ -50,6 +51,39 @@ namespace Designer.Tests
                 {
                     Settings.Default.LicenseServer = "";
                 }
+            }
+        }
+
+        /// <summary>
+        /// The password can't be saved (Crypto's key is a placeholder): the error shows and the dialog stays; Отмена
+        /// then closes it without saving.
+        /// </summary>
+        [Fact]
+        public void SettingsDialog_CancelClosesItAfterAFailedSave()
+        {
+            var login = Settings.Default.Login;
+            var stayed = false;
+            using (var ui = new Ui(dialog =>
+            {
+                if (!(dialog is SettingsDialog))
+                    return false;
+                dialog.Controls.OfType<TextBox>().First().Text = "bob";
+                dialog.Controls.OfType<TextBox>().Last().Text = "secret";
+                // clicked after this answer, so that the error's message box is answered too
+                dialog.BeginInvoke(new Action(() =>
+                {
+                    ((Button)dialog.AcceptButton).PerformClick();
+                    stayed = dialog.Visible;
+                    ((Button)dialog.CancelButton).PerformClick();
+                }));
+                return true;
+            }))
+            using (var settings = new SettingsDialog())
+            {
+                Assert.Equal(DialogResult.Cancel, settings.ShowDialog());
+                Assert.True(stayed);
+                Assert.Single(ui.Messages);
+                Assert.Equal(login, Settings.Default.Login);
             }
         }
     }

@@ -42,6 +42,7 @@ namespace SimplePacking.License
             {
                 MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Cancel = true;
+                DialogResult = DialogResult.None;
             }
         }
     }
