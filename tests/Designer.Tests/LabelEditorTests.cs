@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -80,6 +81,31 @@ namespace Designer.Tests
                 Assert.Same(editor.LabelTemplate.StickerModel, editor.PropertyGrid.SelectedObject);
                 FluentMainForm.HistoryManager.Undo();
                 Assert.Contains(rectangle, editor.LabelTemplate.Items);
+            }
+        }
+
+        /// <summary>
+        /// Символы lists the program's handling symbols; the one chosen comes onto the template as a symbol item of
+        /// that SVG file.
+        /// </summary>
+        [Fact]
+        public void Symbols_TheChosenSymbolComesOntoTheTemplate()
+        {
+            using (new Ui(dialog =>
+            {
+                if (!(dialog is ChooseManipulativeSymbolsDialog))
+                    return false;
+                var list = dialog.Controls.OfType<ListBox>().Single();
+                list.SelectedItem = list.Items.Cast<FileInfo>().Single(file => file.Name == "placeholder.svg");
+                ((Button)dialog.AcceptButton).PerformClick();
+                return true;
+            }))
+            using (var form = Program.CreateMainForm(Ui.Sample))
+            {
+                Command(form.LabelEditor, "Символы");
+                var symbol = (ImageLabelItem)form.LabelEditor.LabelTemplate.Items.Last();
+                Assert.True(symbol.IsSvgSymbol);
+                Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SvgSymbols", "placeholder.svg"), symbol.ImageFileName);
             }
         }
 
