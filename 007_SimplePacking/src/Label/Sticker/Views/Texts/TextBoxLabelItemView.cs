@@ -9,11 +9,13 @@ using System.Windows.Forms;
 using System.Linq;
 using DevExpress.XtraEditors;
 using Common;
+using SimplePacking.Fonts;
 
 namespace SimplePacking.Label.Sticker.Views.Texts
 {
   public class TextBoxLabelItemView : BaseView
   {
+    private static readonly FontsService mS_fonts = new FontsService();
     private Pen m_pen;
     private Font m_font;
     private int m_fontHeight;
@@ -83,26 +85,13 @@ namespace SimplePacking.Label.Sticker.Views.Texts
         m_font?.Dispose();
         m_fontName = m_item.FontName;
         m_fontHeight = m_item.Height;
-        m_font = MakeFont(m_fontName, m_fontHeight * Utils.GetDpiY() / 72f);
+        // The height is in points at the printer's resolution; the font maker's size is in points at g's.
+        m_font = mS_fonts.MakeFont(m_fontName, m_fontHeight * Utils.GetDpiY() / g.DpiY);
       }
       var state = g.Save();
       g.ScaleTransform(m_item.WidthMagnification, m_item.HeightMagnification);
       g.DrawString(m_item.Value, m_font, mS_brush, new RectangleF(0, 0, m_item.BoxWidth / (float)m_item.WidthMagnification, m_item.BoxHeight / (float)m_item.HeightMagnification));
       g.Restore(state);
-    }
-
-    /// <summary>
-    /// Style words at the end of a printer font name ("Univers Bold") become the font style.
-    /// </summary>
-    private static Font MakeFont(string name, float emSizePixels)
-    {
-      var style = FontStyle.Regular;
-      if (name.EndsWith(" Bold"))
-      {
-        style = FontStyle.Bold;
-        name = name.Substring(0, name.Length - 5);
-      }
-      return new Font(name, emSizePixels, style, GraphicsUnit.Pixel);
     }
 
     public override void BeginResize()
