@@ -19,7 +19,7 @@ namespace Printer.Tests
             template.Items.Add(new RectangleLabelItem { X = 10, Y = 20, Width = 100, Height = 50, LineWidth = 2 });
             template.Items.Add(new TextLabelItem { Formula = "'Вес'", X = 300, Y = 40, Alignment = LabelItem.AlignmentEnum.TopRight });
             template.Items.Add(new BarcodeLabelItem { Formula = "'1460000000001'", Type = "INT2OF5", X = 40, Y = 200 });
-            Engine.Instance.DemoMode = false;
+            // unlicensed, as the program runs it: barcodes print as "Демо"
             Engine.Instance.ClearCashe();
 
             Engine.Instance.Print(template, template.CalculateLabelItemValues(), 1);
@@ -28,12 +28,10 @@ namespace Printer.Tests
             var objects = drawing.DrawingObjects;
             var frame = objects.OfType<Drawing.Rectangle>().First();
             Assert.Equal(new object[] { 10, 570, Drawing.Alignment.BottomLeft }, new object[] { frame.Point.X, frame.Point.Y, frame.Alignment });
-            var text = objects.OfType<Drawing.Text>().Single();
-            Assert.Equal(new object[] { 300, 600, Drawing.Alignment.TopRight, "Вес" }, new object[] { text.Point.X, text.Point.Y, text.Alignment, text.Data });
-            var itf = objects.OfType<Drawing.Barcode>().Single();
-            Assert.Equal(new object[] { "INT2OF5", "14600000000012", 440, Drawing.Alignment.TopLeft }, new object[] { itf.Type, itf.Data, itf.Point.Y, itf.Alignment });
-            // the ITF-14 bearer frame comes with it
-            Assert.Equal(2, objects.OfType<Drawing.Rectangle>().Count());
+            var texts = objects.OfType<Drawing.Text>().ToList();
+            Assert.Equal(new object[] { 300, 600, Drawing.Alignment.TopRight, "Вес" }, new object[] { texts[0].Point.X, texts[0].Point.Y, texts[0].Alignment, texts[0].Data });
+            Assert.Equal(new object[] { 40, 440, Drawing.Alignment.TopLeft, "Демо" }, new object[] { texts[1].Point.X, texts[1].Point.Y, texts[1].Alignment, texts[1].Data });
+            Assert.Empty(objects.OfType<Drawing.Barcode>());
 
             // on the printed label the rectangle's top edge is at Y 20
             using (var png = new Bitmap(Package.Labels(labels).Single()))

@@ -23,7 +23,6 @@ namespace Printer.Tests
         {
             Package.Installed(operators: false);
             Package.Printer();
-            Engine.Instance.DemoMode = false;
             Application.Init();
             var main = new MainForm();
             var run = Task.Run(() => Application.ExecLoop(main));
