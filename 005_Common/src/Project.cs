@@ -641,7 +641,8 @@ namespace Common
             XDocument xDoc;
             using (var reader = File.OpenText(fileName))
             {
-                xDoc = XDocument.Load(XmlReader.Create(reader));
+                // Marking codes hold the group separator (0x1D), which Save writes as a character reference.
+                xDoc = XDocument.Load(XmlReader.Create(reader, new XmlReaderSettings { CheckCharacters = false }));
             }
 
             // The root element must be SimplePackingProject, or the whole file is rejected.
@@ -894,7 +895,8 @@ namespace Common
         public void Save(string fileName)
         {
             var xDocument = GetXDocument();
-            xDocument.Save(fileName);
+            using (var writer = XmlWriter.Create(fileName, new XmlWriterSettings { Indent = true, CheckCharacters = false }))
+                xDocument.Save(writer);
             // If writing the file throws, FileName and HasChanges keep their earlier values.
             FileName = fileName;
             // GetXDocument accepts pending DataSet edits, and that can raise change events.

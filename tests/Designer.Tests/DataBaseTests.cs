@@ -111,13 +111,12 @@ namespace Designer.Tests
         public void CreateDataGridViewColumn_TakesTheColumnForTheDataType()
         {
             var table = new DataTable();
-            var weight = table.Columns.Add("Weight", typeof(decimal));
-            weight.ExtendedProperties["Precision"] = "2";
+            var weight = new Common.DataBase.SpDataSet().Tables[Project.ContaintersTableName].Columns["Weight"];   // a new project's tara
             var columns = new[] { weight, table.Columns.Add("Price", typeof(decimal)), table.Columns.Add("Made", typeof(DateTime)), table.Columns.Add("Name", typeof(string)), table.Columns.Add("Count", typeof(int)) }
                 .Select(DataGridViewEx.CreateDataGridViewColumn).ToList();
 
             Assert.Equal(new[] { typeof(DataGridViewNumericColumn), typeof(DataGridViewNumericColumn), typeof(DataGridViewDataTimeColumn), typeof(DataGridViewTextBoxExColumn), typeof(DataGridViewTextBoxExColumn) }, columns.Select(column => column.GetType()));
-            Assert.Equal(new[] { 2, 0 }, columns.Take(2).Select(column => ((DataGridViewNumericCell)column.CellTemplate).Precision));
+            Assert.Equal(new[] { 3, 0 }, columns.Take(2).Select(column => ((DataGridViewNumericCell)column.CellTemplate).Precision));
             Assert.All(columns, column => Assert.Equal(column.Name, column.DataPropertyName));
         }
 

@@ -39,15 +39,13 @@ namespace Designer.Tests
         /// <summary>
         /// A new order for the product's GTIN is Sent; once its time has come, Refresh makes it
         /// Ready; its codes go into the project's HonestSigns tables (each led by FNC1, U+00E8) and
-        /// the order is Received; Delete takes it off the list.
+        /// the order is Received, and they survive saving and loading the project; Delete takes it off the list.
         /// </summary>
         [Fact]
-        public void Order_IsPlacedRefreshedFetchedIntoTheProjectAndDeleted()
+        public void Order_IsPlacedRefreshedFetchedIntoTheProjectSavedAndDeleted()
         {
             var project = new Project();
-            project.Load(Ui.Sample);
-            project.DataSet.Tables["Products"].Columns.Add("GTIN", typeof(string));
-            project.DataSet.Tables["Products"].Rows[0]["GTIN"] = "04600000000017";
+            project.Load(Ui.Sample);    // its product has a GTIN
             var orders = SimplePacking.Program.HonestSign.MarkingCodesOrders;
             using (var ui = new Ui(dialog =>
             {
@@ -78,6 +76,15 @@ namespace Designer.Tests
                 Assert.Equal(3, codes.Count);
                 Assert.All(codes, code => Assert.StartsWith("\u00e8010460000000001721", (string)code["Code"]));
                 Assert.All(codes, code => Assert.Equal(project.DataSet.Tables["HonestSigns"].Rows[0]["Id"], code["HonestSignId"]));
+
+                // the codes hold the group separator (0x1D); saved and loaded, CRPTGET's lookup gives them unchanged
+                var file = Path.Combine(ConfigHome, "project.xml");
+                project.Save(file);
+                var loaded = new Project();
+                loaded.Load(file);
+                var resolver = new Resolver(loaded);
+                Assert.Equal(codes.Select(code => (string)code["Code"]), codes.Select((code, i) => resolver.GetCode((int)code["HonestSignId"], i + 1)));
+                Assert.All(codes, code => Assert.Contains("\u001d93", (string)code["Code"]));
 
                 Ui.Click(form, "bindingNavigatorDeleteItem");
                 Assert.Empty(orders);

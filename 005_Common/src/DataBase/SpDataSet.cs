@@ -17,6 +17,8 @@ namespace Common.DataBase
             AddTable(Project.ProductTypesTableName, "Id", typeof(int), "Name", typeof(string));
             AddTable(Project.ContaintersTableName, "Id", typeof(int), "Name", typeof(string), "Identifier", typeof(string),
                      "Weight", typeof(decimal));
+            // the places the database form shows and takes for a tara weight (kg to the gram)
+            Tables[Project.ContaintersTableName].Columns["Weight"].ExtendedProperties["Precision"] = "3";
             AddTable(Project.OperatorsTableName, "Id", typeof(int), "Name", typeof(string), "Identifier", typeof(string));
             AddTable("OZON", "OfferId", typeof(string));
             AddTable("WB", "Id", typeof(string));
