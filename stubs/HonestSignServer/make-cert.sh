@@ -30,8 +30,8 @@ has_key() {
 }
 
 for _ in 1 2 3 4 5; do
-  [ -n "$(stored_serial)" ] && [ "$(has_key)" = True ] && break
   f=$(stored_file)
+  [ -n "$f" ] && [ "$(has_key)" = True ] && break
   [ -z "$f" ] || rm -f "$f"
   dir=$(mktemp -d)
   # The first hex digit is 1-7, so the serial needs no leading zero byte and reads the same everywhere.
