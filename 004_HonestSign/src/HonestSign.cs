@@ -623,7 +623,7 @@ namespace HonestSign
                    producer_inn = puttingIntoCirculation.ProducerINN,
                    owner_inn = puttingIntoCirculation.OwnerINN,
                    production_date = puttingIntoCirculation.ProductionDate.ToString("yyyy-MM-dd"),
-                   production_type = "OWM_PRODUCTION",
+                   production_type = "OWN_PRODUCTION",
                    products = products
                 });
 

@@ -252,7 +252,11 @@ namespace HonestSignServer
             Verify(content, (string)document["signature"]);
             if (string.IsNullOrEmpty((string)document["type"]))
                 throw FieldError("type is required");
-            var codes = JObject.Parse(Encoding.UTF8.GetString(content))["products"]?.Select(x => (string)x["uit_code"]);
+            var productDocument = JObject.Parse(Encoding.UTF8.GetString(content));
+            var productionType = (string)productDocument["production_type"];
+            if (productionType != "OWN_PRODUCTION" && productionType != "CONTRACT_PRODUCTION")
+                throw FieldError("production_type must be OWN_PRODUCTION or CONTRACT_PRODUCTION: " + productionType);
+            var codes = productDocument["products"]?.Select(x => (string)x["uit_code"]);
             var documentId = Guid.NewGuid().ToString();
             m_documents[documentId] = StatusOf(codes ?? new string[0], "CHECKED_OK", "CHECKED_NOT_OK", "CHECKED_NOT_OK");
             return new JValue(documentId);

@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using HonestSign;
+using HonestSign.Models;
 using HonestSignServer;
 using Xunit;
 
@@ -95,6 +96,20 @@ namespace HonestSign.Tests
 
             Assert.Equal(5, codes.Distinct().Count());
             Assert.All(codes, code => Assert.StartsWith("0104601234567893", code));
+        }
+
+        [Fact]
+        public async Task CodesArePutIntoCirculation()
+        {
+            var honestSign = new HonestSign();
+
+            await honestSign.GotoPuttingIntoCirculationAsync(new PuttingIntoCirculation
+            {
+                ParticipantINN = "7700000000", ProducerINN = "7700000000", OwnerINN = "7700000000",
+                ProductionDate = new DateTime(2026, 12, 1), TnvedCode = "0401", CertificateNumber = "1",
+                CertificateType = honestSign.CertificateTypes[0], CertificateDate = new DateTime(2026, 11, 1),
+                Codes = new List<string> { "0104601234567893215abcde" }
+            });
         }
 
         [Fact]
