@@ -179,7 +179,7 @@ namespace HonestSign.Helpers
                 }
                 else if (request.Content is string str)
                 {
-                    webRequest.ContentType = "applicatoin/base64";
+                    webRequest.ContentType = "application/base64";
                     contentData = Encoding.UTF8.GetBytes(str);
                 }
                 else
