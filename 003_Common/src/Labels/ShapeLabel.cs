@@ -30,8 +30,8 @@ namespace Common.Labels
             }
 
             info.AddValue("BackColor", Appearance.BackColor);
-            // Throws when no shape is set, because ShapeShapeLabel is then null.
-            info.AddValue("Id", ShapeShapeLabel.Id);
+            // A null Id when no shape is set; restoring it finds no shape.
+            info.AddValue("Id", ShapeShapeLabel?.Id);
             info.AddValue("BorderWidth", BorderWidth);
 
             base.GetObjectData(info, context);
@@ -54,6 +54,7 @@ namespace Common.Labels
             var shapeId = info.GetString("Id");
             // Null when no known shape description has the saved Id.
             ShapeShapeLabel = Utils.ShapeDescriptions().FirstOrDefault(x=>x.Id == shapeId);
+            Appearance.BorderSize = info.GetInt32("BorderWidth");
 
             // The border colour is not serialized; it is set back to black, the same as in the
             // parameterless constructor.
