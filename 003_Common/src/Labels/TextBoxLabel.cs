@@ -32,7 +32,7 @@ namespace Common.Labels
         private Expression m_expression;
 
         /// <summary>
-        /// Saves the shape by its Id, so serializing throws when no shape is set.
+        /// Saves the shape by its Id (null when no shape is set).
         /// </summary>
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
@@ -45,7 +45,7 @@ namespace Common.Labels
             info.AddValue("ForeColor", Appearance.ForeColor);
             info.AddValue("BackColor", Appearance.BackColor);
             info.AddValue("Alignment", Alignment);
-            info.AddValue("Id", ShapeTextBoxLabel.Id);
+            info.AddValue("Id", ShapeTextBoxLabel?.Id);
             info.AddValue("BorderWidth", BorderWidth);
             // Written last among this class's values; it is read back inside a try block so older
             // data without it can still load.
@@ -240,9 +240,8 @@ namespace Common.Labels
             }
             set
             {
-                // This compares with the cached m_foreColor, which is only current after the
-                // getter has been read.
-                if (value == m_foreColor)
+                // Reading the getter brings the cached m_foreColor up to the Appearance colour.
+                if (value == ForeColor)
                     return; 
 
                 LabelItemColorEnum prevValue = m_foreColor;
