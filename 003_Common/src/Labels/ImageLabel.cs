@@ -143,12 +143,20 @@ namespace Common.Labels
         {
             // A formula made only of whitespace is skipped here, but the Formula setter still
             // built an expression for it.
-            if (!String.IsNullOrWhiteSpace(m_formula))
+            if (!String.IsNullOrWhiteSpace(m_formula) && !m_expression.HasErrors())
             {
-                // The formula result is cast straight to byte[]; any other result type throws.
-                byte[] resultImage = (byte[])m_expression.Evaluate();
-                // Results of zero or one byte leave the current image as it is.
-                if (resultImage.Length <= 1)
+                byte[] resultImage;
+                try
+                {
+                    resultImage = m_expression.Evaluate() as byte[];
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                // Errors, results other than byte[] and results of zero or one byte leave the
+                // current image as it is.
+                if (resultImage == null || resultImage.Length <= 1)
                     return;
                 Image = resultImage;
             }
