@@ -39,6 +39,9 @@ namespace Common.Tests
             // Without a tolerance (the printer's one-argument call) only equal readings are skipped.
             Assert.Equal(new[] { "", "print 2", "", "print 2.005" },
                 Feed(new BizerbaLikeWeightProcessor(1m), Unstable(0), Stable(2), Stable(2), Stable(2.005m)));
+            // The first reading, and the first after a null one, prints when it is already stable.
+            Assert.Equal(new[] { "print 2", "", "", "print 2" },
+                Feed(new BizerbaLikeWeightProcessor(1m, 0.01m), Stable(2), Stable(2), null, Stable(2)));
         }
 
         [Fact]

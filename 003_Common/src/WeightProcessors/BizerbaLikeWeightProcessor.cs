@@ -25,14 +25,9 @@ namespace Common.WeightProcessors
 			}
 			if (Equals(weightInfo, Weight))
 				return;
-			if (Weight == null)
-			{
-				Weight = weightInfo;
-				return;
-			}
 			// A change smaller than the tolerance is dropped only while the held reading is
-			// stable, so an unstable reading is always replaced.
-			if (Math.Abs((decimal)(weightInfo.Weight - Weight.Weight)) < m_tolerance && Weight.StableState == StableState.Stable)
+			// stable, so an unstable reading is always replaced and the first reading is checked.
+			if (Weight != null && Math.Abs((decimal)(weightInfo.Weight - Weight.Weight)) < m_tolerance && Weight.StableState == StableState.Stable)
 				return;
 			Weight = weightInfo;
 			// Weight is updated before this check, so a later stable reading within tolerance of
