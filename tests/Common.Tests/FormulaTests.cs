@@ -101,6 +101,9 @@ namespace Common.Tests
             Assert.False(values.ContainsKey(line));
             text.Formula = "FIELD('Name','СКЛАД')";
             Assert.Throws<ArgumentException>(() => template.CalculateLabelItemValues());
+            // A cleared formula gives the empty fallback.
+            text.Formula = "";
+            Assert.Equal(string.Empty, text.Value);
         }
     }
 }

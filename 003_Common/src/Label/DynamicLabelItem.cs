@@ -25,10 +25,11 @@ namespace Common.Label
 					return;
 				var orig = m_formula;
 				m_formula = value;
-				// A new expression is built for each new formula; the custom functions must be
-				// attached before evaluation.
-				m_expression = new NCalc.Expression(m_formula);
-				m_expression.EvaluateFunction += Functions.EvaluateFunction;
+				// A new expression is built for each new formula (none for an empty one, so Value
+				// gives its fallback); the custom functions must be attached before evaluation.
+				m_expression = string.IsNullOrEmpty(m_formula) ? null : new NCalc.Expression(m_formula);
+				if (m_expression != null)
+					m_expression.EvaluateFunction += Functions.EvaluateFunction;
 				OnPropertyChangedEx("Formula", orig, value);
 				OnPropertyChanged("Formula");
 				OnPropertyChanged("Expression");

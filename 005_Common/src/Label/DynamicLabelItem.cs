@@ -44,10 +44,11 @@ namespace Common.Label
 
                 var before = m_formula;
                 m_formula = value;
-                // A fresh NCalc expression is built on every change, so the custom function
-                // handler must be attached again each time.
-                m_expression = new NCalc.Expression(m_formula);
-                m_expression.EvaluateFunction += Functions.EvaluateFunction;
+                // A fresh NCalc expression is built on every change (none for an empty formula),
+                // so the custom function handler must be attached again each time.
+                m_expression = string.IsNullOrEmpty(m_formula) ? null : new NCalc.Expression(m_formula);
+                if (m_expression != null)
+                    m_expression.EvaluateFunction += Functions.EvaluateFunction;
                 // Old and new values go out before the plain notifications; Expression and Value
                 // are raised too because both derive from Formula.
                 OnPropertyChangedEx("Formula", before, value);
