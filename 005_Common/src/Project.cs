@@ -668,7 +668,7 @@ namespace Common
                 // The file's version is split into two integers. If it is not exactly
                 // "major.minor" with numeric parts, loading stops with a FormatException before
                 // anything is read into the project.
-                if (majorVer != MajorVer && minorVer > MinorVer) throw new IncompatibleVersionException();
+                if (majorVer != MajorVer || minorVer > MinorVer) throw new IncompatibleVersionException();
             }
             else
             {
