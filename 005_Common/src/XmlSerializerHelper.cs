@@ -64,8 +64,9 @@ namespace Common
 
     /// <summary>
     /// ok reports success. On failure the type's default comes back, and unlisted types return null
-    /// with ok false. Decimal parsing allows only digits and a point, so "-1.5" fails. int and
-    /// DateTime parsing follow the current culture. An unknown type name yields null with ok true.
+    /// with ok false. Decimal parsing allows a leading sign, digits and a point, so "-1.5" parses.
+    /// int and DateTime parsing follow the current culture. An unknown type name yields null with ok
+    /// true.
     /// </summary>
     public static object TryParse(Type type, string value, out bool ok)
     {
@@ -105,10 +106,10 @@ namespace Common
         nfi.NumberDecimalSeparator = ".";
 
         decimal value2;
-        ok = decimal.TryParse(value, NumberStyles.AllowDecimalPoint, nfi, out value2);
+        ok = decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, nfi, out value2);
         return value2;
       }
-      else if (type == typeof(DateTime))
+      else if (type == typeof(DateTime) || type == typeof(DateTime?))
       {
         DateTime dt;
         ok = DateTime.TryParse(value, out dt);
@@ -235,12 +236,10 @@ namespace Common
         if (xAttr == null)
           return;
 
-        // An unknown or empty enum name throws here, outside the try, and stops loading the
-        // remaining enum properties.
-        var value = Enum.Parse(en.PropertyType, xAttr.Value);
-
         try
         {
+          // An unknown or empty enum name throws here and leaves the property as is.
+          var value = Enum.Parse(en.PropertyType, xAttr.Value);
           en.SetValue(obj, value, null);
         }
         catch {}
