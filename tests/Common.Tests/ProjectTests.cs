@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Common.Extensions;
 using Common.Label;
 using Xunit;
@@ -65,6 +67,45 @@ namespace Common.Tests
             var e = Assert.ThrowsAny<System.Exception>(() => new Project().Load(file));
             File.Delete(file);
             Assert.Contains("Printer.xml", e.Message);
+        }
+
+        [Fact]
+        public void LoadRejectsAProjectOfAnotherMajorOrANewerMinorVersion()
+        {
+            var file = Path.GetTempFileName();
+            TestProject.Create().Save(file);
+            var text = File.ReadAllText(file);
+            foreach (var version in new[] { "2.2", "3.0", "3.1" })
+            {
+                File.WriteAllText(file, text.Replace("Version=\"2.1\"", "Version=\"" + version + "\""));
+                Assert.Throws<IncompatibleVersionException>(() => new Project().Load(file));
+            }
+            File.Delete(file);
+        }
+
+        private class Stamp
+        {
+            public decimal Amount { get; set; }
+            public DateTime? Made { get; set; }
+        }
+
+        [Fact]
+        public void NegativeNumbersAndNullableDatesLoadBack()
+        {
+            var element = new XElement("Stamp");
+            XmlSerializerHelper.SerializeProperties(new Stamp { Amount = -1.5m, Made = new DateTime(2024, 3, 1, 8, 30, 0) }, element);
+            var loaded = new Stamp();
+            XmlSerializerHelper.DeserializeProperties(loaded, element);
+            Assert.Equal(new object[] { -1.5m, new DateTime(2024, 3, 1, 8, 30, 0) }, new object[] { loaded.Amount, loaded.Made });
+        }
+
+        [Fact]
+        public void BarcodeFaultyDotAdjustmentsStayInRange()
+        {
+            var barcode = new BarcodeLabelItem();
+            Assert.ThrowsAny<Exception>(() => barcode.FaultyDotAdjustLeft = -1);
+            Assert.ThrowsAny<Exception>(() => barcode.FaultyDotAdjustRight = -1);
+            Assert.Equal(new[] { 0, 0 }, new[] { barcode.FaultyDotAdjustLeft, barcode.FaultyDotAdjustRight });
         }
     }
 }

@@ -186,9 +186,8 @@ namespace Common.Label {
                     return;
                 }
 
-                // Only values above FaultyDotAdjustLeftMax reach this throw. Zero and every value
-                // up to the maximum pass through to the assignment below.
-                if ((FaultyDotAdjustLeftMin <= value) && (value > FaultyDotAdjustLeftMax)) {
+                // Values outside FaultyDotAdjustLeftMin to FaultyDotAdjustLeftMax reach this throw.
+                if ((value < FaultyDotAdjustLeftMin) || (value > FaultyDotAdjustLeftMax)) {
                     throw new ArgumentException(string.Format("value {0} is not possible for FaultyDotAdjustLeft property", value));
                 }
 
