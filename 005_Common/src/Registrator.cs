@@ -158,12 +158,13 @@ namespace Common
 
     /// <summary>
     /// A new box restarts the portion count and box weight and adds one to the box count. Container
-    /// weight and container count continue.
+    /// weight and container count continue. The earlier box's portions can no longer be reversed.
     /// </summary>
     public void BeginBox()
     {
       PortionCount = 0M;
       BoxWeight = 0M;
+      m_registrations.Clear();
 
       BoxCount += 1.0M;
       // сбрасывем счетчики коробки
@@ -176,12 +177,14 @@ namespace Common
 
     /// <summary>
     /// A new container restarts box count, box weight, portion count and container weight, but
-    /// resets only the container counters. Box counters keep their values until BeginBox.
+    /// resets only the container counters. Box counters keep their values until BeginBox. Portions
+    /// registered before can no longer be reversed.
     /// </summary>
     public void BeginContainter()
     {
       ContainerCount += 1.0M;
       ContainerWeight = 0M;
+      m_registrations.Clear();
 
       BoxCount = 0M;
       BoxWeight = 0M;
