@@ -60,7 +60,7 @@ namespace Common
 				// keeps the truncated text.
 				object result = this.Validate(value);
 
-				if (m_value == value)
+				if (Equals(m_value, result))
 				{
 					return;
 				}
