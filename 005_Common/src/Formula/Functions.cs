@@ -301,11 +301,10 @@ namespace Common.Formula
 		[FunctionName("VARIABLE")]
 		[FunctionDescription("Получить значение переменной")]
 		[FunctionExample("VARIABLE('ГРУППА','ИМЯ_ПЕРЕМЕННОЙ')")]
-		[FunctionParametersCountAttrbute(1)]
+		[FunctionParametersCountAttrbute(2)]
 		public static void GetVariable(FunctionArgs args)
 		{
 			object[] parameters = args.EvaluateParameters();
-			// Two parameters are required here, though the count attribute says 1.
 			if (parameters.Length != 2)
 				ThrowArgumentsCount("VARIABLE");
 
@@ -319,7 +318,7 @@ namespace Common.Formula
 		}
 
 		[FunctionExample("COUNTER('ГРУППА','ИМЯ_СЧЕТЧИКА')")]
-		[FunctionParametersCountAttrbute(1)]
+		[FunctionParametersCountAttrbute(2)]
 		[FunctionDescription("Получить значение счетчика")]
 		[FunctionName("COUNTER")]
 		public static void GetCounter(FunctionArgs args)
