@@ -27,7 +27,7 @@ namespace Common.Label
         /// <summary>
         /// Диапазон допустимой ширины линии 
         /// </summary>
-        public static readonly Range<Int32> BoxLineWidthRange = new Range<Int32>(1, 6000);
+        public static readonly Range<Int32> BoxLineWidthRange = new Range<Int32>(0, 6000);
 
         /// <summary>
         /// Горизонтальный сдвиг содержимого
@@ -88,8 +88,7 @@ namespace Common.Label
         }
 
         /// <summary>
-        /// Starts at 0, which is outside BoxLineWidthRange; the default is never checked and
-        /// setting 0 back throws.
+        /// Starts at 0 (no box lines), the low end of BoxLineWidthRange.
         /// </summary>
         private int m_boxLineWidth;
 
