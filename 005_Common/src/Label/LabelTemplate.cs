@@ -59,7 +59,7 @@ namespace Common.Label
             }
 
             // Remove, Replace and Reset-less actions carry OldItems; Clear gives no OldItems, so
-            // cleared items stay subscribed.
+            // cleared items unsubscribe in labelItem_PropertyChanged on their next change.
             if (e.OldItems != null)
             {
                 foreach (var labelItem in e.OldItems.OfType<LabelItem>())
@@ -76,6 +76,12 @@ namespace Common.Label
         /// </summary>
         private void labelItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (!m_items.Contains((LabelItem)sender))
+            {
+                ((LabelItem)sender).PropertyChanged -= labelItem_PropertyChanged;
+                return;
+            }
+
             OnPropertyChanged("Items");
         }
 
