@@ -153,7 +153,7 @@ namespace Common
 
         public void Decrement()
         {
-            if (m_expression == null || m_expression.HasErrors() || m_values.Count == 0)
+            if (m_values.Count == 0)
             {
                 return;
             }
@@ -168,7 +168,7 @@ namespace Common
         public void Decrement(int id)
         {
             // Unknown ids, or ids already undone, are ignored rather than throwing.
-            if (m_expression == null || m_expression.HasErrors() || !m_values.ContainsKey(id))
+            if (!m_values.ContainsKey(id))
             {
                 return;
             }
