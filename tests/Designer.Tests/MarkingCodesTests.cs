@@ -39,7 +39,8 @@ namespace Designer.Tests
         /// <summary>
         /// A new order for the product's GTIN is Sent; once its time has come, Refresh makes it
         /// Ready; its codes go into the project's HonestSigns tables (each led by FNC1, U+00E8) and
-        /// the order is Received, and they survive saving and loading the project; Delete takes it off the list.
+        /// the order is Received, and they survive saving and loading the project; a Received order
+        /// is not fetched again; Delete takes it off the list.
         /// </summary>
         [Fact]
         public void Order_IsPlacedRefreshedFetchedIntoTheProjectSavedAndDeleted()
@@ -86,9 +87,15 @@ namespace Designer.Tests
                 Assert.Equal(codes.Select(code => (string)code["Code"]), codes.Select((code, i) => resolver.GetCode((int)code["HonestSignId"], i + 1)));
                 Assert.All(codes, code => Assert.Contains("\u001d93", (string)code["Code"]));
 
+                Assert.Empty(ui.Messages);
+                Ui.Click(form, "tslGetMarkingCodes");
+                Ui.RunUntil(() => ui.Messages.Count == 1 || project.DataSet.Tables["HonestSigns"].Rows.Count > 1);
+                Assert.Equal(new[] { "Коды заказа уже получены" }, ui.Messages);
+                Assert.Single(project.DataSet.Tables["HonestSigns"].Rows.Cast<DataRow>());
+                Assert.Equal(3, project.DataSet.Tables["HonestSignCodes"].Rows.Count);
+
                 Ui.Click(form, "bindingNavigatorDeleteItem");
                 Assert.Empty(orders);
-                Assert.Empty(ui.Messages);
             }
         }
     }

@@ -187,8 +187,20 @@ public class MarkingCodesOrdersForm : XtraForm
 
         try
         {
-            // Readiness is judged only by the clock against DateTime2, not by Status. This check
-            // comes before the token step, so an order that is not ready never triggers a renewal.
+            // A Received order has had its codes added already, so it is not downloaded again.
+            if (order.Status == OrderStatus.Received)
+            {
+                MessageBox.Show (
+                    owner: this,
+                    text: "Коды заказа уже получены",
+                    caption: "Заказ КМ из ЧЗ",
+                    buttons: MessageBoxButtons.OK,
+                    icon: MessageBoxIcon.Warning);
+                return;
+            }
+
+            // Readiness is judged by the clock against DateTime2. This check comes before the
+            // token step, so an order that is not ready never triggers a renewal.
             if (DateTime.Now < order.DateTime2)
             {
                 MessageBox.Show (
