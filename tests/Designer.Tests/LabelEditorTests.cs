@@ -146,5 +146,24 @@ namespace Designer.Tests
             Assert.Equal(12, fonts.MakeFont("Univers Underline", 12).Size);
             Assert.Equal(FontStyle.Underline, fonts.MakeFont("Univers Underline", 12).Style);
         }
+
+        /// <summary>
+        /// A zoom typed into the scale box and taken with Enter sets that scale, with or without a
+        /// percent sign.
+        /// </summary>
+        [Fact]
+        public void ScaleBox_TakesTheTypedZoom()
+        {
+            using (var form = Program.CreateMainForm(Ui.Sample))
+            {
+                var box = Ui.Find<ComboBox>(form.LabelEditor, "comboBox_Scale");
+                foreach (var (text, scale) in new[] { ("200", 2f), ("75%%", 0.75f), ("120%", 1.2f) })
+                {
+                    box.Text = text;
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                    Assert.Equal(scale, form.LabelEditor.Sticker.ScaleVal);
+                }
+            }
+        }
     }
 }

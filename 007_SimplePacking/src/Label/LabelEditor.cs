@@ -581,7 +581,7 @@ namespace SimplePacking.Label
                     this.comboBox_Scale.Text = "150%";
                     return;
                 }
-                Int32.TryParse(this.comboBox_Scale.Text.Remove(this.comboBox_Scale.Text.Length - 1), out var percent);
+                Int32.TryParse(this.comboBox_Scale.Text.TrimEnd('%'), out var percent);
                 this.SetScale(percent);
             }
 
