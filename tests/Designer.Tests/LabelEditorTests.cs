@@ -148,6 +148,27 @@ namespace Designer.Tests
         }
 
         /// <summary>
+        /// A font handed in as bytes (here DejaVu Sans renamed to a family the system lacks) is
+        /// drawn in that font, not in a substitute.
+        /// </summary>
+        [Fact]
+        public void MakeFont_TakesAFontHandedInAsBytes()
+        {
+            var data = File.ReadAllBytes("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf");
+            foreach (var encoding in new System.Text.Encoding[] { System.Text.Encoding.ASCII, System.Text.Encoding.BigEndianUnicode })
+            {
+                byte[] from = encoding.GetBytes("DejaVu"), to = encoding.GetBytes("Zodiac");
+                for (var i = 0; i + from.Length <= data.Length; i++)
+                    if (from.Select((b, j) => data[i + j] == b).All(same => same))
+                        Array.Copy(to, 0, data, i, to.Length);
+            }
+            var fonts = new FontsService();
+            fonts.SetKnownFont("Zodiac Sans", data);
+            Assert.Equal("Zodiac Sans", fonts.MakeFont("Zodiac Sans", 10).FontFamily.Name);
+            Assert.Equal(FontStyle.Bold, fonts.MakeFont("Zodiac Sans Bold", 10).Style);
+        }
+
+        /// <summary>
         /// A zoom typed into the scale box and taken with Enter sets that scale, with or without a
         /// percent sign.
         /// </summary>

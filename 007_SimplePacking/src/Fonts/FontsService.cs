@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace SimplePacking.Fonts
 {
@@ -17,6 +18,7 @@ namespace SimplePacking.Fonts
         private PrivateFontCollection m_remoteFontsCollection = new PrivateFontCollection();
         private readonly IDictionary<string, string> m_fontToFileName = new Dictionary<string, string>();
         private readonly IDictionary<string, byte[]> m_knownFonts = new Dictionary<string, byte[]>();
+        private readonly IList<GCHandle> m_pinnedFonts = new List<GCHandle>();
 
         public FontsService()
         {            
@@ -115,9 +117,9 @@ namespace SimplePacking.Fonts
                 .FirstOrDefault(x => x.Name == family);
             if (exists != null)
             {
-                // This builds the font by family name, not from the collection's FontFamily
-                // object.
-                return new Font(family, emSize, fontStyle);
+                // Built from the collection's FontFamily object: a font by name alone would not be
+                // looked up in the private collections.
+                return new Font(exists, emSize, fontStyle);
             }
             return FindFont(family, emSize, fontStyle);            
         }
@@ -143,10 +145,15 @@ namespace SimplePacking.Fonts
         {
             m_knownFonts.Clear();
             m_remoteFontsCollection.Dispose();
+            foreach (var handle in m_pinnedFonts)
+            {
+                handle.Free();
+            }
+            m_pinnedFonts.Clear();
             m_remoteFontsCollection = new PrivateFontCollection();
         }
 
-        public unsafe void SetKnownFont(string family, byte[] data)
+        public void SetKnownFont(string family, byte[] data)
         {
             // Fonts already found on disk are not loaded again from memory.
             if(m_fontToFileName.ContainsKey(family))
@@ -155,12 +162,11 @@ namespace SimplePacking.Fonts
                 return;
             }
             m_knownFonts[family] = data;
-            fixed(byte* p = data)
-            {
-                // The pointer is pinned only inside this block, and the array is also kept in
-                // m_knownFonts.
-                m_remoteFontsCollection.AddMemoryFont((IntPtr)p, data.Length);
-            }
+            // The collection reads this memory whenever the font is drawn, so the array stays
+            // pinned until CleanKnownFonts disposes of the collection.
+            var handle = GCHandle.Alloc(data, GCHandleType.Pinned);
+            m_pinnedFonts.Add(handle);
+            m_remoteFontsCollection.AddMemoryFont(handle.AddrOfPinnedObject(), data.Length);
         }
     }
 }
