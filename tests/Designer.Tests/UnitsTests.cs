@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -45,6 +46,32 @@ namespace Designer.Tests
                     PointToUnitTypeConverterX.Mode = PointToUnitTypeConverterY.Mode = Ruler.Modes.Millimetres;
                     Thread.CurrentThread.CurrentCulture = culture;
                 }
+            }
+        }
+
+        /// <summary>
+        /// A new ruler starts in inches and draws its inch ticks and unit at once, as one switched to
+        /// inches later does.
+        /// </summary>
+        [Fact]
+        public void NewRuler_DrawsInInches()
+        {
+            System.Func<Ruler, int[]> draw = ruler =>
+            {
+                ruler.Size = new System.Drawing.Size(300, 40);
+                ruler.ShowUnits = true;
+                using (var bitmap = new System.Drawing.Bitmap(300, 40))
+                {
+                    ruler.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 300, 40));
+                    return Enumerable.Range(0, 300 * 40).Select(i => bitmap.GetPixel(i % 300, i / 300).ToArgb()).ToArray();
+                }
+            };
+            using (var fresh = new Ruler())
+            using (var switched = new Ruler { Mode = Ruler.Modes.Millimetres })
+            {
+                switched.Mode = Ruler.Modes.Inches;
+                Assert.Equal(Ruler.Modes.Inches, fresh.Mode);
+                Assert.Equal(draw(switched), draw(fresh));
             }
         }
 

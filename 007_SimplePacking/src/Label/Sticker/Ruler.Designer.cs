@@ -34,6 +34,12 @@ namespace SimplePacking.Label.Sticker
          Vertical = 2
       }
 
+      public Ruler()
+      {
+         // Step, spacing and unit follow the starting mode, as they follow each mode set later.
+         UpdateVariables();
+      }
+
       private bool m_showUnits;
 
       public bool ShowUnits
