@@ -144,7 +144,8 @@ namespace Designer.Tests
 
         /// <summary>
         /// A date is read in the day-first format it is shown in (not the culture's month-first
-        /// one); text that is no date reads as DateTime.MinValue.
+        /// one), by the cell and by the date editor; cleared text leaves the cell empty, and text
+        /// that is no date is a format error.
         /// </summary>
         [Fact]
         public void DateCell_ReadsTheFormatItShows()
@@ -157,7 +158,13 @@ namespace Designer.Tests
                 var cell = Cell(new DataGridViewDataTimeColumn(), made);
                 Assert.Equal("05.03.2024 14:07:00", cell.FormattedValue);
                 Assert.Equal(made, cell.ParseFormattedValue(cell.FormattedValue, cell.InheritedStyle, null, null));
-                Assert.Equal(DateTime.MinValue, cell.ParseFormattedValue("вчера", cell.InheritedStyle, null, null));
+                Assert.Equal(DBNull.Value, cell.ParseFormattedValue("", cell.InheritedStyle, null, null));
+                Assert.Throws<FormatException>(() => cell.ParseFormattedValue("вчера", cell.InheritedStyle, null, null));
+
+                var editor = new DateTimeCellEditor { EditingControlDataGridView = new DataGridView() };
+                editor.ApplyCellStyleToEditingControl(new DataGridViewCellStyle());
+                editor.EditingControlFormattedValue = "05.03.2024 14:07:00";
+                Assert.Equal(made, editor.Value);
             }
             finally
             {

@@ -52,11 +52,11 @@ namespace SimplePacking.DataBase
         }
         public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
         {
-            DateTime value;
-            // Text that fails to parse becomes DateTime.MinValue instead of raising a data error.
-            // It is read in the format it is shown in.
-            DateTime.TryParseExact((string)formattedValue, string.IsNullOrEmpty(cellStyle.Format) ? DateTimeCellEditor.DefaultFormat : cellStyle.Format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out value);
-            return value;
+            // Cleared text leaves the cell empty. Other text is read in the format it is shown in;
+            // text that is no date raises a FormatException, which the grid reports as a data error.
+            if (string.IsNullOrEmpty((string)formattedValue))
+                return cellStyle.DataSourceNullValue;
+            return DateTime.ParseExact((string)formattedValue, string.IsNullOrEmpty(cellStyle.Format) ? DateTimeCellEditor.DefaultFormat : cellStyle.Format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
         }
 
         protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter valueTypeConverter, System.ComponentModel.TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)

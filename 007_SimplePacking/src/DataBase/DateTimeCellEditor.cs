@@ -45,8 +45,9 @@ namespace SimplePacking.DataBase
                 else
                 {
                     DateTime d;
-                    // Text that does not parse is ignored and the previous date is kept.
-                    if (DateTime.TryParse((string) value, out d))
+                    // Text is read in CustomFormat, as the getter writes it; text that does not
+                    // parse is ignored and the previous date is kept.
+                    if (DateTime.TryParseExact((string) value, CustomFormat, null, System.Globalization.DateTimeStyles.None, out d))
                     {
                         Value = d;
                     }
