@@ -145,6 +145,9 @@ namespace SimplePacking.Label
             e.Graphics.Restore(gs);
             pen.Dispose();
             textBrush.Dispose();
+            brush.Dispose();
+            hoveredBrush.Dispose();
+            backgroundBrush.Dispose();
         }
 
         /// <summary>
