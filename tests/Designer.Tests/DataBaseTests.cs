@@ -107,6 +107,35 @@ namespace Designer.Tests
             }
         }
 
+        /// <summary>
+        /// A tara weight copied and pasted into a clicked (so already edited) cell is taken; undo
+        /// gives the old weight back.
+        /// </summary>
+        [Fact]
+        public void Paste_IntoAnEditedCell_TakesTheNumber()
+        {
+            var project = new Project();
+            project.Load(Ui.Sample);
+            var containers = project.DataSet.Tables[Project.ContaintersTableName];
+            containers.Rows.Add(null, "Ящик", "1", 0.25m);
+            containers.Rows.Add(null, "Коробка", "2", 0.5m);
+            using (new Ui())
+            using (var form = new DataBaseForm(project))
+            {
+                var grid = Open(form);
+                form.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripComboBox>().Single().SelectedItem = Project.ContaintersTableName;
+                grid.CurrentCell = grid["Weight", 0];
+                InAppBuffer.Instanse.Copy();
+                grid.CurrentCell = grid["Weight", 1];
+                grid.BeginEdit(true);
+                InAppBuffer.Instanse.Paste();
+                grid.EndEdit();
+                Assert.Equal(0.25m, containers.Rows[1]["Weight"]);
+                FluentMainForm.HistoryManager.Undo();
+                Assert.Equal(0.5m, containers.Rows[1]["Weight"]);
+            }
+        }
+
         [Fact]
         public void CreateDataGridViewColumn_TakesTheColumnForTheDataType()
         {

@@ -407,12 +407,13 @@ namespace SimplePacking.DataBase
                 val = dataObject.GetData(CurrentCell.ValueType);
             }
 
-            // While editing, the value goes through the editor so it is committed with the edit;
-            // otherwise a short edit is opened, set and committed so CellEndEdit reports the
-            // change.
+            // While editing, the editor is refreshed to show the value (editors take formatted
+            // text, not a date or a number), so it is committed with the edit; otherwise a short
+            // edit is opened, set and committed so CellEndEdit reports the change.
             if (IsCurrentCellInEditMode)
             {
-                ((IDataGridViewEditingControl)EditingControl).EditingControlFormattedValue = val;
+                CurrentCell.Value = val;
+                RefreshEdit();
             }
             else
             {
