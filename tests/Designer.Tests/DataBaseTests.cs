@@ -107,6 +107,35 @@ namespace Designer.Tests
             }
         }
 
+        /// <summary>
+        /// A tara weight copied and pasted into a clicked (so already edited) cell is taken; undo
+        /// gives the old weight back.
+        /// </summary>
+        [Fact]
+        public void Paste_IntoAnEditedCell_TakesTheNumber()
+        {
+            var project = new Project();
+            project.Load(Ui.Sample);
+            var containers = project.DataSet.Tables[Project.ContaintersTableName];
+            containers.Rows.Add(null, "Ящик", "1", 0.25m);
+            containers.Rows.Add(null, "Коробка", "2", 0.5m);
+            using (new Ui())
+            using (var form = new DataBaseForm(project))
+            {
+                var grid = Open(form);
+                form.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripComboBox>().Single().SelectedItem = Project.ContaintersTableName;
+                grid.CurrentCell = grid["Weight", 0];
+                InAppBuffer.Instanse.Copy();
+                grid.CurrentCell = grid["Weight", 1];
+                grid.BeginEdit(true);
+                InAppBuffer.Instanse.Paste();
+                grid.EndEdit();
+                Assert.Equal(0.25m, containers.Rows[1]["Weight"]);
+                FluentMainForm.HistoryManager.Undo();
+                Assert.Equal(0.5m, containers.Rows[1]["Weight"]);
+            }
+        }
+
         [Fact]
         public void CreateDataGridViewColumn_TakesTheColumnForTheDataType()
         {
@@ -144,7 +173,8 @@ namespace Designer.Tests
 
         /// <summary>
         /// A date is read in the day-first format it is shown in (not the culture's month-first
-        /// one); text that is no date reads as DateTime.MinValue.
+        /// one), by the cell and by the date editor; cleared text leaves the cell empty, and text
+        /// that is no date is a format error.
         /// </summary>
         [Fact]
         public void DateCell_ReadsTheFormatItShows()
@@ -157,7 +187,13 @@ namespace Designer.Tests
                 var cell = Cell(new DataGridViewDataTimeColumn(), made);
                 Assert.Equal("05.03.2024 14:07:00", cell.FormattedValue);
                 Assert.Equal(made, cell.ParseFormattedValue(cell.FormattedValue, cell.InheritedStyle, null, null));
-                Assert.Equal(DateTime.MinValue, cell.ParseFormattedValue("вчера", cell.InheritedStyle, null, null));
+                Assert.Equal(DBNull.Value, cell.ParseFormattedValue("", cell.InheritedStyle, null, null));
+                Assert.Throws<FormatException>(() => cell.ParseFormattedValue("вчера", cell.InheritedStyle, null, null));
+
+                var editor = new DateTimeCellEditor { EditingControlDataGridView = new DataGridView() };
+                editor.ApplyCellStyleToEditingControl(new DataGridViewCellStyle());
+                editor.EditingControlFormattedValue = "05.03.2024 14:07:00";
+                Assert.Equal(made, editor.Value);
             }
             finally
             {

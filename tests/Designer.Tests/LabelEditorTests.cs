@@ -146,5 +146,45 @@ namespace Designer.Tests
             Assert.Equal(12, fonts.MakeFont("Univers Underline", 12).Size);
             Assert.Equal(FontStyle.Underline, fonts.MakeFont("Univers Underline", 12).Style);
         }
+
+        /// <summary>
+        /// A font handed in as bytes (here DejaVu Sans renamed to a family the system lacks) is
+        /// drawn in that font, not in a substitute.
+        /// </summary>
+        [Fact]
+        public void MakeFont_TakesAFontHandedInAsBytes()
+        {
+            var data = File.ReadAllBytes("/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf");
+            foreach (var encoding in new System.Text.Encoding[] { System.Text.Encoding.ASCII, System.Text.Encoding.BigEndianUnicode })
+            {
+                byte[] from = encoding.GetBytes("DejaVu"), to = encoding.GetBytes("Zodiac");
+                for (var i = 0; i + from.Length <= data.Length; i++)
+                    if (from.Select((b, j) => data[i + j] == b).All(same => same))
+                        Array.Copy(to, 0, data, i, to.Length);
+            }
+            var fonts = new FontsService();
+            fonts.SetKnownFont("Zodiac Sans", data);
+            Assert.Equal("Zodiac Sans", fonts.MakeFont("Zodiac Sans", 10).FontFamily.Name);
+            Assert.Equal(FontStyle.Bold, fonts.MakeFont("Zodiac Sans Bold", 10).Style);
+        }
+
+        /// <summary>
+        /// A zoom typed into the scale box and taken with Enter sets that scale, with or without a
+        /// percent sign.
+        /// </summary>
+        [Fact]
+        public void ScaleBox_TakesTheTypedZoom()
+        {
+            using (var form = Program.CreateMainForm(Ui.Sample))
+            {
+                var box = Ui.Find<ComboBox>(form.LabelEditor, "comboBox_Scale");
+                foreach (var (text, scale) in new[] { ("200", 2f), ("75%%", 0.75f), ("120%", 1.2f) })
+                {
+                    box.Text = text;
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                    Assert.Equal(scale, form.LabelEditor.Sticker.ScaleVal);
+                }
+            }
+        }
     }
 }
