@@ -32,7 +32,7 @@ namespace BSScaleLib
             Log.Print("ScaleControl.ctor begin");
 
             // The first lookup enumerates the plugins. An id that matches no plugin leaves m_iscale
-            // null, and the emulator check below then throws.
+            // null, and the control then stays idle as for any other scale without its port.
             m_iscale = ScaleEnumerator.GetScaleById(scaleId);
 
             var portList = Intermec.Printer.Communication.SerialPort.GetPortNames();
@@ -41,7 +41,7 @@ namespace BSScaleLib
             // stream. Any other scale is left idle.
             if (actualPort == null)
             {
-                if (ScalePlugins.Emulator.Scale.EmulatorId != m_iscale.Id)
+                if (ScalePlugins.Emulator.Scale.EmulatorId != m_iscale?.Id)
                 {
                     return;
                 }
