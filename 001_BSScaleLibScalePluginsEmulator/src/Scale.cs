@@ -32,9 +32,10 @@ namespace BSScaleLib.ScalePlugins.Emulator {
         public WeightInfo GetWeightInfo() {
             var epoch = Environment.TickCount;
 
-            // Readings are cached for 500 ms of Environment.TickCount. The subtraction still gives
-            // the true gap when TickCount wraps past int.MaxValue.
-            if ( epoch - m_ticks < 500 )
+            // Readings are cached for 500 ms of Environment.TickCount; the first one is made at once,
+            // whatever the counter shows. The subtraction still gives the true gap when TickCount
+            // wraps past int.MaxValue.
+            if ( m_weightInfo != null && epoch - m_ticks < 500 )
                 return (WeightInfo)m_weightInfo?.Clone();
 
             m_ticks = epoch;
