@@ -117,7 +117,8 @@ namespace BSScaleLib.ScalePlugins.DBH
 
 
                 var weight = new WeightInfo();
-                // SO/SU/OL — стабильный,нестабильный или перегрузка.
+                // STA, the one character after SOH and STX: S — stable, U — unstable; O and L are
+                // taken as overload.
                 switch (result[2])
                 {
                     case 'L':
@@ -184,9 +185,8 @@ namespace BSScaleLib.ScalePlugins.DBH
                         {
                             m_weightInfo = null;
                         }
-                        // An unknown unit ends the thread itself, not just this cycle, and no new
-                        // reading appears until SetStream is called again.
-                        return;
+                        // An unknown unit skips only this cycle, like any other bad frame.
+                        continue;
                 }
 
                 lock (m_sync)
