@@ -134,7 +134,8 @@ namespace BSScaleLib.ScalePlugins.EDH
                         continue;
                 }
 
-                // Seven characters starting at index 8. As in BW, a sign makes the parse fail.
+                // Seven characters starting at index 8 hold the value without its sign. The sign is
+                // at index 7 and applied below.
                 var strWeight = result.Substring(8, 7).Replace(" ", string.Empty);
                 var nf = new NumberFormatInfo {NumberDecimalSeparator = "."};
 
@@ -147,6 +148,9 @@ namespace BSScaleLib.ScalePlugins.EDH
                     }
                     continue;
                 }
+                // For a '-' sign, 12.5 becomes -12.5.
+                if (result[7] == '-')
+                    dWeight *= -1;
                 weight.Weight = dWeight;
                 // g/kg/lb/oz — это единицы измерения
                 switch (result.Substring(14, 4).Trim())
