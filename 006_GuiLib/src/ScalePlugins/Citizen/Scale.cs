@@ -86,7 +86,7 @@ namespace BSScaleLib.ScalePlugins.Citizen
                 }
 
                 if ( str == null )
-                    return;
+                    break;
 
                 noResponseCounter = 0;
 
@@ -170,6 +170,12 @@ namespace BSScaleLib.ScalePlugins.Citizen
                 {
                     m_weightInfo = scaleInfo;
                 }
+            }
+
+            // Whatever ended the loop, the reading it left is no longer current.
+            lock ( m_sync )
+            {
+                m_weightInfo = null;
             }
         }
 

@@ -180,6 +180,12 @@ namespace BSScaleLib.ScalePlugins.EDH
                     m_weightInfo = weight;
                 }
             }
+
+            // Whatever ended the loop, the reading it left is no longer current.
+            lock (m_sync)
+            {
+                m_weightInfo = null;
+            }
         }
 
         public WeightInfo GetWeightInfo()
