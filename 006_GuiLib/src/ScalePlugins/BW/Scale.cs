@@ -221,6 +221,7 @@ namespace BSScaleLib.ScalePlugins.BW
                     if(m_thread.IsAlive)
                     {
                         m_thread.Abort();
+                        m_thread.Join();
                     }
                 }
                 catch (Exception ex)

@@ -216,6 +216,7 @@ namespace BSScaleLib.ScalePlugins.CI
                     if (m_thread.IsAlive)
                     {
                         m_thread.Abort();
+                        m_thread.Join();
                     }
                 }
                 catch (Exception ex)

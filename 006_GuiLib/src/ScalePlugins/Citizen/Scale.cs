@@ -210,7 +210,10 @@ namespace BSScaleLib.ScalePlugins.Citizen
                 try
                 {
                     if ( m_thread.IsAlive )
+                    {
                         m_thread.Abort();
+                        m_thread.Join();
+                    }
                 }
                 catch { }
             }

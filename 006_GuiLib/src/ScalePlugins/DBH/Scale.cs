@@ -225,6 +225,7 @@ namespace BSScaleLib.ScalePlugins.DBH
                     if (m_thread.IsAlive)
                     {
                         m_thread.Abort();
+                        m_thread.Join();
                     }
                 }
                 catch (Exception ex)
