@@ -86,7 +86,7 @@ namespace BSScaleLib.ScalePlugins.Citizen
                 }
 
                 if ( str == null )
-                    return;
+                    break;
 
                 noResponseCounter = 0;
 
@@ -171,6 +171,12 @@ namespace BSScaleLib.ScalePlugins.Citizen
                     m_weightInfo = scaleInfo;
                 }
             }
+
+            // Whatever ended the loop, the reading it left is no longer current.
+            lock ( m_sync )
+            {
+                m_weightInfo = null;
+            }
         }
 
         public string GetFriendlyName()
@@ -204,7 +210,10 @@ namespace BSScaleLib.ScalePlugins.Citizen
                 try
                 {
                     if ( m_thread.IsAlive )
+                    {
                         m_thread.Abort();
+                        m_thread.Join();
+                    }
                 }
                 catch { }
             }
