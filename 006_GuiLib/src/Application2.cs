@@ -323,11 +323,18 @@ namespace GuiLib
                 // control per serial port.
                 if (mS_scaleId == "b24f5945-4511-485a-b853-e722d38f1252")
                 {
-                    BSScaleLib.ScaleControl ctl = new BSScaleLib.ScaleControl(mS_scaleId, string.Empty);
+                    try
+                    {
+                        BSScaleLib.ScaleControl ctl = new BSScaleLib.ScaleControl(mS_scaleId, string.Empty);
 
-                    ctl.WeightChanged += OnScaleControl_WeightChanged;
+                        ctl.WeightChanged += OnScaleControl_WeightChanged;
 
-                    mS_scaleControls.Add(ctl);
+                        mS_scaleControls.Add(ctl);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Print(ex);
+                    }
                 }
                 else
                 {
@@ -444,8 +451,9 @@ namespace GuiLib
                 throw new InvalidOperationException("Start must be called before call Stop");
 
             // Exit is posted so the canvas leaves Run on its own thread. Joining then waits for
-            // ThreadProc to finish its cleanup.
-            PostAction(mS_canvas.Exit);
+            // ThreadProc to finish its cleanup. After Exit the canvas is already gone.
+            if (mS_canvas != null)
+                PostAction(mS_canvas.Exit);
             mS_thread.Join();
             mS_thread = null;
         }
@@ -696,6 +704,7 @@ namespace GuiLib
             if (mS_dialogs.Count > 0)
             {
                 mS_currentStackItem = mS_dialogs.Peek();
+                EventLoop = mS_currentStackItem.Loop;
                 mS_currentStackItem.Dialog.Visible = true;
             }
             else

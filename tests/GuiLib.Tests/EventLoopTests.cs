@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using BSScaleLib;
 using GuiLib;
 using Xunit;
 
 namespace GuiLib.Tests
 {
+    [Collection("GuiLib")]
     public class EventLoopTests
     {
         private class ScaleRecorder : IScaleListener
@@ -39,6 +42,42 @@ namespace GuiLib.Tests
             loop.Exec();
 
             Assert.Equal(new[] { "a", "b", "weight 2" }, log);
+        }
+
+        private static void Run(EventLoop loop, Action action)
+        {
+            loop.Push(null, new ActionEventArgs(action), EventLoop.EventType.Action);
+        }
+
+        [Fact]
+        public void ExitDialog_MakesTheLoopOfTheDialogBeneathCurrentAgain()
+        {
+            using (var lower = new MessageBox("lower", 0))
+            using (var upper = new MessageBox("upper", 0))
+            {
+                var run = Task.Run(() => Application2.Exec(lower));
+                Assert.True(SpinWait.SpinUntil(() => Application2.EventLoop != null && Application2.EventLoop == lower.EventLoop, 10000));
+                var lowerLoop = lower.EventLoop;
+                Run(lowerLoop, () => Application2.Exec(upper));
+                Assert.True(SpinWait.SpinUntil(() => Application2.EventLoop != null && Application2.EventLoop == upper.EventLoop, 10000));
+
+                Run(upper.EventLoop, Application2.ExitDialog);
+                Assert.True(SpinWait.SpinUntil(() => upper.EventLoop == null, 10000));
+                Assert.Same(lowerLoop, Application2.EventLoop);
+                Run(lowerLoop, Application2.ExitDialog);
+                Assert.True(run.Wait(10000));
+            }
+        }
+
+        [Fact]
+        public void Stop_AfterExitJoinsTheEndedApplicationThread()
+        {
+            Application2.Exit();
+            Assert.True(SpinWait.SpinUntil(() => Application2.Canvas == null, 10000));
+
+            Application2.Stop();
+            Application2.Start();
+            Assert.NotNull(Application2.Canvas);
         }
     }
 }
