@@ -5,8 +5,8 @@ namespace GuiLib
 {
     /// <summary>
     /// Modal number entry. Each key press builds a candidate text, and the candidate is kept only
-    /// if it parses and fits the decimal-place count and the min/max range. Result is CANCEL unless
-    /// Ok is pressed.
+    /// if it parses, fits the decimal-place count and can still reach the min/max range. Result is
+    /// CANCEL unless Ok is pressed on a value within that range.
     /// </summary>
     public class InputNumberForm : Form
     {
@@ -200,6 +200,14 @@ namespace GuiLib
 
         private void OnButtonOk_Click (object sender, System.EventArgs args)
         {
+            // Ok is taken only for a number within min and max; the text may be short of the
+            // minimum, a lone "-" or an out-of-range default until then.
+            decimal value;
+            if (!decimal.TryParse(m_text.Text, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, NumberFormatInfo, out value) ||
+                value < m_minValue || value > m_maxValue)
+            {
+                return;
+            }
             Result = OK;
             Application2.ExitForm();
         }
@@ -241,10 +249,12 @@ namespace GuiLib
             }
 
             decimal value;
-            // Every intermediate text has to lie within min and max. With min 10, typing "1"
-            // toward "15" is refused.
+            // An intermediate text is refused only once no further key can bring it into range:
+            // typing moves a positive number away from zero, so only above max is final, and a
+            // negative one only below min. With min 10, typing "1" toward "15" is kept; Ok checks
+            // the whole range.
             if (decimal.TryParse(newText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, NumberFormatInfo, out value) &&
-                m_minValue <= value && value <= m_maxValue)
+                (newText.StartsWith("-") ? m_minValue <= value : value <= m_maxValue))
             {
                 m_text.Text = newText;
             }

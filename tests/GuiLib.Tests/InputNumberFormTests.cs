@@ -58,5 +58,29 @@ namespace GuiLib.Tests
             Assert.Equal(InputNumberForm.OK, form.Result);
             Assert.Equal(-5.25m, form.Value);
         }
+
+        [Fact]
+        public void KeypadAndButtons_TypeTowardsAMinimumAndOkOnlyWithinRange()
+        {
+            var form = new InputNumberForm(0, 0, 10, 100);
+            var run = Task.Run(() => Application2.Exec(form));
+            SpinWait.SpinUntil(() => Application2.EventLoop != null && Application2.EventLoop == form.EventLoop, 10000);
+
+            Press(16);                                   // focus the button grid
+            for (var i = 0; i < 4; i++)
+                Press(Keys.Right);                       // 7, 8, 9, C
+            Press('\n');                                 // C takes the default "0" away
+            Press('1');                                  // below the minimum, on the way to 12
+            for (var i = 0; i < 3; i++)
+                Press(Keys.Down);                        // -, ., Ok
+            Press('\n');                                 // 1 is out of range: the form stays
+            Assert.False(run.IsCompleted);
+            Press('2');
+            Press('\n', wait: false);
+
+            Assert.True(run.Wait(10000));
+            Assert.Equal(InputNumberForm.OK, form.Result);
+            Assert.Equal(12m, form.Value);
+        }
     }
 }
