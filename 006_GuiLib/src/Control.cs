@@ -21,7 +21,7 @@ namespace GuiLib
         private Size m_size;
         private Control m_owner;
 
-        private readonly ObservableCollection<Control> m_children = new ObservableCollection<Control>();
+        private readonly ObservableCollection<Control> m_children = new ControlCollection();
         private bool m_visible;
         private string m_name;
 
@@ -201,16 +201,23 @@ namespace GuiLib
             }
         }
 
-        private void OnVisibleChangedInternal()
+        /// <summary>
+        /// The flags of all descendants are set first; OnVisibleChanged is then raised once, here,
+        /// and its base passes it on to each child.
+        /// </summary>
+        private void OnVisibleChangedInternal(bool raise)
         {
             Controls.ToList().ForEach(c =>
             {
                 // The flag is written directly rather than through the Visible setter, so children
                 // follow the parent even if they already held that value.
                 c.m_visible = Visible;
-                c.OnVisibleChangedInternal();
+                c.OnVisibleChangedInternal(false);
             });
-            OnVisibleChanged();
+            if (raise)
+            {
+                OnVisibleChanged();
+            }
         }
 
         public bool Visible
@@ -231,7 +238,7 @@ namespace GuiLib
                 }
 
                 m_visible = value;
-                Application2.InvokeAction(OnVisibleChangedInternal);
+                Application2.InvokeAction(() => OnVisibleChangedInternal(true));
             }
         }
 
@@ -273,7 +280,9 @@ namespace GuiLib
 
         private void OnChildrenCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            // Replace attaches the new child and detaches the old one. Clear removes the children
+            // one by one (ControlCollection), so each is detached.
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 e.NewItems.OfType<Control>().ToList().ForEach(c =>
                 {
@@ -283,7 +292,7 @@ namespace GuiLib
                     OnControlAdded(c);
                 });
             }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 e.OldItems.OfType<Control>().ToList().ForEach(c =>
                 {
@@ -296,6 +305,20 @@ namespace GuiLib
         public ObservableCollection<Control> Controls
         {
             get { return m_children; }
+        }
+
+        /// <summary>
+        /// Clear raises Remove for each child instead of a Reset that names none of them.
+        /// </summary>
+        private class ControlCollection : ObservableCollection<Control>
+        {
+            protected override void ClearItems()
+            {
+                while (Count > 0)
+                {
+                    RemoveAt(Count - 1);
+                }
+            }
         }
 
         protected virtual void OnControlAdded(Control control)
