@@ -138,7 +138,8 @@ namespace GuiLib {
 			if (m_currentFocused != null) {
 				int n = collection.IndexOf(m_currentFocused);
 
-				if (n == 0) {
+				// A focused control that is no longer in the list (-1) wraps to the last as well.
+				if (n <= 0) {
 					SelectControl(collection[collection.Count - 1]);
 				} else {
 					SelectControl(collection[n - 1]);

@@ -67,8 +67,9 @@ namespace GuiLib
             if (CurrentFocused != null)
             {
                 int index = focusables.IndexOf (CurrentFocused);
-                // Moving before the first child wraps around to the last.
-                if (index == 0)
+                // Moving before the first child wraps around to the last, and so does a focused
+                // child that was removed (-1).
+                if (index <= 0)
                 {
                     SelectControl (focusables[focusables.Count - 1]);
                 }
@@ -85,7 +86,7 @@ namespace GuiLib
 
         /// <summary>
         /// The previous child always gets OnLeaveFocus before the new one gets OnGotFocus. Passing
-        /// null clears focus. CurrentFocusedChanged is not raised here.
+        /// null clears focus. CurrentFocusedChanged is raised after every call.
         /// </summary>
         public void SelectControl (IFocusable focusable)
         {
@@ -99,6 +100,7 @@ namespace GuiLib
             {
                 CurrentFocused.OnGotFocus();
             }
+            OnCurrentFocusedChanged();
         }
 
         public virtual bool OnKeyDown (KeyEventArgs e)
