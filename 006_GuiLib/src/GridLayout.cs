@@ -72,11 +72,11 @@ namespace GuiLib
         {
             base.UpdateLayoutProtected();
 
-            // Cell size comes from the highest used column and row, not from ColumnCount and
-            // RowCount. Example: a 4x4 grid using only columns 0..1 gets cells half the width
-            // wide. With no controls added, Max throws InvalidOperationException.
-            int maxCol = m_layoutInfo.Select(x => x.Column).Max() + 1;
-            int maxRow = m_layoutInfo.Select(x => x.Row).Max() + 1;
+            // Cell size comes from the highest used column and row, spans included, not from
+            // ColumnCount and RowCount. Example: a 4x4 grid using only columns 0..1 gets cells half
+            // the width wide. With no controls added, Max throws InvalidOperationException.
+            int maxCol = m_layoutInfo.Select(x => x.Column + x.ColSpan).Max();
+            int maxRow = m_layoutInfo.Select(x => x.Row + x.RowSpan).Max();
 
             int cellWidth = Size.Width / maxCol;
             int cellHeight = Size.Height / maxRow;
@@ -121,17 +121,23 @@ namespace GuiLib
             IFocusable next = null;
             int currentCol = m_currentCol;
             int currentRow = m_currentRow;
-            // A move steps over the whole span of the focused control. From a 2-wide control at
-            // column 0, Right lands on column 2, not on column 1 inside the same control.
+            // A move steps over the whole span of the focused control, from its edge, while the
+            // current cell lies in it. From a 2-wide control at column 0, Right lands on column 2,
+            // not on column 1 inside the same control, and Left from one at column 2 on column 1.
             int spanX = 1;
             int spanY = 1;
+            int firstCol = m_currentCol;
+            int firstRow = m_currentRow;
             if (m_currentFocusable != null)
             {
-                ControlLayoutInfo info = m_layoutInfo.FirstOrDefault(x => x.Control == m_currentFocusable);
+                ControlLayoutInfo info = m_layoutInfo.FirstOrDefault(x => x.Control == m_currentFocusable &&
+                    (x.Column <= m_currentCol) && (m_currentCol <= x.Column + (x.ColSpan - 1)) && (x.Row <= m_currentRow) && (m_currentRow <= x.Row + (x.RowSpan - 1)));
                 if (info != null)
                 {
                     spanX = info.ColSpan;
                     spanY = info.RowSpan;
+                    firstCol = info.Column;
+                    firstRow = info.Row;
                 }
             }
             switch (e.KeyChar)
@@ -139,16 +145,16 @@ namespace GuiLib
                 case (int) Keys.Left:
                     // The current cell is overwritten even when no focusable control is found
                     // there, so later moves start from the clamped target cell.
-                    next = GetNextControl(m_currentCol - spanX, m_currentRow, out m_currentCol, out m_currentRow);
+                    next = GetNextControl(firstCol - 1, m_currentRow, out m_currentCol, out m_currentRow);
                     break;
                 case (int) Keys.Right:
-                    next = GetNextControl(m_currentCol + spanX, m_currentRow, out m_currentCol, out m_currentRow);
+                    next = GetNextControl(firstCol + spanX, m_currentRow, out m_currentCol, out m_currentRow);
                     break;
                 case (int) Keys.Up:
-                    next = GetNextControl(m_currentCol, m_currentRow - spanY, out m_currentCol, out m_currentRow);
+                    next = GetNextControl(m_currentCol, firstRow - 1, out m_currentCol, out m_currentRow);
                     break;
                 case (int) Keys.Down:
-                    next = GetNextControl(m_currentCol, m_currentRow + spanY, out m_currentCol, out m_currentRow);
+                    next = GetNextControl(m_currentCol, firstRow + spanY, out m_currentCol, out m_currentRow);
                     break;
                 default:
                     return false;
@@ -170,6 +176,7 @@ namespace GuiLib
 
                 next.OnGotFocus();
                 m_currentFocusable = next;
+                OnCurrentFocusedChanged();
             }
             // Arrow keys are always reported as handled, even when no control is found in the
             // target cell.
