@@ -308,12 +308,13 @@ namespace GuiLib
         }
 
         /// <summary>
-        /// Only Add and Remove are handled. Replace, Move and Reset do not add or remove child
-        /// controls or click handlers.
+        /// Add, Remove, Replace (both) and Reset (Clear) add or remove child controls and click
+        /// handlers; a removed item is hidden and stops being the current item. Move only changes
+        /// the order, which the next layout pass takes.
         /// </summary>
         private void OnItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 (from x in e.NewItems.OfType<ListViewItem>() select x).ToList().ForEach(x =>
                 {
@@ -322,10 +323,15 @@ namespace GuiLib
                 });
                 UpdateLayout();
             }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace ||
+                e.Action == NotifyCollectionChangedAction.Reset)
             {
-                (from x in e.OldItems.OfType<ListViewItem>() select x).ToList().ForEach(x =>
+                // Clear names no old items: every item control still among the children was one.
+                (from x in (e.OldItems ?? Controls.ToList()).OfType<ListViewItem>() select x).ToList().ForEach(x =>
                 {
+                    if (x == CurrentItem)
+                        CurrentItem = null;
+                    x.Visible = false;
                     Controls.Remove(x);
                     x.Click -= OnItemClick;
                 });
