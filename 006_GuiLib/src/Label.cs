@@ -146,8 +146,7 @@ namespace GuiLib
                 }
                 m_fontSize = value;
                 UpdateLayout();
-                // The change is reported under the name "FontHeight", not "FontSize".
-                OnPropertyChanged("FontHeight");
+                OnPropertyChanged("FontSize");
             }
         }
 

@@ -74,9 +74,9 @@ namespace GuiLib
 
             Controls.Add(vBoxLayout);
 
-            // The dialog takes the layout's preferred size, and the layout is offset by one
-            // margin.
-            Size = vBoxLayout.PreferredSize();
+            // The dialog takes the layout's preferred size and one margin on each side, as the
+            // layout is offset by one margin.
+            Size = new Size(vBoxLayout.Size.Width + Application2.Theme.Margin * 2, vBoxLayout.Size.Height + Application2.Theme.Margin * 2);
         }
 
         public override void OnLoaded()

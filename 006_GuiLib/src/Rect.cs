@@ -17,9 +17,9 @@ namespace GuiLib
         {
             get
             {
-                // Center adds half of Width and Height to X and Y, so it is only the midpoint when
-                // X and Y are 0.
-                return new Point(Width/2 + X, Height/2 + Y);
+                // Width and Height are the right and bottom edges, so the midpoint is half their
+                // sums with X and Y.
+                return new Point((X + Width)/2, (Y + Height)/2);
             }
         }
 

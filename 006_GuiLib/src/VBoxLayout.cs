@@ -42,9 +42,9 @@ namespace GuiLib
         {
             // Max throws on an empty sequence, so this needs at least one child.
             int width = Application2.Theme.Margin + Controls.Max(c => c.PreferredSize().Width) + Application2.Theme.Margin;
-            // Each child adds its height plus one margin, and one more margin is added on top.
-            // With margin 4 and heights 20 and 30, height is 4+24+34+4=66.
-            int height = Application2.Theme.Margin + Controls.Sum(c => c.PreferredSize().Height + Application2.Theme.Margin) + Application2.Theme.Margin;
+            // Each child adds its height plus one margin, and one more margin is added on top, as
+            // the layout pass places them. With margin 4 and heights 20 and 30, height is 4+24+34=62.
+            int height = Application2.Theme.Margin + Controls.Sum(c => c.PreferredSize().Height + Application2.Theme.Margin);
 
             return new Size(width, height);
         }
