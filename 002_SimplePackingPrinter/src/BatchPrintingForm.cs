@@ -286,14 +286,21 @@ namespace SimplePackingPrinter
             if (m_state == CurrentState.Printing)
             {
                 // A previous printing thread may still be running its current cycle after a pause;
-                // joining first keeps two threads from printing and registering at the same time.
-                m_printingThread?.Join();
+                // the new thread waits for it, which keeps two threads from printing and registering
+                // at the same time and leaves this thread free for the dialogs of that cycle. The
+                // remaining count is taken once the previous thread has counted its last label.
+                var previousThread = m_printingThread;
                 try
                 {
                     var parameters = MakePrintingThreadParameters();
                     // The parameters are built on the UI thread before the thread starts, because
                     // building them may show input dialogs.
-                    m_printingThread = new Thread(() => PrintingThread(parameters));
+                    m_printingThread = new Thread(() =>
+                    {
+                        previousThread?.Join();
+                        parameters.RequiredLabels = m_needToPrintLabels.Value;
+                        PrintingThread(parameters);
+                    });
                     m_printingThread.Start();
                     m_printingThread.Name = "Batch Printing";
                 }
@@ -351,8 +358,10 @@ namespace SimplePackingPrinter
         {
             // The loop checks the shared state before each cycle, so a pause or stop set by the UI
             // thread takes effect only after the current portion, box and pallet steps finish. A
-            // failure sets Stopped, which also ends the loop.
-            while (parameters.RequiredLabels > 0 && m_state == CurrentState.Printing)
+            // failure sets Stopped, which also ends the loop, and so does a newer printing thread
+            // started meanwhile (it goes on once this one ends).
+            while (parameters.RequiredLabels > 0 && m_state == CurrentState.Printing
+                   && m_printingThread == Thread.CurrentThread)
             {
                 try
                 {
@@ -464,15 +473,15 @@ namespace SimplePackingPrinter
                 throw;
             }
 
-            // This decrements the thread's own copy of the count. The form's m_needToPrintLabels
-            // is decremented separately on the UI thread below, so the two must stay in step.
+            // This decrements the thread's own copy of the count and the form's m_needToPrintLabels
+            // together, here, so a thread started next takes the count as it is now.
             parameters.RequiredLabels--;
+            m_needToPrintLabels = m_needToPrintLabels - 1;
             m_journal.AddRecord(JournalRecordStatus.Ok);
             m_stateSaver?.SaveState();
 
             EventLoop.InvokeAsync(() =>
             {
-                m_needToPrintLabels = m_needToPrintLabels - 1;
                 UpdateLabels();
             });
         }

@@ -123,5 +123,64 @@ namespace Printer.Tests
             }));
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void GroupMarking_ContinuedWhileACycleRunsAsksItsBoxAndPrintsOnlyTheLabelsLeft()
+        {
+            // each portion fills a box, whose closing is asked; the first portion's journal record holds its thread
+            var project = Package.Create(false);
+            project.DataSet.Tables["Products"].Columns.Add("SPPortionCountField", typeof(int));
+            project.DataSet.Tables["Products"].Columns.Add("SPBoxCountField", typeof(int));
+            foreach (DataRow row in project.DataSet.Tables["Products"].Rows)
+            {
+                row["SPPortionCountField"] = 1;
+                row["SPBoxCountField"] = 100;
+            }
+            Assert.True(Package.Install(Package.Save(project)).IsOk);
+            project = SimplePackingPrinter.Data.ProjectLoader.LoadProject((percent, text) => { });
+            project.SelectedProduct = project.DataSet.Tables["Products"].Rows[0];
+            var labels = Package.Printer();
+            var journal = new Journal(project);
+            var records = new System.Collections.Generic.List<string>();
+            var held = new ManualResetEvent(false);
+            var go = new ManualResetEvent(false);
+            typeof(Journal).GetEvent("RecordAdded", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetAddMethod(true).Invoke(journal, new object[] { (Action<string[]>)(r =>
+                {
+                    records.Add(r[1]);
+                    if (records.Count == 1)
+                    {
+                        held.Set();
+                        go.WaitOne();
+                    }
+                }) });
+
+            Host.Run(host =>
+            {
+                var type = typeof(Program).Assembly.GetType("SimplePackingPrinter.BatchPrintingForm");
+                var form = (Form)Activator.CreateInstance(type, project, journal, null);
+                foreach (var field in new[] { "m_requiredLabels", "m_needToPrintLabels" })
+                    type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, 2);
+                var run = System.Threading.Tasks.Task.Run(() => Application.ExecLoop(form));
+                Host.Shown(form);
+                var start = form.Controls.OfType<GuiLib.GridLayout>().Single().Controls.OfType<Button>().Last();
+                for (var i = 0; i < 5; i++)
+                    Ui.Press(Ui.Down);
+                Ui.Press(Ui.Enter);
+                Assert.True(held.WaitOne(10000));
+                Ui.Press(Ui.Enter);                       // pause
+                Ui.Press(Ui.Enter, wait: false);          // continue
+                go.Set();
+                LogGroupTests.Answer("Закрыть ящик?");
+                LogGroupTests.Answer("Закрыть ящик?");
+                Ui.Until(() => start.Text == "НАЧАТЬ ПЕЧАТЬ" ? start : null);
+                Assert.Equal(new[] { "Ok", "CreateBox", "Ok", "CreateBox" }, records);
+                Assert.Equal(4, Package.Labels(labels).Length);
+
+                Ui.Press(Ui.Back, wait: false);
+                LogGroupTests.Answer("Выйти в главное меню?");
+                Assert.True(run.Wait(10000));
+            });
+        }
     }
 }
