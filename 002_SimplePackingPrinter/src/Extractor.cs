@@ -154,6 +154,9 @@ namespace SimplePackingPrinter
                     // Fonts go to the shared fonts folder and everything else to the data folder,
                     // both passed through the path check.
                     string targetPath = GetEntryPath(entry.FileName.ToUpper().EndsWith(".TTF") ? "/home/user/fonts" : "/home/user/.sp", entry.FileName);
+                    // An entry in a subfolder needs that folder first; a folder entry is only the folder.
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
+                    if (entry.IsDirectory) continue;
                     using (FileStream fs = File.Create(targetPath))
                     {
                         entry.Extract(fs);

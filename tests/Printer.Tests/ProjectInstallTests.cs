@@ -20,6 +20,15 @@ namespace Printer.Tests
         }
 
         [Fact]
+        public void AnEntryInASubfolderIsInstalledInThatFolder()
+        {
+            var done = Package.Install(Package.Save(Package.Create(false), "images/logo.png"));
+
+            Assert.True(done.IsOk, done.Exception?.ToString());
+            Assert.Equal(new byte[] { 4 }, File.ReadAllBytes("/home/user/.sp/images/logo.png"));
+        }
+
+        [Fact]
         public void AnEntryOutsideTheDataFolderStopsTheInstall()
         {
             var done = Package.Install(Package.Save(Package.Create(false), "../outside.txt"));
