@@ -167,8 +167,8 @@ namespace SimplePackingPrinter
 			// EnableRaisingEvents is required for Exited to fire, and BeeperExited releases the
 			// process handle.
 			var beeper = new Process { EnableRaisingEvents = true, StartInfo = { FileName = "/usr/bin/beep" } };
-			beeper.Start();
 			beeper.Exited += BeeperExited;
+			beeper.Start();
 		}
 
 		private void BeeperExited(object sender, EventArgs e)
@@ -219,12 +219,17 @@ namespace SimplePackingPrinter
 			}
 
 			// The registration runs later on the event loop, not inside the weight processor's
-			// callback. The flag is cleared only after RegisterPortionCommand returns, including
-			// when that command aborts.
+			// callback. The flag is cleared once RegisterPortionCommand returns or throws.
 			EventLoop.QueueMessage(new CallEvent(() =>
 			{
-				RegisterPortionCommand(e.Weight?.Weight ?? 0.0m);
-				m_isPrintingDueWeightProcessor = false;
+				try
+				{
+					RegisterPortionCommand(e.Weight?.Weight ?? 0.0m);
+				}
+				finally
+				{
+					m_isPrintingDueWeightProcessor = false;
+				}
 			}), true);
 		}
 

@@ -85,5 +85,38 @@ namespace Printer.Tests
             Assert.Equal(new[] { "Portion", "Portion", "Box" }, records.Select(x => x[1]));
             Assert.Equal(new[] { "2.5", "4.0", "4.2" }, records.Select(x => x[5]));
         }
+
+        [Fact]
+        public void AStableWeightWhoseRegistrationFailedLeavesTheNextOnesPrinting()
+        {
+            var project = Package.Installed(operators: false);
+            var labels = Package.Printer();
+            Package.ChooseEmulator();
+            Settings.Instance.PrintByStable = true;
+            Settings.Instance.WeightProcessor = Settings.WeightProcessors.ZeroRequeired;
+            Settings.Instance.MinStableWeight = 1m;
+
+            Host.Run(host =>
+            {
+                var box = new BoxForm(project, new Journal(project), null);
+                var run = Task.Run(() => Application.ExecLoop(box));
+                Host.Shown(box);
+
+                // a product without its portion tara: the registration throws
+                project.SelectedProduct["IdContainerPortion"] = System.DBNull.Value;
+                Package.Weigh(0.2m);
+                Package.Weigh(2.5m);
+                Assert.Empty(Package.Labels(labels));
+
+                project.SelectedProduct["IdContainerPortion"] = 1;
+                Package.Weigh(0m);
+                Package.Weigh(1.5m);
+                Assert.Single(Package.Labels(labels));
+
+                Ui.Press(Ui.Back, wait: false);
+                Confirm();
+                Assert.True(run.Wait(10000));
+            });
+        }
     }
 }
