@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Common.Extensions;
@@ -39,6 +40,27 @@ namespace Printer.Tests
                 Assert.True(png.GetPixel(60, 20).GetBrightness() < 0.5);
                 Assert.True(png.GetPixel(60, 18).GetBrightness() > 0.5);
             }
+        }
+
+        [Fact]
+        public void TwoDimensionalCodesEncodeTheValueGivenForThePrint()
+        {
+            Package.Printer();
+            Directory.CreateDirectory("/home/user/.sp/cache"); // as loading a project makes it
+            Engine.Instance.ClearCashe();
+            System.Func<string, object, string[]> print = (formula, value) =>
+            {
+                var template = new LabelTemplate { Name = "codes" };
+                var qr = new BarcodeLabelItem { Formula = formula, Type = "QRCODE", WidthEnlargement = 4, X = 10, Y = 10 };
+                var dm = new BarcodeLabelItem { Formula = formula, Type = "DATAMATRIX", WidthEnlargement = 4, X = 200, Y = 10 };
+                template.Items.Add(qr);
+                template.Items.Add(dm);
+                Engine.Instance.Print(template, new System.Collections.Generic.Dictionary<LabelItem, object> { { qr, value }, { dm, value } }, 1);
+                return new[] { "qr_0.png", "dm_0.png" }.Select(x => System.Convert.ToBase64String(File.ReadAllBytes("/home/user/.sp/cache/" + x))).ToArray();
+            };
+
+            // the codes of a given value are those of a template that holds that value
+            Assert.Equal(print("'given'", "given"), print("'stored'", "given"));
         }
     }
 }

@@ -520,7 +520,7 @@ namespace SimplePackingPrinter.Print
                         switch ((dynamicImageLabelItem as BarcodeLabelItem).Type)
                         {
                             case @"QRCODE":
-                                var encoder1 = new QRCodeEncoder(Symbology.QRCode, dynamicImageLabelItem.Value, 2,
+                                var encoder1 = new QRCodeEncoder(Symbology.QRCode, labelValue, 2,
                                     QRCodeErrorLevel.Medium, 0, EncodingMode.Standard);
                                 // The counter is per print, so the first QR item is qr_0.png on
                                 // every print. The old image is uninstalled before the file is
@@ -533,7 +533,7 @@ namespace SimplePackingPrinter.Print
                                 (drawingBaseObject as Drawing.Image).FileName = file1;
                                 break;
                             case @"DATAMATRIX":
-                                var encoder2 = new DataMatrixEncoder(Symbology.DataMatrix, (dynamicImageLabelItem as DynamicLabelItem).Value, 
+                                var encoder2 = new DataMatrixEncoder(Symbology.DataMatrix, labelValue, 
                                     DataMatrixSize.Automatic, true, false, 0, EncodingMode.Standard);
                                 var file2 =
                                     Path.Combine(m_cacheDir, string.Format(@"dm_{0}.png", dmImageCounter++));
