@@ -64,8 +64,8 @@ namespace SimplePackingPrinter
 
             Update();
             // The tara form raises these flags through project events. So TaraUpdated is only true
-            // if a selection actually fired a change event.
-            TaraUpdated = form.PortionTaraChanged || form.BoxTaraChanged || form.ContainerTaraChanged;
+            // if a selection actually fired a change event, in this or an earlier visit.
+            TaraUpdated |= form.PortionTaraChanged || form.BoxTaraChanged || form.ContainerTaraChanged;
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace SimplePackingPrinter
         {
             var form = new CountersEditSelectionForm(m_project);
             Application.ExecLoop(form);
-            CountersUpdated = form.CountersUpdated;
+            CountersUpdated |= form.CountersUpdated;
             Update();
         }
 

@@ -31,11 +31,19 @@ namespace SimplePackingPrinter
             Caption = "ВЫБОР ТАРЫ";
 
             m_project = project;
-            // These handlers are never unsubscribed, so the project keeps this form alive and sets
-            // flags on every later change too.
+            // These handlers are removed when the form closes, so only changes made while it is
+            // open set the flags.
             m_project.SelectedPortionTaraChanged += Project_SelectedPortionTaraChanged;
             m_project.SelectedBoxTaraChanged += Project_SelectedBoxTaraChanged;
             m_project.SelectedContainerTaraChanged += Project_SelectedContainerTaraChanged;
+        }
+
+        protected override void OnClosed()
+        {
+            base.OnClosed();
+            m_project.SelectedPortionTaraChanged -= Project_SelectedPortionTaraChanged;
+            m_project.SelectedBoxTaraChanged -= Project_SelectedBoxTaraChanged;
+            m_project.SelectedContainerTaraChanged -= Project_SelectedContainerTaraChanged;
         }
 
         private void Project_SelectedPortionTaraChanged(object sender, EventArgs e)
