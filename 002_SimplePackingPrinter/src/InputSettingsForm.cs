@@ -51,7 +51,8 @@ namespace SimplePackingPrinter
 
         /// <summary>
         /// Returns the chosen device id, or null for the not-used entry; isSelected is false when
-        /// the pick equals the current one, so callers only save real changes.
+        /// the pick equals the current one or the list was cancelled, so callers only save real
+        /// changes.
         /// </summary>
         private string SelectDevice(string selectedDeviceId, string excludedDeviceId, string listViewFormHeader, out bool isSelected)
         {
@@ -71,9 +72,9 @@ namespace SimplePackingPrinter
 
             var newSelectedDevice = (DeviceListItem)ListViewForm.Show(this, listViewFormHeader, items.Cast<object>().ToList(), currentSelectedDevice);
 
-            // Comparing ids rather than items keeps a cancelled list (null result) and re-picking
-            // the same device from counting as a change.
-            if (Equals(currentSelectedDevice?.Device?.Id, newSelectedDevice?.Device?.Id))
+            // A cancelled list (null result) and re-picking the same device (compared by id) do
+            // not count as a change.
+            if (newSelectedDevice == null || Equals(currentSelectedDevice?.Device?.Id, newSelectedDevice.Device?.Id))
             {
                 isSelected = false;
                 return null;

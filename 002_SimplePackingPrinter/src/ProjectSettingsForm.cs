@@ -139,10 +139,15 @@ namespace SimplePackingPrinter
                 //Скачиваем файл
                 if (FTP.Download("/home/user/apps/.tmp", file.FullFileName))
                 {
-                    // The path is rewritten only on a successful download; otherwise the remote
-                    // name is passed on unchanged.
+                    // The path is rewritten only on a successful download; otherwise loading
+                    // stops with a message.
                     file.FullFileName = Path.Combine("/home/user/apps/.tmp", Path.GetFileName(file.FullFileName));
                     Logger.Trace($"Downloaded file from FTP: {file.FullFileName}");
+                }
+                else
+                {
+                    Dialog.ShowDialog(this, "Не удалось загрузить\r\nпроект с FTP");
+                    return;
                 }
             }
 
