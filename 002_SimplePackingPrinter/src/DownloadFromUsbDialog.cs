@@ -53,7 +53,7 @@ namespace SimplePackingPrinter
 		{
 			if (args.IsOk) {
 				DialogResult = OK;
-			} else {
+			} else if (DialogResult != CANCELED) {
 				DialogResult = ERROR;
 				ErrorMessage = args.Message;
 			}
@@ -79,9 +79,10 @@ namespace SimplePackingPrinter
 		
 		void OnCancelButtonClick (object sender, EventArgs args)
 		{
-			// Abort stops the extractor before the dialog closes; DialogResult is not set here.
+			// Abort stops the extractor; its Done then closes the dialog, which keeps the cancel as
+			// its result.
 			m_extractor.Abort ();
-			Application2.ExitForm();
+			DialogResult = CANCELED;
 		}
 	}
 }

@@ -62,8 +62,7 @@ namespace SimplePackingPrinter
 						mb = new MessageBox ("Данные успешно загружены", 0);
 						break;
 					case DownloadFromUsbDialog.CANCELED:
-						// A canceled load shows the same text as a successful one.
-						mb = new MessageBox ("Данные успешно загружены", 0);
+						mb = new MessageBox ("Загрузка данных отменена", 0);
 						break;
 					case DownloadFromUsbDialog.ERROR:
 						mb = new MessageBox (string.Format ("Ошибка при загрузке данных\r\n{0}", dialog.ErrorMessage), 0);
