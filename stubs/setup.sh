@@ -15,6 +15,10 @@ gcc -shared -fPIC -O2 -o /system/usr/lib/libidlprinter.so native/libidlprinter.c
 gcc -O2 -o /system/usr/bin/pwauth native/pwauth.c
 # the printer's accounts that the program switches between (TimeServer.cs)
 printf 'itadmin:pass\nuser:\n' > /system/etc/pwauth.users
+# the admin's password as the program reads it: the setting AdminPassword in its settings file
+f=/home/user/.sp_settings.xml
+[ -s "$f" ] || printf '<?xml version="1.0" encoding="utf-8"?>\n<Settings>\n</Settings>' > "$f"
+grep -q '<AdminPassword>' "$f" || sed -i 's|<Settings */>|<Settings></Settings>|; s|</Settings>|  <AdminPassword>pass</AdminPassword>\n</Settings>|' "$f"
 # a machine with a real beep keeps it
 [ -e /usr/bin/beep ] || gcc -O2 -o /usr/bin/beep native/beep.c
 ln -sf "$(readlink -f "$(gcc -print-file-name=libdl.so.2)")" /lib/libdl-2.10.1.so

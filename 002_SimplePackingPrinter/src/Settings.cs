@@ -342,8 +342,23 @@ namespace SimplePackingPrinter
 			}
 		}
 
+		/// <summary>
+		/// The password of the printer's admin account, which TimeServer switches to; it is kept in
+		/// the settings file only.
+		/// </summary>
+		public string AdminPassword
+		{
+			get { return this[AdminPasswordName]; }
+			set
+			{
+				this[AdminPasswordName] = value;
+				OnPropertyChanged(AdminPasswordName, value);
+			}
+		}
+
 		public const string PortName = "PortName";
 		public const string EnableBeeper = "EnableBeeper";
+		public const string AdminPasswordName = "AdminPassword";
 
 		public const string AskNumberOfCopiesName = "QueryCopyCount";
 		public const string FastBoxClosingName = "FastBoxClosing";

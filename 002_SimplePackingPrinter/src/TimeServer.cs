@@ -53,7 +53,8 @@ namespace SimplePackingPrinter
             using (new Security())
             using (var configuration = new Configuration())
             {
-                SetUser("itadmin", "pass");
+                // The admin's password comes from the settings file (AdminPassword).
+                SetUser("itadmin", Settings.Instance.AdminPassword);
                 try
                 {
                     if (configuration.GetParameter("System Settings,Manage Services,Time Server").Contains("Enable"))

@@ -68,8 +68,10 @@ namespace Printer.Tests
         [Fact]
         public void MakeSureTimeIsActual_RestartsAnEnabledTimeServerAsTheAdminAndReturnsToTheUser()
         {
-            OnPrinter("System Settings,Manage Services,Time Server = Enable\n", () =>
+            OnPrinter("System Settings,Manage Services,Time Server = Enable\n", () => SettingsTests.KeepSettings(() =>
             {
+                // the admin's password is the printer's (setup.sh), kept in the settings file
+                Settings.Instance.AdminPassword = "pass";
                 var before = File.GetLastWriteTimeUtc(Environment.GetEnvironmentVariable("INTERMEC_PRINTER_SETTINGS"));
                 System.Threading.Thread.Sleep(20);
                 TimeServer.MakeSureTimeIsActual();
@@ -80,7 +82,7 @@ namespace Printer.Tests
                 var user = new StringBuilder(100);
                 TimeServer.idlSecGetUser(user, 100);
                 Assert.Equal("user", user.ToString());
-            });
+            }));
         }
     }
 }
