@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
+using BusinessSolutions.Intermec.Gui;
+using BusinessSolutions.Intermec.Gui.Forms;
 using SimplePackingPrinter;
 using Xunit;
 
@@ -58,6 +62,42 @@ namespace Printer.Tests
                 Server(PrinterFolder() + "/test-own.spb", WebRequestMethods.Ftp.DeleteFile);
                 Server("SP/test-shared.spb", WebRequestMethods.Ftp.DeleteFile);
                 Server("test-escape.spb", WebRequestMethods.Ftp.DeleteFile);
+            }
+        }
+
+        [Fact]
+        public void AProjectListedButNotDownloaded_IsReportedAndTheScreenStays()
+        {
+            // a folder with a package's name is listed among the packages, but cannot be downloaded
+            Server("SP/test-folder.spb", WebRequestMethods.Ftp.MakeDirectory);
+            try
+            {
+                SettingsTests.KeepSettings(() => Host.Run(host =>
+                {
+                    Settings.Instance.IPAddress = "127.0.0.1";
+                    Settings.Instance.Port = 21;
+                    Settings.Instance.ProjectByFTP = true;
+                    var form = new ProjectSettingsForm();
+                    var run = Task.Run(() => Application.ExecLoop(form));
+                    Host.Shown(form);
+                    Ui.Press(Ui.Down);
+                    Ui.Press(Ui.Enter, wait: false);
+                    var projects = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
+                    Ui.Sync();
+                    var folder = projects.Items.Select(x => x.ToString()).ToList().IndexOf("test-folder");
+                    Assert.True(folder >= 0);
+                    for (var i = 0; i <= folder; i++)
+                        Ui.Press(Ui.Next);
+                    Ui.Press(Ui.Enter, wait: false);
+                    LogGroupTests.Answer("Не удалось загрузить проект с FTP");
+                    Host.Shown(form);
+                    Ui.Press(Ui.Back, wait: false);
+                    Assert.True(run.Wait(10000));
+                }));
+            }
+            finally
+            {
+                Server("SP/test-folder.spb", WebRequestMethods.Ftp.RemoveDirectory);
             }
         }
     }
