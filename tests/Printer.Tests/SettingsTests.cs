@@ -1,8 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using BusinessSolutions.Intermec.Gui;
 using BusinessSolutions.Intermec.Gui.Forms;
 using SimplePackingPrinter;
 using Xunit;
@@ -106,6 +108,38 @@ namespace Printer.Tests
                 Assert.Equal(new object[] { "127.0.0.1", 21 }, new object[] { read.IPAddress, read.Port });
                 File.Delete(Program.AutoLoadScriptFileName);
             });
+        }
+
+        [Fact]
+        public void CancellingTheScannerList_KeepsTheScannerAttached()
+        {
+            // a USB serial device as the USB host ports list it; a FIFO waits for data as the device does
+            const string port = "/dev/ttyACMz9";
+            Process.Start("mkfifo", port).WaitForExit();
+            try
+            {
+                KeepSettings(() =>
+                {
+                    Settings.Instance.ScannerId = port;
+                    Host.Run(host =>
+                    {
+                        var form = new InputSettingsForm();
+                        var run = Task.Run(() => Application.ExecLoop(form));
+                        Host.Shown(form);
+                        Ui.Press(Ui.Down);
+                        var devices = Open<ListViewForm>(Ui.Enter);
+                        Assert.Equal(port, devices.SelectedObject.ToString());
+                        Open<InputSettingsForm>(Ui.Back);
+                        Ui.Press(Ui.Back, wait: false);
+                        Assert.True(run.Wait(10000));
+                    });
+                    Assert.Equal(port, NextStart().ScannerId);
+                });
+            }
+            finally
+            {
+                File.Delete(port);
+            }
         }
 
         [Fact]
