@@ -18,6 +18,15 @@ namespace Printer.Tests
             Ui.Press(Ui.Enter, wait: false);
         }
 
+        /// <summary>The emulator scale, printing each stable weight above 1 kg after a stable one at or below it.</summary>
+        private static void PrintByStableWeight()
+        {
+            Package.ChooseEmulator();
+            Settings.Instance.PrintByStable = true;
+            Settings.Instance.WeightProcessor = Settings.WeightProcessors.ZeroRequeired;
+            Settings.Instance.MinStableWeight = 1m;
+        }
+
         [Fact]
         public void AnUnlicensedPrinterLoadsTheProjectInDemoMode()
         {
@@ -47,10 +56,7 @@ namespace Printer.Tests
         {
             var project = Package.Installed(operators: false);
             var labels = Package.Printer();
-            Package.ChooseEmulator();
-            Settings.Instance.PrintByStable = true;
-            Settings.Instance.WeightProcessor = Settings.WeightProcessors.ZeroRequeired;
-            Settings.Instance.MinStableWeight = 1m;
+            PrintByStableWeight();
             var file = Path.Combine(Path.GetTempPath(), "log.csv");
             File.Delete(file);
             var journal = new Journal(project);
@@ -91,10 +97,7 @@ namespace Printer.Tests
         {
             var project = Package.Installed(operators: false);
             var labels = Package.Printer();
-            Package.ChooseEmulator();
-            Settings.Instance.PrintByStable = true;
-            Settings.Instance.WeightProcessor = Settings.WeightProcessors.ZeroRequeired;
-            Settings.Instance.MinStableWeight = 1m;
+            PrintByStableWeight();
 
             Host.Run(host =>
             {
