@@ -68,37 +68,42 @@ namespace Printer.Tests
         [Fact]
         public void AProjectListedButNotDownloaded_IsReportedAndTheScreenStays()
         {
-            // a folder with a package's name is listed among the packages, but cannot be downloaded
-            Server("SP/test-folder.spb", WebRequestMethods.Ftp.MakeDirectory);
-            try
+            SettingsTests.KeepSettings(() =>
             {
-                SettingsTests.KeepSettings(() => Host.Run(host =>
+                Settings.Instance.IPAddress = "127.0.0.1";
+                Settings.Instance.Port = 21;
+                Settings.Instance.ProjectByFTP = true;
+                // SP and the printer's folder, made as the program makes them before each transfer
+                typeof(FTP).GetMethod("CheckDirectoriesStructure", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                // a folder with a package's name is listed among the packages, but cannot be downloaded
+                Server("SP/test-folder.spb", WebRequestMethods.Ftp.MakeDirectory);
+                try
                 {
-                    Settings.Instance.IPAddress = "127.0.0.1";
-                    Settings.Instance.Port = 21;
-                    Settings.Instance.ProjectByFTP = true;
-                    var form = new ProjectSettingsForm();
-                    var run = Task.Run(() => Application.ExecLoop(form));
-                    Host.Shown(form);
-                    Ui.Press(Ui.Down);
-                    Ui.Press(Ui.Enter, wait: false);
-                    var projects = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
-                    Ui.Sync();
-                    var folder = projects.Items.Select(x => x.ToString()).ToList().IndexOf("test-folder");
-                    Assert.True(folder >= 0);
-                    for (var i = 0; i <= folder; i++)
-                        Ui.Press(Ui.Next);
-                    Ui.Press(Ui.Enter, wait: false);
-                    LogGroupTests.Answer("Не удалось загрузить проект с FTP");
-                    Host.Shown(form);
-                    Ui.Press(Ui.Back, wait: false);
-                    Assert.True(run.Wait(10000));
-                }));
-            }
-            finally
-            {
-                Server("SP/test-folder.spb", WebRequestMethods.Ftp.RemoveDirectory);
-            }
+                    Host.Run(host =>
+                    {
+                        var form = new ProjectSettingsForm();
+                        var run = Task.Run(() => Application.ExecLoop(form));
+                        Host.Shown(form);
+                        Ui.Press(Ui.Down);
+                        Ui.Press(Ui.Enter, wait: false);
+                        var projects = Ui.Until(() => GuiLib.Application2.EventLoop?.Focusable as ListViewForm);
+                        Ui.Sync();
+                        var folder = projects.Items.Select(x => x.ToString()).ToList().IndexOf("test-folder");
+                        Assert.True(folder >= 0);
+                        for (var i = 0; i <= folder; i++)
+                            Ui.Press(Ui.Next);
+                        Ui.Press(Ui.Enter, wait: false);
+                        LogGroupTests.Answer("Не удалось загрузить проект с FTP");
+                        Host.Shown(form);
+                        Ui.Press(Ui.Back, wait: false);
+                        Assert.True(run.Wait(10000));
+                    });
+                }
+                finally
+                {
+                    Server("SP/test-folder.spb", WebRequestMethods.Ftp.RemoveDirectory);
+                }
+            });
         }
     }
 }
