@@ -21,7 +21,7 @@ namespace Designer.Tests
     /// </summary>
     internal sealed class Ui : IDisposable
     {
-        public static readonly string Sample = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../007_SimplePacking/samples/project.xml"));
+        public static readonly string Sample = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../SimplePacking/samples/project.xml"));
 
         private readonly System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer { Interval = 50 };
         private readonly HashSet<Form> m_seen = new HashSet<Form>();
