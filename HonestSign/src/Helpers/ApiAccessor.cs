@@ -57,7 +57,7 @@ namespace HonestSign.Helpers
             using (var stream = new MemoryStream(rawResp.RawData))
             using (var textReader = new StreamReader(stream, Encoding.UTF8))
             {                
-                var response = (JToken)await JToken.LoadAsync(new JsonTextReader(textReader));
+                var response = await JToken.LoadAsync(new JsonTextReader(textReader));
 
                 return new ApiResponse() { ResponceObject = response };
             }
@@ -233,13 +233,12 @@ namespace HonestSign.Helpers
                     int totalReaded = 0;
                     while (totalReaded != resp2.Length)
                     {
-                        var totalReaded1 = totalReaded;
                         var reaeded = await stream.ReadAsync(resp2, totalReaded, resp2.Length - totalReaded);
                         if (reaeded <= 0)
                         {
                             break;
                         }
-                        totalReaded = totalReaded1 + reaeded;
+                        totalReaded += reaeded;
                     }
 
                     return new ApiRawResponse() { RawData = resp2 };
