@@ -6,10 +6,6 @@ using System.Text.RegularExpressions;
 
 namespace Common.Utils
 {
-	using System.Collections.Generic;
-	using System.IO;
-	using System.Linq;
-
 	public class Utils
 	{
 		private static readonly Regex CodeRegex = new Regex(@"[2-9A-HJ-NP-Z]{5}-[2-9A-HJ-NP-Z]{5}-[2-9A-HJ-NP-Z]{5}-[2-9A-HJ-NP-Z]{5}-[2-9A-HJ-NP-Z]{5}");
@@ -53,14 +49,14 @@ namespace Common.Utils
 	
 		public static void AddFonts(string fontsDir, List<string> fontFiles)
 		{
-			var potGroupFontSizeimAcceptableFileExtensions = new List<string> { ".ttf", ".fon", ".ttc", ".otf" };
+			var acceptableFileExtensions = new List<string> { ".ttf", ".fon", ".ttc", ".otf" };
 
 			// Only the top directory is scanned; the extension match ignores case.
 			Directory.GetFiles(fontsDir).ToList().ForEach(x =>
 			{
 				var fileName = Path.GetFileName(x);
 				var fileExt = Path.GetExtension(fileName);
-				if (potGroupFontSizeimAcceptableFileExtensions.Contains(fileExt.ToLower()))
+				if (acceptableFileExtensions.Contains(fileExt.ToLower()))
 				{
 					fontFiles.Add(x);
 				}
