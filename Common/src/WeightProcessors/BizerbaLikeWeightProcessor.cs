@@ -27,7 +27,7 @@ namespace Common.WeightProcessors
 				return;
 			// A change smaller than the tolerance is dropped only while the held reading is
 			// stable, so an unstable reading is always replaced and the first reading is checked.
-			if (Weight != null && Math.Abs((decimal)(weightInfo.Weight - Weight.Weight)) < m_tolerance && Weight.StableState == StableState.Stable)
+			if (Weight != null && Math.Abs(weightInfo.Weight - Weight.Weight) < m_tolerance && Weight.StableState == StableState.Stable)
 				return;
 			Weight = weightInfo;
 			// Weight is updated before this check, so a later stable reading within tolerance of
