@@ -161,9 +161,9 @@ namespace Common {
 
             // This has to select the same counter sets as MakeRegistrationItem, or Cancel will not
             // restore every counter that was incremented.
-            int.TryParse(m_project.SelectedProduct["Id"].ToString(), out var temp);
+            int.TryParse(m_project.SelectedProduct["Id"].ToString(), out var prodId);
             try {
-                m_project.GetOrCreateCountersForProduct(temp)
+                m_project.GetOrCreateCountersForProduct(prodId)
                     .Concat(m_project.BoxCounters)
                     .Concat(m_project.ContainterCounters)
                     .Concat(m_project.OperatorCounters)
@@ -299,23 +299,23 @@ namespace Common {
         /// IdContainerPallet.
         /// </summary>
         private decimal GetPalletTara() {
-            var boxTara = m_project.SelectedContainerTara;
-            if (boxTara == null) {
-                var boxContainerId = m_project.SelectedProduct["IdContainerPallet"];
+            var palletTara = m_project.SelectedContainerTara;
+            if (palletTara == null) {
+                var palletContainerId = m_project.SelectedProduct["IdContainerPallet"];
 
-                if (boxContainerId == System.DBNull.Value) {
+                if (palletContainerId == System.DBNull.Value) {
                     return 0m;
                 }
 
-                boxTara = m_project.DataSet.Tables["Containers"].Rows.OfType<DataRow>()
-                    .FirstOrDefault(row => (int) row["Id"] == (int) boxContainerId);
+                palletTara = m_project.DataSet.Tables["Containers"].Rows.OfType<DataRow>()
+                    .FirstOrDefault(row => (int) row["Id"] == (int) palletContainerId);
             }
 
-            if (boxTara == null) {
+            if (palletTara == null) {
                 return 0.0m;
             }
             
-            return boxTara.Field<decimal>("Weight");
+            return palletTara.Field<decimal>("Weight");
         }
     }
 }
