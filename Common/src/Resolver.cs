@@ -193,7 +193,7 @@ namespace Common {
         /// not ArgumentException.
         /// </summary>
         public object ResolveCounter(string group, string counterName) {
-            System.Collections.Generic.IEnumerable<Counter> variables = null;
+            System.Collections.Generic.IEnumerable<Counter> counters = null;
             if (group == "Product") {
                 var selectedProduct = m_project.SelectedProduct;
                 if (selectedProduct == null) {
@@ -202,25 +202,25 @@ namespace Common {
 
                 int.TryParse(selectedProduct["Id"].ToString(), out var prodId);
                 
-                variables = m_project.GetOrCreateCountersForProduct(prodId);
+                counters = m_project.GetOrCreateCountersForProduct(prodId);
             }
             else if (group == "Box") {
-                variables = m_project.BoxCounters;
+                counters = m_project.BoxCounters;
             }
             else if (group == "Container") {
-                variables = m_project.ContainterCounters;
+                counters = m_project.ContainterCounters;
             }
             else if (group == "Operator") {
-                variables = m_project.OperatorCounters;
+                counters = m_project.OperatorCounters;
             }
             else if (group == "UserRequest") {
-                variables = m_project.UserCounters;
+                counters = m_project.UserCounters;
             }
             else {
                 throw new ArgumentException($"Неизвестный набор счетчиков \"{group}\"");
             }
 
-            var counter = variables.FirstOrDefault(v => v.Name == counterName);
+            var counter = counters.FirstOrDefault(v => v.Name == counterName);
             if (counter == null) {
                 throw new ArgumentException($"Счетчик \"{counterName}\" в наборе \"{@group}\" не найден");
             }
@@ -233,23 +233,23 @@ namespace Common {
         /// Zero or a negative number also gives the first code, because Skip treats it as zero.
         /// </summary>
         public string GetCode(int tableIdentifier, int number) {
-            var codes = m_project.DataSet.Tables["HonestSigns"];
-            var codes2 = codes.Rows.OfType<DataRow>().FirstOrDefault(row => (int) row["Id"] == tableIdentifier);
-            if (codes2 == null)
+            var honestSigns = m_project.DataSet.Tables["HonestSigns"];
+            var honestSign = honestSigns.Rows.OfType<DataRow>().FirstOrDefault(row => (int) row["Id"] == tableIdentifier);
+            if (honestSign == null)
             {
                 throw new ArgumentException($"Таблица с идентификатором {tableIdentifier} не найдена!");
             }
 
-            var codes3 = m_project.DataSet.Tables["HonestSignCodes"];
+            var honestSignCodes = m_project.DataSet.Tables["HonestSignCodes"];
             try {
                 // Equals compares the boxed value with a boxed int, so a column stored as another
                 // numeric type never matches.
-                return codes3.Rows.OfType<DataRow>().Where(row => row["HonestSignId"].Equals(tableIdentifier))
+                return honestSignCodes.Rows.OfType<DataRow>().Where(row => row["HonestSignId"].Equals(tableIdentifier))
                     .Skip(number - 1).First()["Code"].ToString();
             }
             catch (InvalidOperationException)
             {
-                var count = codes3.Rows.OfType<DataRow>().Where(row => row["HonestSignId"].Equals(tableIdentifier))
+                var count = honestSignCodes.Rows.OfType<DataRow>().Where(row => row["HonestSignId"].Equals(tableIdentifier))
                     .Count();
                 // The bracket shows count - 1, the highest 0-based index, not the number of codes.
                 throw new IndexOutOfRangeException("CRPTGET\r\nНомер за пределами!\r\n" + number + ":[" + (count - 1) + "]");
