@@ -107,20 +107,20 @@ namespace GuiLib {
 
 				lock (m_lockObj) {
 					items = new List<Item>(m_eventQueue.Count);
-					Item lastMouseMove = null;
+					Item lastScaleEvent = null;
 
 					while (m_eventQueue.Count > 0) {
 						Item item = m_eventQueue.Dequeue();
 						if (item.EventType == EventType.Scale) {
-							lastMouseMove = item;
+							lastScaleEvent = item;
 						} else {
 							items.Add(item);
 						}
 					}
 
 					// Only process last scale event.
-					if (lastMouseMove != null) {
-						items.Add(lastMouseMove);
+					if (lastScaleEvent != null) {
+						items.Add(lastScaleEvent);
 					}
 				}
 
