@@ -50,9 +50,9 @@ namespace BSScaleLib.ScalePlugins.Citizen
                         // request and not an earlier one.
                         m_source.DiscardBufferedData();
                     }
-                    catch ( Exception n )
+                    catch ( Exception ex )
                     {
-                        Log.Print( n );
+                        Log.Print( ex );
                         break;
                     }
 
