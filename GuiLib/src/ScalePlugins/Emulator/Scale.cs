@@ -45,9 +45,7 @@ namespace GuiLib.ScalePlugins.Emulator
 
             // Next(0,10) gives 0–9, and only 6–9 count as stable, so about 40% of readings are
             // stable.
-            var res = new WeightInfo(decimal.Round((decimal)(Math.Sin(a) * 10), 3), m_rnd.Next(0,10) > 5? StableState.Stable: StableState.Unstable);
-           
-            return res;
+            return new WeightInfo(decimal.Round((decimal)(Math.Sin(a) * 10), 3), m_rnd.Next(0,10) > 5? StableState.Stable: StableState.Unstable);
         }
 
         /// <summary>
