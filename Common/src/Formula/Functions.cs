@@ -98,7 +98,7 @@ namespace Common.Formula
 			Type functionNameAttribute = typeof (FunctionNameAttribute);
 			Type functionDescriptionAttribute = typeof (FunctionDescriptionAttribute);
 			Type functionExampleAttribute = typeof (FunctionExampleAttribute);
-			Type functionParametersCountAtribute = typeof (FunctionParametersCountAttrbute);
+			Type functionParametersCountAttribute = typeof (FunctionParametersCountAttribute);
 
 			// Only public static methods are scanned, so the private Throw helpers are never
 			// registered.
@@ -108,7 +108,7 @@ namespace Common.Formula
 				var fNameAttr = m.GetCustomAttributes(functionNameAttribute, false);
 				var fDescriptionAttr = m.GetCustomAttributes(functionDescriptionAttribute, false);
 				var fExampleAttrs = m.GetCustomAttributes(functionExampleAttribute, false);
-				var fParametersCountAttrs = m.GetCustomAttributes(functionParametersCountAtribute, false);
+				var fParametersCountAttrs = m.GetCustomAttributes(functionParametersCountAttribute, false);
 
 				if (fNameAttr.Length == 0)
 					continue;
@@ -117,7 +117,7 @@ namespace Common.Formula
 				if (fDescriptionAttr.Length > 0)
 					functionInfo.Description = ((FunctionDescriptionAttribute)fDescriptionAttr[0]).Description;
 				if (fParametersCountAttrs.Length > 0)
-					functionInfo.ParametersCount = ((FunctionParametersCountAttrbute)fParametersCountAttrs[0]).Count;
+					functionInfo.ParametersCount = ((FunctionParametersCountAttribute)fParametersCountAttrs[0]).Count;
 				// Order of examples follows what GetCustomAttributes returns, which is not
 				// guaranteed to match source order.
 				functionInfo.Examples = fExampleAttrs.Select(attr => (FunctionExampleAttribute)attr).Select(x => x.Example).ToArray();
@@ -145,7 +145,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Отформатировать выводимое значение")]
 		[FunctionExample("FORMAT(NOW(),\"ddMMyy\")")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionName("FORMAT")]
 		public static void Format(FunctionArgs args)
 		{
@@ -181,7 +181,7 @@ namespace Common.Formula
 
 		#region Даты
 
-		[FunctionParametersCountAttrbute(0)]
+		[FunctionParametersCount(0)]
 		[FunctionExample("NOW()")]
 		[FunctionDescription("Текущая дата")]
 		[FunctionName("NOW")]
@@ -192,7 +192,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Добавить дни к дате")]
 		[FunctionExample("ADDDAY(NOW(),1)")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionName("ADDDAY")]
 		public static void AddDay(FunctionArgs args)
 		{
@@ -223,7 +223,7 @@ namespace Common.Formula
 		}
 
 		[FunctionName("ADDMONTH")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionExample("ADDMONTH(NOW(),1)")]
 		[FunctionDescription("Добавить месяцы к дате")]
 		public static void AddMonth(FunctionArgs args)
@@ -254,7 +254,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Добавить года к дате")]
 		[FunctionExample("ADDYEAR(NOW(),1)")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionName("ADDYEAR")]
 		public static void AddYear(FunctionArgs args)
 		{
@@ -301,7 +301,7 @@ namespace Common.Formula
 		[FunctionName("VARIABLE")]
 		[FunctionDescription("Получить значение переменной")]
 		[FunctionExample("VARIABLE('ГРУППА','ИМЯ_ПЕРЕМЕННОЙ')")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		public static void GetVariable(FunctionArgs args)
 		{
 			object[] parameters = args.EvaluateParameters();
@@ -318,7 +318,7 @@ namespace Common.Formula
 		}
 
 		[FunctionExample("COUNTER('ГРУППА','ИМЯ_СЧЕТЧИКА')")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionDescription("Получить значение счетчика")]
 		[FunctionName("COUNTER")]
 		public static void GetCounter(FunctionArgs args)
@@ -342,7 +342,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Получить значение поля из базы данных")]
 		[FunctionName("FIELD")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionExample("FIELD('ИМЯ_ПОЛЯ','ТАБЛИЦА'), где ТАБЛИЦА одно из НОМЕНКЛАТУРА, ТИПЫ_НОМЕНКЛАТУРЫ, ТАРА, ОПЕРАТОРЫ")]
 		public static void GetField(FunctionArgs args)
 		{
@@ -366,7 +366,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Получить код маркировки из загруженной таблицы кодов")]
 		[FunctionName("CRPTGET")]
-		[FunctionParametersCountAttrbute(2)]
+		[FunctionParametersCount(2)]
 		[FunctionExample("CRPTGET(ИДЕНТИФИКАТОР_ТАБЛИЦЫ, НОМЕР_КОДА)")]
 		public static void GetCode(FunctionArgs args)
 		{
@@ -383,7 +383,7 @@ namespace Common.Formula
 
 		[FunctionDescription("Получить значение динамической переменной")]
 		[FunctionName("DVAR")]
-		[FunctionParametersCountAttrbute(1)]
+		[FunctionParametersCount(1)]
 		[FunctionExample("DVAR('ИМЯ_ПЕРЕМЕННОЙ')")]
 		public static void GetDynamicVariable(FunctionArgs args)
 		{

@@ -6,11 +6,11 @@ namespace Common.Formula
 	/// zero.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Method, Inherited = false, AllowMultiple = false)]
-	public class FunctionParametersCountAttrbute : Attribute
+	public class FunctionParametersCountAttribute : Attribute
 	{
 		private readonly int m_count;
 		
-		public FunctionParametersCountAttrbute(int count)
+		public FunctionParametersCountAttribute(int count)
 		{
 			m_count = count;
 		}
