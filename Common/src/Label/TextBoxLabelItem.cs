@@ -123,7 +123,7 @@ namespace Common.Label
         /// <summary>
         /// Default 0 lies inside the -100 to 100 range.
         /// </summary>
-        private int m_horizonalOffset;
+        private int m_horizontalOffset;
 
         /// <summary>
         /// горизонтальный сдвиг
@@ -134,19 +134,19 @@ namespace Common.Label
         {
             get
             {
-                return m_horizonalOffset;
+                return m_horizontalOffset;
             }
 
             set
             {
-                if (m_horizonalOffset == value)
+                if (m_horizontalOffset == value)
                 {
                     return;
                 }
 
                 Utils.Utils.CheckRange(value, Comparer<Int32>.Default, HorizontalOffsetRange);
-                var before = m_horizonalOffset;
-                m_horizonalOffset = value;
+                var before = m_horizontalOffset;
+                m_horizontalOffset = value;
                 OnPropertyChangedEx("HorizontalOffset", before, value);
                 OnPropertyChanged("HorizontalOffset");
             }
