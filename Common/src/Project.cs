@@ -153,7 +153,7 @@ namespace Common
             HasChanges = false;
         }
 
-        private void OnProperyChanged(string name)
+        private void OnPropertyChanged(string name)
         {
             if (PropertyChanged != null)
             {
@@ -449,7 +449,7 @@ namespace Common
             {
                 if (m_name == value) return;
                 m_name = value;
-                OnProperyChanged("Name");
+                OnPropertyChanged("Name");
                 HasChanges = true;
             }
         }
@@ -462,7 +462,7 @@ namespace Common
             {
                 if (m_fileName == value) return;
                 m_fileName = value;
-                OnProperyChanged("FileName");
+                OnPropertyChanged("FileName");
             }
         }
 
@@ -475,7 +475,7 @@ namespace Common
                 // The notification is raised only on an actual change of the flag.
                 if (m_hasChanges == value) return;
                 m_hasChanges = value;
-                OnProperyChanged("HasChanges");
+                OnPropertyChanged("HasChanges");
             }
         }
 
