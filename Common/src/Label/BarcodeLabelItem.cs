@@ -1022,13 +1022,13 @@ namespace Common.Label {
         protected override void OnSerialize(XElement element) {
             base.OnSerialize(element);
 
-            var b0 = new XElement("BarcodeAdvanced");
-            XmlSerializerHelper.SerializeProperties(m_barcodeAdvanced, b0);
-            element.Add(b0);
+            var barcodeAdvanced = new XElement("BarcodeAdvanced");
+            XmlSerializerHelper.SerializeProperties(m_barcodeAdvanced, barcodeAdvanced);
+            element.Add(barcodeAdvanced);
 
-            var b = new XElement("BarcodeText");
-            XmlSerializerHelper.SerializeProperties(m_text, b);
-            element.Add(b);
+            var barText = new XElement("BarcodeText");
+            XmlSerializerHelper.SerializeProperties(m_text, barText);
+            element.Add(barText);
         }
     }
 }
