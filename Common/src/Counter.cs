@@ -173,8 +173,8 @@ namespace Common
                 return;
             }
 
-            var kv = m_values[id];
-            m_value -= kv;
+            var amount = m_values[id];
+            m_value -= amount;
             m_values.Remove(id);
         }
 
