@@ -105,9 +105,9 @@ namespace Common
         NumberFormatInfo nfi = new NumberFormatInfo();
         nfi.NumberDecimalSeparator = ".";
 
-        decimal value2;
-        ok = decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, nfi, out value2);
-        return value2;
+        decimal decimalValue;
+        ok = decimal.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, nfi, out decimalValue);
+        return decimalValue;
       }
       else if (type == typeof(DateTime) || type == typeof(DateTime?))
       {
