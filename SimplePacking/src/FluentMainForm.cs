@@ -79,7 +79,7 @@ namespace SimplePacking
             Functions.SetVariableResolver(resolver);
             Functions.SetCRPTResolver(resolver);
             m_project = project;
-            m_labelEditor.AttactProject(project);
+            m_labelEditor.AttachProject(project);
             m_labelEditor.LabelTemplate = project.Labels.FirstOrDefault();
             HistoryManager.Clear();
             Text = "Simple Packing - " + (projectFileName ?? "новый проект");

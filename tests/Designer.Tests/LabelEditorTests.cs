@@ -127,7 +127,7 @@ namespace Designer.Tests
                 templates.ForEach(project.Labels.Add);
                 templates.ForEach(template => template.Width = template.Height = 0);
 
-                form.LabelEditor.AttactProject(project);
+                form.LabelEditor.AttachProject(project);
 
                 Assert.Equal(new[] { "100x50", "90x60", "58x40" }, templates.Select(t => t.StickerModel.WidthMM + "x" + t.StickerModel.HeightMM));
                 Assert.Equal(800, templates[0].Width);

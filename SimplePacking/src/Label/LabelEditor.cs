@@ -132,7 +132,7 @@ namespace SimplePacking.Label
             FluentMainForm.HistoryManager.Add(() => items.Add(labelItemRemovedEventArgs.LabelItem), () => items.Remove(labelItemRemovedEventArgs.LabelItem));
         }
 
-        public void AttactProject(Project project)
+        public void AttachProject(Project project)
         {
             // Handlers are detached from the previous project so it no longer drives this editor.
             if (m_project != null)
