@@ -141,7 +141,7 @@ namespace SimplePacking.Label
                 m_project.SelectedTaraChanged -= this.OnSelectedProductChanged;
                 m_project.SelectedOperatorChanged -= this.OnSelectedProductChanged;
                 m_project.ProjectSettings.PropertyChanged -= this.project_PropertyChanged;
-                m_project.Labels.CollectionChanged -= OnLabelsConnectionChanged;
+                m_project.Labels.CollectionChanged -= OnLabelsCollectionChanged;
             }
 
             // The template is cleared while the old project is still attached, so the editor is
@@ -158,7 +158,7 @@ namespace SimplePacking.Label
                 // The chosen tara and operator are shown on the label as well.
                 this.m_project.SelectedTaraChanged += this.OnSelectedProductChanged;
                 this.m_project.SelectedOperatorChanged += this.OnSelectedProductChanged;
-                this.m_project.Labels.CollectionChanged += OnLabelsConnectionChanged;
+                this.m_project.Labels.CollectionChanged += OnLabelsCollectionChanged;
                 repositoryItemSearchLookUp_LabelTemplates.DataSource = this.m_project.Labels;
                 repositoryItemSearchLookUp_LabelTemplates.PopulateViewColumns();
                 foreach (DevExpress.XtraGrid.Columns.GridColumn col in repositoryItemSearchLookUp_LabelTemplate_View.Columns.OfType<DevExpress.XtraGrid.Columns.GridColumn>())
@@ -205,7 +205,7 @@ namespace SimplePacking.Label
             }
         }
 
-        private void OnLabelsConnectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnLabelsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Removing the displayed template from the project clears the editor and the toolbar
             // selection. Other actions are ignored.
