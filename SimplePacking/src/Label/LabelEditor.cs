@@ -394,7 +394,7 @@ namespace SimplePacking.Label
                         break;
                 }
             }
-            var newControl = CreateAndAddView(labelItem);
+            var newControl = CreateView(labelItem);
             newControl.PropertyChanged += LabelEditor_PropertyChanged;
             this.sticker.Add(newControl);
         }
@@ -409,7 +409,7 @@ namespace SimplePacking.Label
         /// </summary>
         /// <param name="labelItem"></param>
         /// <returns></returns>
-        private BaseView CreateAndAddView(LabelItem labelItem)
+        private BaseView CreateView(LabelItem labelItem)
         {
             // Фигуры
             if (labelItem is RectangleLabelItem rectangle)
