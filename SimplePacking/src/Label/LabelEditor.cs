@@ -661,11 +661,11 @@ namespace SimplePacking.Label
 
         private void barButtonItem_AddText_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             TextBoxLabelItem newTextBoxLabelItem = new TextBoxLabelItem() { X = -100, Y = -100 };
             // Adding to Items raises Items_CollectionChanged, which creates and places the view.
             // The add handlers never touch the sticker directly.
-            labelItem.Items.Add(newTextBoxLabelItem);
+            labelTemplate.Items.Add(newTextBoxLabelItem);
         }
 
         private void barButtonItem_AddBarcode_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -674,18 +674,18 @@ namespace SimplePacking.Label
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    var labelItem = this.LabelTemplate;
+                    var labelTemplate = this.LabelTemplate;
                     var barcodeImageLabelItem = new BarcodeLabelItem() { Type = dialog.BarcodeType, X = -100, Y = -100 };
-                    labelItem.Items.Add(barcodeImageLabelItem);
+                    labelTemplate.Items.Add(barcodeImageLabelItem);
                 }
             }
         }
 
         private void barButtonItem_AddImage_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = this.LabelTemplate;
+            var labelTemplate = this.LabelTemplate;
             ImageLabelItem imageLabelItem = new ImageLabelItem() { X = -100, Y = -100 };
-            labelItem.Items.Add(imageLabelItem);
+            labelTemplate.Items.Add(imageLabelItem);
         }
 
         private void barButtonItem_AddSpecialSymbol_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -707,23 +707,23 @@ namespace SimplePacking.Label
 
         private void barButtonItem_AddLine_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             LineLabelItem newLineLabelItem = new LineLabelItem() { X = -100, Y = -100, X1 = -400, Y1 = -100 };
-            labelItem.Items.Add(newLineLabelItem);
+            labelTemplate.Items.Add(newLineLabelItem);
         }
 
         private void barButtonItem_AddRectangle_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             RectangleLabelItem newRectangleLabelItem = new RectangleLabelItem() { X = -100, Y = -100 };
-            labelItem.Items.Add(newRectangleLabelItem);
+            labelTemplate.Items.Add(newRectangleLabelItem);
         }
 
         private void barButtonItem_AddEllipse_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             EllipseLabelItem ellipseLabelItem = new EllipseLabelItem { X = -100, Y = -100 };
-            labelItem.Items.Add(ellipseLabelItem);
+            labelTemplate.Items.Add(ellipseLabelItem);
         }
 
         private void barEditItem_LabelTemplate_EditValueChanged(object sender, EventArgs e)
