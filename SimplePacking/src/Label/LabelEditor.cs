@@ -194,13 +194,12 @@ namespace SimplePacking.Label
                                 continue;
                             }
                         }
-                        item.StickerModel.SetLabelWidth((decimal)m_project.ProjectSettings.Width);
-                        item.StickerModel.SetLabelHeight((decimal)m_project.ProjectSettings.Height);
+                        item.StickerModel.SetLabelWidth(m_project.ProjectSettings.Width);
+                        item.StickerModel.SetLabelHeight(m_project.ProjectSettings.Height);
                     }
                 }
-                // The cast truncates fractional millimetres: 58.7 becomes 58.
-                this.sticker.WidthMM = (int)m_project.ProjectSettings.Width;
-                this.sticker.HeightMM = (int)m_project.ProjectSettings.Height;
+                this.sticker.WidthMM = m_project.ProjectSettings.Width;
+                this.sticker.HeightMM = m_project.ProjectSettings.Height;
                 this.propertyGrid.SelectedObject = this.sticker.StickerModel;
             }
         }
@@ -300,13 +299,12 @@ namespace SimplePacking.Label
         }
 
         /// <summary>
-        /// Any change to the project settings resets the sticker size from Width and Height,
-        /// truncated to whole millimetres.
+        /// Any change to the project settings resets the sticker size from Width and Height.
         /// </summary>
         private void project_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.sticker.WidthMM = (int)this.m_project.ProjectSettings.Width;
-            this.sticker.HeightMM = (int)this.m_project.ProjectSettings.Height;
+            this.sticker.WidthMM = this.m_project.ProjectSettings.Width;
+            this.sticker.HeightMM = this.m_project.ProjectSettings.Height;
         }
 
         /// <summary>
