@@ -317,9 +317,8 @@ namespace SimplePacking.Formula
 			// Setting Text raises TextChanged, which checks the new formula, and it also resets
 			// the caret. That is why the caret is placed again afterwards.
 			textBox_formula.Text = text;
-			int zero = placeholder.IndexOf('(');
 			// The caret goes just after '('. Inserting "SUM(,)" at 5 leaves it at 5 + 3 + 1 = 9.
-			selectionStart += zero + 1;
+			selectionStart += placeholder.IndexOf('(') + 1;
 			textBox_formula.SelectionStart = selectionStart;
 			textBox_formula.SelectionLength = 0;
 			textBox_formula.Focus();
@@ -339,9 +338,8 @@ namespace SimplePacking.Formula
 			string text = textBox_formula.Text;
 			text = text.Insert(selectionStart, placeholder);
 			textBox_formula.Text = text;
-			int length = placeholder.Length;
 			// The caret is left right after the inserted text.
-			selectionStart += length;
+			selectionStart += placeholder.Length;
 			textBox_formula.SelectionStart = selectionStart;
 			textBox_formula.SelectionLength = 0;
 			textBox_formula.Focus();
@@ -359,8 +357,7 @@ namespace SimplePacking.Formula
 			string text = textBox_formula.Text;
 			text = text.Insert(selectionStart, placeholder);
 			textBox_formula.Text = text;
-			int length = placeholder.Length;
-			selectionStart += length;
+			selectionStart += placeholder.Length;
 			textBox_formula.SelectionStart = selectionStart;
 			textBox_formula.SelectionLength = 0;
 			textBox_formula.Focus();
@@ -378,8 +375,7 @@ namespace SimplePacking.Formula
 			string text = textBox_formula.Text;
 			text = text.Insert(selectionStart, placeholder);
 			textBox_formula.Text = text;
-			int length = placeholder.Length;
-			selectionStart += length;
+			selectionStart += placeholder.Length;
 			textBox_formula.SelectionStart = selectionStart;
 			textBox_formula.SelectionLength = 0;
 			textBox_formula.Focus();
@@ -411,8 +407,7 @@ namespace SimplePacking.Formula
 			string text = textBox_formula.Text;
 			text = text.Insert(selectionStart, placeholder);
 			textBox_formula.Text = text;
-			int length = placeholder.Length;
-			selectionStart += length;
+			selectionStart += placeholder.Length;
 			textBox_formula.SelectionStart = selectionStart;
 			textBox_formula.SelectionLength = 0;
 			textBox_formula.Focus();
