@@ -67,7 +67,7 @@ namespace SimplePacking.DataBase
             }
             DateTime date = (DateTime)value;
             // Without a column format, 5 March 2024 14:07 shows as 05.03.2024 14:07:00.
-            return date.ToString(string.IsNullOrEmpty(cellStyle.Format) ? "dd.MM.yyyy HH:mm:ss" : cellStyle.Format);
+            return date.ToString(string.IsNullOrEmpty(cellStyle.Format) ? DateTimeCellEditor.DefaultFormat : cellStyle.Format);
         }
     }
 }
