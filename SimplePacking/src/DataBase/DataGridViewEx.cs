@@ -238,7 +238,7 @@ namespace SimplePacking.DataBase
         /// </summary>
         public static DataGridViewColumn CreateDataGridViewColumn(DataColumn dataColumn)
         {
-            DataGridViewColumn dataColumnTemplate; 
+            DataGridViewColumn newDataColumn; 
             
             if (dataColumn.DataType == typeof (decimal))
             {
@@ -247,18 +247,17 @@ namespace SimplePacking.DataBase
                 // not a number TryParse leaves 0, so values show with no decimals.
                 int.TryParse((string)dataColumn.ExtendedProperties["Precision"], out precision);
                 
-                dataColumnTemplate = new DataGridViewNumericColumn(precision);
+                newDataColumn = new DataGridViewNumericColumn(precision);
             }else if (dataColumn.DataType == typeof (DateTime))
             {
-                dataColumnTemplate = new DataGridViewDataTimeColumn();
+                newDataColumn = new DataGridViewDataTimeColumn();
             }
             else
             {
-                dataColumnTemplate = new DataGridViewTextBoxExColumn();
+                newDataColumn = new DataGridViewTextBoxExColumn();
             }
 
 
-            DataGridViewColumn newDataColumn = dataColumnTemplate;
             // Name, binding and header all take the column name, so lookups by DataPropertyName
             // find the table column.
             newDataColumn.Name = newDataColumn.DataPropertyName = newDataColumn.HeaderText = dataColumn.ColumnName;
