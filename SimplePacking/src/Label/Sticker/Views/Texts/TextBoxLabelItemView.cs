@@ -127,7 +127,7 @@ namespace SimplePacking.Label.Sticker.Views.Texts
       }
     }
 
-    public List<string> IQSplitter(string inputString, int maxLengthString)
+    public List<string> SplitIntoLines(string inputString, int maxLengthString)
     {
       List<string> lst = new List<string>();
       // Null or empty input yields one empty line.
