@@ -87,7 +87,7 @@ namespace SimplePacking.Label
         protected override void OnMouseMove(MouseEventArgs e)
         {
             var point = new PointF(e.Location.X, e.Location.Y);
-            var ohp   = m_hoveredPolygon;
+            var oldHoveredPolygon = m_hoveredPolygon;
             if (IsInPolygon(m_mmPolygon, point))
                 m_hoveredPolygon = m_mmPolygon;
             else if (IsInPolygon(m_inchPolygon, point))
@@ -95,7 +95,7 @@ namespace SimplePacking.Label
             else
                 m_hoveredPolygon = null;
 
-            if (ohp != m_hoveredPolygon)
+            if (oldHoveredPolygon != m_hoveredPolygon)
                 Invalidate();
 
             base.OnMouseMove(e);
