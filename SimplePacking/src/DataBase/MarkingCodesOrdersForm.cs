@@ -230,16 +230,16 @@ public class MarkingCodesOrdersForm : XtraForm
                 // Создание таблицы данных Честного знака
                 table = Helpers.CreateHonestSignTable (nan_project);
             }
-            DataRow row0 = table.NewRow ();
+            DataRow headerRow = table.NewRow ();
             // The order id fills both Name and SourceFilePath, since these codes come from an
             // order and not from a file.
-            row0 ["Name"] = order.OrderId;
-            row0 ["SourceFilePath"] = order.OrderId;
+            headerRow ["Name"] = order.OrderId;
+            headerRow ["SourceFilePath"] = order.OrderId;
             // The header records how many codes this download brought, so it matches the code rows
             // added below.
-            row0 ["Count"] = markingCodesFromOrderResponse.Codes.Count;
-            row0 ["LoadDateTime"] = DateTime.Now;
-            table.Rows.Add (row0);
+            headerRow ["Count"] = markingCodesFromOrderResponse.Codes.Count;
+            headerRow ["LoadDateTime"] = DateTime.Now;
+            table.Rows.Add (headerRow);
 
             // The codes table is checked only after HonestSigns is known to exist, because the
             // codes table is created together with its relation to HonestSigns.
@@ -249,26 +249,26 @@ public class MarkingCodesOrdersForm : XtraForm
                 // и связи между ними
                 Helpers.CreateHonestSignCodesTable (nan_project);
             }
-            DataTable table1 = nan_project.DataSet.Tables ["HonestSignCodes"];
+            DataTable codesTable = nan_project.DataSet.Tables ["HonestSignCodes"];
             markingCodesFromOrderResponse.Codes.ForEach (x =>
             {
-                DataRow row1 = table1.NewRow ();
+                DataRow codeRow = codesTable.NewRow ();
                 // The header row is added to HonestSigns before any code row is created, so the Id
                 // read here is the value that row holds in the table, and every code links back to
                 // it.
-                row1 ["HonestSignId"] = row0 ["Id"];
+                codeRow ["HonestSignId"] = headerRow ["Id"];
                 // The first character of every stored code is forced to '\x00e8': a code that
                 // already starts with it is stored as is, any other code gets it prepended. An
                 // empty code makes x[0] throw, and the catch below then marks the order Error.
                 if (x [0] != '\x00e8')
                 {
-                    row1 ["Code"] = '\x00e8' + x;
+                    codeRow ["Code"] = '\x00e8' + x;
                 }
                 else
                 {
-                    row1 ["Code"] = x;
+                    codeRow ["Code"] = x;
                 }
-                table1.Rows.Add (row1);
+                codesTable.Rows.Add (codeRow);
             });
 
             // Status and save happen only after all rows are added, so Received is set only when
