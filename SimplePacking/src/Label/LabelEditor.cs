@@ -132,7 +132,7 @@ namespace SimplePacking.Label
             FluentMainForm.HistoryManager.Add(() => items.Add(labelItemRemovedEventArgs.LabelItem), () => items.Remove(labelItemRemovedEventArgs.LabelItem));
         }
 
-        public void AttactProject(Project project)
+        public void AttachProject(Project project)
         {
             // Handlers are detached from the previous project so it no longer drives this editor.
             if (m_project != null)
@@ -141,7 +141,7 @@ namespace SimplePacking.Label
                 m_project.SelectedTaraChanged -= this.OnSelectedProductChanged;
                 m_project.SelectedOperatorChanged -= this.OnSelectedProductChanged;
                 m_project.ProjectSettings.PropertyChanged -= this.project_PropertyChanged;
-                m_project.Labels.CollectionChanged -= OnLabelsConnectionChanged;
+                m_project.Labels.CollectionChanged -= OnLabelsCollectionChanged;
             }
 
             // The template is cleared while the old project is still attached, so the editor is
@@ -158,7 +158,7 @@ namespace SimplePacking.Label
                 // The chosen tara and operator are shown on the label as well.
                 this.m_project.SelectedTaraChanged += this.OnSelectedProductChanged;
                 this.m_project.SelectedOperatorChanged += this.OnSelectedProductChanged;
-                this.m_project.Labels.CollectionChanged += OnLabelsConnectionChanged;
+                this.m_project.Labels.CollectionChanged += OnLabelsCollectionChanged;
                 repositoryItemSearchLookUp_LabelTemplates.DataSource = this.m_project.Labels;
                 repositoryItemSearchLookUp_LabelTemplates.PopulateViewColumns();
                 foreach (DevExpress.XtraGrid.Columns.GridColumn col in repositoryItemSearchLookUp_LabelTemplate_View.Columns.OfType<DevExpress.XtraGrid.Columns.GridColumn>())
@@ -194,18 +194,17 @@ namespace SimplePacking.Label
                                 continue;
                             }
                         }
-                        item.StickerModel.SetLabelWidth((decimal)m_project.ProjectSettings.Width);
-                        item.StickerModel.SetLabelHeight((decimal)m_project.ProjectSettings.Height);
+                        item.StickerModel.SetLabelWidth(m_project.ProjectSettings.Width);
+                        item.StickerModel.SetLabelHeight(m_project.ProjectSettings.Height);
                     }
                 }
-                // The cast truncates fractional millimetres: 58.7 becomes 58.
-                this.sticker.WidthMM = (int)m_project.ProjectSettings.Width;
-                this.sticker.HeightMM = (int)m_project.ProjectSettings.Height;
+                this.sticker.WidthMM = m_project.ProjectSettings.Width;
+                this.sticker.HeightMM = m_project.ProjectSettings.Height;
                 this.propertyGrid.SelectedObject = this.sticker.StickerModel;
             }
         }
 
-        private void OnLabelsConnectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void OnLabelsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Removing the displayed template from the project clears the editor and the toolbar
             // selection. Other actions are ignored.
@@ -300,13 +299,12 @@ namespace SimplePacking.Label
         }
 
         /// <summary>
-        /// Any change to the project settings resets the sticker size from Width and Height,
-        /// truncated to whole millimetres.
+        /// Any change to the project settings resets the sticker size from Width and Height.
         /// </summary>
         private void project_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.sticker.WidthMM = (int)this.m_project.ProjectSettings.Width;
-            this.sticker.HeightMM = (int)this.m_project.ProjectSettings.Height;
+            this.sticker.WidthMM = this.m_project.ProjectSettings.Width;
+            this.sticker.HeightMM = this.m_project.ProjectSettings.Height;
         }
 
         /// <summary>
@@ -394,7 +392,7 @@ namespace SimplePacking.Label
                         break;
                 }
             }
-            var newControl = CreateAndAddView(labelItem);
+            var newControl = CreateView(labelItem);
             newControl.PropertyChanged += LabelEditor_PropertyChanged;
             this.sticker.Add(newControl);
         }
@@ -409,7 +407,7 @@ namespace SimplePacking.Label
         /// </summary>
         /// <param name="labelItem"></param>
         /// <returns></returns>
-        private BaseView CreateAndAddView(LabelItem labelItem)
+        private BaseView CreateView(LabelItem labelItem)
         {
             // Фигуры
             if (labelItem is RectangleLabelItem rectangle)
@@ -661,11 +659,11 @@ namespace SimplePacking.Label
 
         private void barButtonItem_AddText_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             TextBoxLabelItem newTextBoxLabelItem = new TextBoxLabelItem() { X = -100, Y = -100 };
             // Adding to Items raises Items_CollectionChanged, which creates and places the view.
             // The add handlers never touch the sticker directly.
-            labelItem.Items.Add(newTextBoxLabelItem);
+            labelTemplate.Items.Add(newTextBoxLabelItem);
         }
 
         private void barButtonItem_AddBarcode_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -674,18 +672,18 @@ namespace SimplePacking.Label
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    var labelItem = this.LabelTemplate;
+                    var labelTemplate = this.LabelTemplate;
                     var barcodeImageLabelItem = new BarcodeLabelItem() { Type = dialog.BarcodeType, X = -100, Y = -100 };
-                    labelItem.Items.Add(barcodeImageLabelItem);
+                    labelTemplate.Items.Add(barcodeImageLabelItem);
                 }
             }
         }
 
         private void barButtonItem_AddImage_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = this.LabelTemplate;
+            var labelTemplate = this.LabelTemplate;
             ImageLabelItem imageLabelItem = new ImageLabelItem() { X = -100, Y = -100 };
-            labelItem.Items.Add(imageLabelItem);
+            labelTemplate.Items.Add(imageLabelItem);
         }
 
         private void barButtonItem_AddSpecialSymbol_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -707,23 +705,23 @@ namespace SimplePacking.Label
 
         private void barButtonItem_AddLine_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             LineLabelItem newLineLabelItem = new LineLabelItem() { X = -100, Y = -100, X1 = -400, Y1 = -100 };
-            labelItem.Items.Add(newLineLabelItem);
+            labelTemplate.Items.Add(newLineLabelItem);
         }
 
         private void barButtonItem_AddRectangle_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             RectangleLabelItem newRectangleLabelItem = new RectangleLabelItem() { X = -100, Y = -100 };
-            labelItem.Items.Add(newRectangleLabelItem);
+            labelTemplate.Items.Add(newRectangleLabelItem);
         }
 
         private void barButtonItem_AddEllipse_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            var labelItem = LabelTemplate;
+            var labelTemplate = LabelTemplate;
             EllipseLabelItem ellipseLabelItem = new EllipseLabelItem { X = -100, Y = -100 };
-            labelItem.Items.Add(ellipseLabelItem);
+            labelTemplate.Items.Add(ellipseLabelItem);
         }
 
         private void barEditItem_LabelTemplate_EditValueChanged(object sender, EventArgs e)
