@@ -139,21 +139,21 @@ namespace SimplePackingPrinter
 			Logger.Trace($"Keyboard event. Action {e.Action}, Value {e.BufferisedString}");
 			switch (e.Action)
 			{
-				case ExternakLeyboardBoxFormProcessorActions.Cancel:
+				case ExternalKeyboardBoxFormProcessorActions.Cancel:
 					CancelCommand(true);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.CloseBox:
+				case ExternalKeyboardBoxFormProcessorActions.CloseBox:
 					CloseBoxCommand(true);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.Print:
+				case ExternalKeyboardBoxFormProcessorActions.Print:
 					// Keypad print uses the processor's current weight, or 0 when it has none. The
 					// range check then decides whether 0 is allowed.
 					RegisterPortionCommand(m_weightProcessor.Weight?.Weight ?? 0.0m);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.ProductSelect:
+				case ExternalKeyboardBoxFormProcessorActions.ProductSelect:
 					ProcessInputCommand(e.BufferisedString);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.Repeat:
+				case ExternalKeyboardBoxFormProcessorActions.Repeat:
 					RepeatCommand();
 					return;
 				default:

@@ -30,7 +30,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
                     BSLogs.Logger.Trace("ExternalKeyboardBoxFormProcessor: cmd ProductSelect \"" + m_bufferedString + "\"");
                     if (CommandEvent != null)
                     {
-                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternakLeyboardBoxFormProcessorActions.ProductSelect, m_bufferedString));
+                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternalKeyboardBoxFormProcessorActions.ProductSelect, m_bufferedString));
                     }
                     m_bufferedString = String.Empty;
                     break;
@@ -41,7 +41,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
                     BSLogs.Logger.Trace("ExternalKeyboardBoxFormProcessor: cmd Repeat");
                     if (CommandEvent != null)
                     {
-                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternakLeyboardBoxFormProcessorActions.Repeat, null));
+                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternalKeyboardBoxFormProcessorActions.Repeat, null));
                     }
                     break;
 
@@ -49,7 +49,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
                     BSLogs.Logger.Trace("ExternalKeyboardBoxFormProcessor: cmd CloseBox");
                     if (CommandEvent != null)
                     {
-                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternakLeyboardBoxFormProcessorActions.CloseBox, null));
+                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternalKeyboardBoxFormProcessorActions.CloseBox, null));
                     }
                     break;
 
@@ -57,7 +57,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
                     BSLogs.Logger.Trace("ExternalKeyboardBoxFormProcessor: cmd Cancel");
                     if (CommandEvent != null)
                     {
-                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternakLeyboardBoxFormProcessorActions.Cancel, null));
+                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternalKeyboardBoxFormProcessorActions.Cancel, null));
                     }
                     break;
 
@@ -65,7 +65,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
                     BSLogs.Logger.Trace("ExternalKeyboardBoxFormProcessor: cmd Print");
                     if (CommandEvent != null)
                     {
-                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternakLeyboardBoxFormProcessorActions.Print, null));
+                        CommandEvent(this, new ExternalKeyboardBoxFormProcessorArgs(ExternalKeyboardBoxFormProcessorActions.Print, null));
                     }
                     break;
 

@@ -8,7 +8,7 @@ namespace Common.ExternalKeyboardBoxFormProcessors
     /// </summary>
     public class ExternalKeyboardBoxFormProcessorArgs : EventArgs
     {
-        public ExternakLeyboardBoxFormProcessorActions Action
+        public ExternalKeyboardBoxFormProcessorActions Action
         {
             get;
             private set;
@@ -21,10 +21,10 @@ namespace Common.ExternalKeyboardBoxFormProcessors
         }
 
         internal ExternalKeyboardBoxFormProcessorArgs(
-            ExternakLeyboardBoxFormProcessorActions action, string bufferisedSring)
+            ExternalKeyboardBoxFormProcessorActions action, string bufferisedString)
         {
             Action = action;
-            BufferisedString = bufferisedSring;
+            BufferisedString = bufferisedString;
         }
     }
 }

@@ -11,5 +11,5 @@ namespace Common.ExternalKeyboardBoxFormProcessors
     /// <summary>
     /// Commands the operator keypad box can ask for.
     /// </summary>
-    public enum ExternakLeyboardBoxFormProcessorActions { Print, Cancel, Repeat, CloseBox, ProductSelect }
+    public enum ExternalKeyboardBoxFormProcessorActions { Print, Cancel, Repeat, CloseBox, ProductSelect }
 }
