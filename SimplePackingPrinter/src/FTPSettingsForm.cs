@@ -10,11 +10,11 @@ namespace SimplePackingPrinter
 	/// </summary>
 	public class FTPSettingsForm : Form
 	{
-		private Button nan_ipAddressButton;
-		private Button nan_portButton;
-		private Button nan_projectByFTPButton;
-		private Button nan_reportByFTPButton;
-		private Button nan_logByFTPButton;
+		private Button m_ipAddressButton;
+		private Button m_portButton;
+		private Button m_projectByFTPButton;
+		private Button m_reportByFTPButton;
+		private Button m_logByFTPButton;
 
 		public FTPSettingsForm()
 		{
@@ -24,28 +24,28 @@ namespace SimplePackingPrinter
 
 		protected override void BuildLayout(FormLayoutBuilder builder)
 		{
-			nan_ipAddressButton = builder.AddButton(row: 1);
-			nan_ipAddressButton.Click += Nan_ipAddressButton_Click;
+			m_ipAddressButton = builder.AddButton(row: 1);
+			m_ipAddressButton.Click += OnIpAddressButton_Click;
 			UpdateIpAddressButton ();
 
-			nan_portButton = builder.AddButton(row: 2);
-			nan_portButton.Click += Nan_portButton_Click;
+			m_portButton = builder.AddButton(row: 2);
+			m_portButton.Click += OnPortButton_Click;
 			UpdatePortButton();
 
-			nan_projectByFTPButton = builder.AddButton(row: 3);
-			nan_projectByFTPButton.Click += Nan_projectByFTPButton_Click;
+			m_projectByFTPButton = builder.AddButton(row: 3);
+			m_projectByFTPButton.Click += OnProjectByFTPButton_Click;
 			UpdateProjectByFTPButton();
 
-			nan_reportByFTPButton = builder.AddButton(row: 4);
-			nan_reportByFTPButton.Click += Nan_reportByFTPButton_Click;
+			m_reportByFTPButton = builder.AddButton(row: 4);
+			m_reportByFTPButton.Click += OnReportByFTPButton_Click;
 			UpdateReportByFTPButton();
 
-			nan_logByFTPButton = builder.AddButton(row: 5);
-			nan_logByFTPButton.Click += Nan_logByFTPButton_Click;
+			m_logByFTPButton = builder.AddButton(row: 5);
+			m_logByFTPButton.Click += OnLogByFTPButton_Click;
 			UpdateLogByFTPButton();
 		}
 
-		private void Nan_portButton_Click(object sender, EventArgs e)
+		private void OnPortButton_Click(object sender, EventArgs e)
 		{
 			// The decimal is truncated to int with no range check, so any entered value is stored
 			// as the port.
@@ -56,15 +56,15 @@ namespace SimplePackingPrinter
 
 		private void UpdatePortButton()
 		{
-			nan_portButton.Text = Button.FormatButton("Порт:", Settings.Instance.Port.ToString());
+			m_portButton.Text = Button.FormatButton("Порт:", Settings.Instance.Port.ToString());
 		}
 
 		void UpdateLogByFTPButton()
 		{
-			nan_logByFTPButton.Text = Settings.Instance.LogByFTP ? "Лог на FTP" : "Лог на USB";
+			m_logByFTPButton.Text = Settings.Instance.LogByFTP ? "Лог на FTP" : "Лог на USB";
 		}
 
-		void Nan_logByFTPButton_Click(object sender, EventArgs e)
+		void OnLogByFTPButton_Click(object sender, EventArgs e)
 		{
 			Settings.Instance.LogByFTP = !Settings.Instance.LogByFTP;
 			UpdateLogByFTPButton();
@@ -72,10 +72,10 @@ namespace SimplePackingPrinter
 
 		void UpdateReportByFTPButton()
 		{
-			nan_reportByFTPButton.Text = Settings.Instance.ReportByFTP ? "Отчет на FTP" : "Отчет на USB";
+			m_reportByFTPButton.Text = Settings.Instance.ReportByFTP ? "Отчет на FTP" : "Отчет на USB";
 		}
 
-		void Nan_reportByFTPButton_Click(object sender, EventArgs e)
+		void OnReportByFTPButton_Click(object sender, EventArgs e)
 		{
 			Settings.Instance.ReportByFTP = !Settings.Instance.ReportByFTP;
 			UpdateReportByFTPButton();
@@ -83,10 +83,10 @@ namespace SimplePackingPrinter
 
 		void UpdateProjectByFTPButton()
 		{
-			nan_projectByFTPButton.Text = Settings.Instance.ProjectByFTP ? "Проекты на FTP" : "Проекты на USB";
+			m_projectByFTPButton.Text = Settings.Instance.ProjectByFTP ? "Проекты на FTP" : "Проекты на USB";
 		}
 
-		void Nan_projectByFTPButton_Click(object sender, EventArgs e)
+		void OnProjectByFTPButton_Click(object sender, EventArgs e)
 		{
 			Settings.Instance.ProjectByFTP = !Settings.Instance.ProjectByFTP;
 			UpdateProjectByFTPButton();
@@ -97,10 +97,10 @@ namespace SimplePackingPrinter
 			if (string.IsNullOrEmpty (Settings.Instance.IPAddress)) {
 				Settings.Instance.IPAddress = "127.0.0.1";
 			}
-			nan_ipAddressButton.Text = Button.FormatButton("IP:", Settings.Instance.IPAddress);
+			m_ipAddressButton.Text = Button.FormatButton("IP:", Settings.Instance.IPAddress);
 		}
 
-		void Nan_ipAddressButton_Click(object sender, EventArgs e)
+		void OnIpAddressButton_Click(object sender, EventArgs e)
 		{
 			var newIP = IPAddressInputForm.GetIPAddress(this, "ВВЕДИТЕ IP-АДРЕС", Settings.Instance.IPAddress);
 			Settings.Instance.IPAddress = newIP;
