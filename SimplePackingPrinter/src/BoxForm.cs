@@ -72,7 +72,7 @@ namespace SimplePackingPrinter
 			m_externalKeyboardBoxFormProcessor.CommandEvent += OnKeyEvent;
 
 			m_registrator = new Registrator(m_project);
-			Print.Engine.Instance.ClearCashe();
+			Print.Engine.Instance.ClearCache();
 
 			Guid scaleId;
 			try

@@ -21,7 +21,7 @@ namespace Printer.Tests
             template.Items.Add(new TextLabelItem { Formula = "'Вес'", X = 300, Y = 40, Alignment = LabelItem.AlignmentEnum.TopRight });
             template.Items.Add(new BarcodeLabelItem { Formula = "'1460000000001'", Type = "INT2OF5", X = 40, Y = 200 });
             // unlicensed, as the program runs it: barcodes print as "Демо"
-            Engine.Instance.ClearCashe();
+            Engine.Instance.ClearCache();
 
             Engine.Instance.Print(template, template.CalculateLabelItemValues(), 1);
 
@@ -47,7 +47,7 @@ namespace Printer.Tests
         {
             Package.Printer();
             Directory.CreateDirectory("/home/user/.sp/cache"); // as loading a project makes it
-            Engine.Instance.ClearCashe();
+            Engine.Instance.ClearCache();
             System.Func<string, object, string[]> print = (formula, value) =>
             {
                 var template = new LabelTemplate { Name = "codes" };

@@ -26,7 +26,7 @@ namespace SimplePackingPrinter.Print
         /// Cache keyed by template instance. Each entry holds the drawing and, per item, its
         /// drawing object and any PNG rendered from it.
         /// </summary>
-        private readonly Dictionary<LabelTemplate, CacheItem> m_cashe = new Dictionary<LabelTemplate, CacheItem>();
+        private readonly Dictionary<LabelTemplate, CacheItem> m_cache = new Dictionary<LabelTemplate, CacheItem>();
 
         #region Nested types
 
@@ -141,8 +141,8 @@ namespace SimplePackingPrinter.Print
 
         public void Dispose()
         {
-            m_cashe.Values.OfType<IDisposable>().ToList().ForEach(x => { x.Dispose(); });
-            m_cashe.Clear();
+            m_cache.Values.OfType<IDisposable>().ToList().ForEach(x => { x.Dispose(); });
+            m_cache.Clear();
             m_printControl.Dispose();
         }
 
@@ -398,22 +398,22 @@ namespace SimplePackingPrinter.Print
 
         private void PrintInternal(LabelTemplate labelTemplate, IDictionary<LabelItem, object> labelItemValues, int repeats)
         {
-            CacheItem cashedItems;
+            CacheItem cachedItems;
             var imageIndex = 0;
             var qrImageCounter = 0;
             var dmImageCounter = 0;
 
-            if (!m_cashe.TryGetValue(labelTemplate, out cashedItems))
-                cashedItems = m_cashe[labelTemplate] = MakeCacheItem(labelTemplate);
+            if (!m_cache.TryGetValue(labelTemplate, out cachedItems))
+                cachedItems = m_cache[labelTemplate] = MakeCacheItem(labelTemplate);
 
             // Pass one fills image items from each item's own Value bytes. imageIndex counts every
             // cached item, so each one keeps a fixed file name, img_field_N.png, which later
             // prints overwrite.
             foreach (var dynamicImageLabelItem in labelTemplate.Items.OfType<DynamicLabelItemEx>())
             {
-                if (cashedItems.Items.ContainsKey(dynamicImageLabelItem))
+                if (cachedItems.Items.ContainsKey(dynamicImageLabelItem))
                 {
-                    var drawingBaseObject = cashedItems.Items[dynamicImageLabelItem].Item1;
+                    var drawingBaseObject = cachedItems.Items[dynamicImageLabelItem].Item1;
                     var value = labelItemValues[dynamicImageLabelItem];
                     if (drawingBaseObject is Drawing.Image)
                     {
@@ -445,9 +445,9 @@ namespace SimplePackingPrinter.Print
             // prints.
             foreach (var dynamicImageLabelItem in labelTemplate.Items.OfType<DynamicLabelItem>())
             {
-                if (cashedItems.Items.ContainsKey(dynamicImageLabelItem))
+                if (cachedItems.Items.ContainsKey(dynamicImageLabelItem))
                 {
-                    var drawingInfoTuple = cashedItems.Items[dynamicImageLabelItem];
+                    var drawingInfoTuple = cachedItems.Items[dynamicImageLabelItem];
                     var drawingBaseObject = drawingInfoTuple.Item1;
                     var labelValue = labelItemValues[dynamicImageLabelItem] as string;
                     if (drawingBaseObject is Drawing.Text)
@@ -459,7 +459,7 @@ namespace SimplePackingPrinter.Print
                         var textBox = drawingBaseObject as Drawing.TextBox;
                         // The text box itself is never printed. It is taken out of the drawing
                         // every time, and a PNG rendered from it is printed in its place.
-                        cashedItems.DrawingObj.RemoveObject(textBox);
+                        cachedItems.DrawingObj.RemoveObject(textBox);
                         // On the first print, a value of length 0 or 1 (or null) puts nothing
                         // where the box was. Once a PNG exists, any later value re-renders it when
                         // it differs.
@@ -471,7 +471,7 @@ namespace SimplePackingPrinter.Print
                                     textBox.GetHashCode(), labelTemplate.Name));
                                 textBox.Data = labelValue;
                                 drawingInfoTuple.Item2 = CacheTextBoxField(textBox, labelTemplate.Name, imageIndex);
-                                cashedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
                             }
                             else if (!textBox.Data.Equals(labelValue))
                             {
@@ -481,11 +481,11 @@ namespace SimplePackingPrinter.Print
                                         textBox.GetHashCode(), labelTemplate.Name));
                                 // The old image is removed and disposed before the new one is
                                 // added, so the drawing never holds two images for one box.
-                                cashedItems.DrawingObj.RemoveObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.RemoveObject(drawingInfoTuple.Item2);
                                 drawingInfoTuple.Item2.Dispose();
                                 textBox.Data = labelValue;
                                 drawingInfoTuple.Item2 = CacheTextBoxField(textBox, labelTemplate.Name, imageIndex);
-                                cashedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
                             }
                         }
                         // imageIndex counts every text box, empty ones too, so file names stay
@@ -551,10 +551,10 @@ namespace SimplePackingPrinter.Print
             }
             // Reprint keeps a reference to the cached drawing, not a copy. A later print of the
             // same template changes what RepeatLast prints.
-            m_lastPrinted = cashedItems.DrawingObj;
+            m_lastPrinted = cachedItems.DrawingObj;
 
             var t0 = DateTime.Now;
-            var printRes = m_printControl.PrintFeed(cashedItems.DrawingObj, repeats);
+            var printRes = m_printControl.PrintFeed(cachedItems.DrawingObj, repeats);
             var t1 = DateTime.Now;
             Logger.Trace(string.Format(@"PrintFeed took {0} ms", (t1 - t0).TotalMilliseconds));
             switch (printRes)
@@ -660,14 +660,14 @@ namespace SimplePackingPrinter.Print
         /// Clears and disposes every cached drawing and drops the reprint reference, so the next
         /// print rebuilds from the template using the current DemoMode.
         /// </summary>
-        public void ClearCashe()
+        public void ClearCache()
         {
-            m_cashe.Values.ToList().ForEach(x =>
+            m_cache.Values.ToList().ForEach(x =>
             {
                 x.DrawingObj.Clear();
                 x.DrawingObj.Dispose();
             });
-            m_cashe.Clear();
+            m_cache.Clear();
             m_lastPrinted = null;
         }
 
