@@ -443,13 +443,13 @@ namespace SimplePackingPrinter.Print
             // Pass two fills text, text boxes, barcodes and 2D codes. The objects were cached
             // inside the template's one drawing, so changing them here changes what that drawing
             // prints.
-            foreach (var dynamicImageLabelItem in labelTemplate.Items.OfType<DynamicLabelItem>())
+            foreach (var dynamicLabelItem in labelTemplate.Items.OfType<DynamicLabelItem>())
             {
-                if (cachedItems.Items.ContainsKey(dynamicImageLabelItem))
+                if (cachedItems.Items.ContainsKey(dynamicLabelItem))
                 {
-                    var drawingInfoTuple = cachedItems.Items[dynamicImageLabelItem];
+                    var drawingInfoTuple = cachedItems.Items[dynamicLabelItem];
                     var drawingBaseObject = drawingInfoTuple.Item1;
-                    var labelValue = labelItemValues[dynamicImageLabelItem] as string;
+                    var labelValue = labelItemValues[dynamicLabelItem] as string;
                     if (drawingBaseObject is Drawing.Text)
                     {
                         (drawingBaseObject as Drawing.Text).Data = labelValue;
@@ -515,36 +515,36 @@ namespace SimplePackingPrinter.Print
                             barcode.Data = labelValue;
                         }
                     }
-                    else if (dynamicImageLabelItem is BarcodeLabelItem)
+                    else if (dynamicLabelItem is BarcodeLabelItem)
                     {
-                        switch ((dynamicImageLabelItem as BarcodeLabelItem).Type)
+                        switch ((dynamicLabelItem as BarcodeLabelItem).Type)
                         {
                             case @"QRCODE":
-                                var encoder1 = new QRCodeEncoder(Symbology.QRCode, labelValue, 2,
+                                var qrEncoder = new QRCodeEncoder(Symbology.QRCode, labelValue, 2,
                                     QRCodeErrorLevel.Medium, 0, EncodingMode.Standard);
                                 // The counter is per print, so the first QR item is qr_0.png on
                                 // every print. The old image is uninstalled before the file is
                                 // overwritten and installed again.
-                                var file1 = Path.Combine(m_cacheDir, string.Format(@"qr_{0}.png", qrImageCounter++));
-                                LibImage.UninstallImage(file1);
-                                Render2DBarcode(dynamicImageLabelItem as BarcodeLabelItem, encoder1,
-                                    file1);
-                                LibImage.InstallImage(file1);
-                                (drawingBaseObject as Drawing.Image).FileName = file1;
+                                var qrFile = Path.Combine(m_cacheDir, string.Format(@"qr_{0}.png", qrImageCounter++));
+                                LibImage.UninstallImage(qrFile);
+                                Render2DBarcode(dynamicLabelItem as BarcodeLabelItem, qrEncoder,
+                                    qrFile);
+                                LibImage.InstallImage(qrFile);
+                                (drawingBaseObject as Drawing.Image).FileName = qrFile;
                                 break;
                             case @"DATAMATRIX":
-                                var encoder2 = new DataMatrixEncoder(Symbology.DataMatrix, labelValue, 
+                                var dataMatrixEncoder = new DataMatrixEncoder(Symbology.DataMatrix, labelValue, 
                                     DataMatrixSize.Automatic, true, false, 0, EncodingMode.Standard);
-                                var file2 =
+                                var dataMatrixFile =
                                     Path.Combine(m_cacheDir, string.Format(@"dm_{0}.png", dmImageCounter++));
-                                LibImage.UninstallImage(file2);
-                                Render2DBarcode(dynamicImageLabelItem as BarcodeLabelItem, encoder2, file2);
-                                LibImage.InstallImage(file2);
-                                (drawingBaseObject as Drawing.Image).FileName = file2;
+                                LibImage.UninstallImage(dataMatrixFile);
+                                Render2DBarcode(dynamicLabelItem as BarcodeLabelItem, dataMatrixEncoder, dataMatrixFile);
+                                LibImage.InstallImage(dataMatrixFile);
+                                (drawingBaseObject as Drawing.Image).FileName = dataMatrixFile;
                                 break;
                             default:
                                 throw new NotSupportedException(@"Don't know how to encode " +
-                                    (dynamicImageLabelItem as BarcodeLabelItem).Type);
+                                    (dynamicLabelItem as BarcodeLabelItem).Type);
                         }
                     }
                 }
