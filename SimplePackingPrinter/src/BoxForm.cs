@@ -511,7 +511,7 @@ namespace SimplePackingPrinter
 		/// "Максимальный вес". If either is absent, that side is not checked. A non-decimal result
 		/// is treated as a broken formula and blocks the portion. Both bounds are inclusive.
 		/// </summary>
-		private bool CheckForPoritionWeightInRange(decimal portionWeight)
+		private bool CheckForPortionWeightInRange(decimal portionWeight)
 		{
 			try
 			{
@@ -566,7 +566,7 @@ namespace SimplePackingPrinter
 		{
 			using (Logger.InScope($"{nameof(portionGrossWeight)}, {nameof(portionGrossWeight)} = {portionGrossWeight}"))
 			{
-				if (!CheckForPoritionWeightInRange(portionGrossWeight))
+				if (!CheckForPortionWeightInRange(portionGrossWeight))
 				{
 					Logger.Warning("the command was aborted because the weight doesn't fit in the range");
 					return;

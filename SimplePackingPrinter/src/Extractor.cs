@@ -80,7 +80,7 @@ namespace SimplePackingPrinter
         {
             try
             {
-                Unzipp();
+                Unzip();
 
                 if (Done != null) Done(this, new DoneEventArgs(true, null, String.Empty));
             }
@@ -108,7 +108,7 @@ namespace SimplePackingPrinter
         /// Wipes the whole data folder first, so the previous project, log, state and licence files
         /// are lost even if unpacking fails later.
         /// </summary>
-        private void Unzipp()
+        private void Unzip()
         {
             OnProgress("Распаковка данных...", 0);
 

@@ -30,11 +30,11 @@ namespace SimplePackingPrinter
 
 		public delegate int wsAutoInstallDelegate(string filePath);
 
-		public delegate int wsAutoUnInstalllDelegate(string filePath);
+		public delegate int wsAutoUnInstallDelegate(string filePath);
 
 		public static readonly imgInstallImageDelegate InstallImage;
 		public static readonly wsAutoInstallDelegate AutoInstall;
-		public static readonly wsAutoUnInstalllDelegate AutoUninstall;
+		public static readonly wsAutoUnInstallDelegate AutoUninstall;
 
 		static FontManager()
 		{
@@ -85,9 +85,9 @@ namespace SimplePackingPrinter
 				ptr = dlsym(handle, "wsAutoUnInstall");
 				if (ptr != IntPtr.Zero)
 				{
-					AutoUninstall = (wsAutoUnInstalllDelegate)
+					AutoUninstall = (wsAutoUnInstallDelegate)
 						Marshal.GetDelegateForFunctionPointer(
-							ptr, typeof(wsAutoUnInstalllDelegate));
+							ptr, typeof(wsAutoUnInstallDelegate));
 
 					Logger.Trace("wsAutoUnInstall initialized");
 				}

@@ -76,11 +76,11 @@ namespace SimplePackingPrinter
         /// Copies source into /media/&lt;device&gt;/data under its own file name; returns false if
         /// the operator declines to overwrite or any step throws.
         /// </summary>
-        private bool CopyFile(string source, string masSorageDevice)
+        private bool CopyFile(string source, string massStorageDevice)
         {
             try
             {
-                string destinationFolder = string.Format("/media/{0}/data", masSorageDevice);
+                string destinationFolder = string.Format("/media/{0}/data", massStorageDevice);
 
                 destinationFolder = System.IO.Path.Combine(destinationFolder, System.IO.Path.GetFileName(source));
                 if (File.Exists(destinationFolder))
@@ -114,15 +114,15 @@ namespace SimplePackingPrinter
             var regexp = new Regex(@"sd[a-zA-Z]+\d*");
             // Each /dev entry is reduced to its bare name, which is also the mount folder name
             // under /media.
-            string[] masStorageDevices = Directory.GetFiles("/dev").Select(x => x.Replace(@"/dev/", String.Empty)).Where(x => regexp.Match(x).Length == x.Length).ToArray();
-            if (masStorageDevices.Length == 0)
+            string[] massStorageDevices = Directory.GetFiles("/dev").Select(x => x.Replace(@"/dev/", String.Empty)).Where(x => regexp.Match(x).Length == x.Length).ToArray();
+            if (massStorageDevices.Length == 0)
             {
                 Dialog.ShowDialog(this,
                     "USB-Flash накопитель\r\nне подсоединен!", DialogButtons.Continue);
                 return;
             }
             List<FilelistViewItem> filelist = new List<FilelistViewItem>();
-            masStorageDevices.ToList().ForEach(x => filelist.Add(new FilelistViewItem { FullFileName = x }));
+            massStorageDevices.ToList().ForEach(x => filelist.Add(new FilelistViewItem { FullFileName = x }));
 
 
             var res =
@@ -201,15 +201,15 @@ namespace SimplePackingPrinter
 
             // Same device selection as for the journals.
             var regexp = new Regex(@"sd[a-zA-Z]+\d*");
-            string[] masStorageDevices = Directory.GetFiles("/dev").Select(x => x.Replace(@"/dev/", String.Empty)).Where(x => regexp.Match(x).Length == x.Length).ToArray();
-            if (masStorageDevices.Length == 0)
+            string[] massStorageDevices = Directory.GetFiles("/dev").Select(x => x.Replace(@"/dev/", String.Empty)).Where(x => regexp.Match(x).Length == x.Length).ToArray();
+            if (massStorageDevices.Length == 0)
             {
                 Dialog.ShowDialog(this,
                     "USB-Flash накопитель\r\nне подсоединен!", DialogButtons.Continue);
                 return;
             }
             List<FilelistViewItem> filelist = new List<FilelistViewItem>();
-            masStorageDevices.ToList().ForEach(x => filelist.Add(new FilelistViewItem { FullFileName = x }));
+            massStorageDevices.ToList().ForEach(x => filelist.Add(new FilelistViewItem { FullFileName = x }));
 
 
             var res =
