@@ -122,7 +122,7 @@ namespace SimplePackingPrinter
             long current;
             // Bytes already counted for the current entry; reset per entry, because each entry's
             // reported transferred count starts again from zero.
-            long m_last = 0;
+            long lastTransferred = 0;
             long total;
             using (var zip = new ZipFile(m_fileName, Encoding.UTF8))
             {
@@ -140,8 +140,8 @@ namespace SimplePackingPrinter
                 {
                     // Adds only the increase since the last report, so repeated or smaller counts
                     // never push the total backwards.
-                    current += Math.Max(e.BytesTransferred - m_last, 0);
-                    m_last = e.BytesTransferred;
+                    current += Math.Max(e.BytesTransferred - lastTransferred, 0);
+                    lastTransferred = e.BytesTransferred;
                     // Example: 30 of 120 bytes gives 25. An archive with total zero would throw a
                     // divide-by-zero here.
                     long percent = current * 100 / total;
@@ -150,7 +150,7 @@ namespace SimplePackingPrinter
 
                 foreach (ZipEntry entry in zip.Entries)
                 {
-                    m_last = 0;
+                    lastTransferred = 0;
                     // Fonts go to the shared fonts folder and everything else to the data folder,
                     // both passed through the path check.
                     string targetPath = GetEntryPath(entry.FileName.ToUpper().EndsWith(".TTF") ? "/home/user/fonts" : "/home/user/.sp", entry.FileName);

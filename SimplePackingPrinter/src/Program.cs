@@ -38,15 +38,15 @@ namespace SimplePackingPrinter
         private static void PortMonitorThread()
         {
             string[] currentHIDPorts = new string[0];
-            string[] exceptedSerialPorts = new string[0];
+            string[] currentSerialPorts = new string[0];
             while (!mS_monitorThreadExit.WaitOne(1000)) {
                 // Check serial ports for changes
                 string[] newSerialPorts = SerialPort.GetPortNames();
                 // Both lists start empty, so the first pass with no ports changes nothing and the
                 // scale port keeps its initial value.
-                if (!exceptedSerialPorts.SequenceEqual(newSerialPorts)) {
+                if (!currentSerialPorts.SequenceEqual(newSerialPorts)) {
                     Logger.Trace("Serial ports have changed");
-                    exceptedSerialPorts = newSerialPorts;
+                    currentSerialPorts = newSerialPorts;
                     // update COM port
                     ScaleWeightReceiver.ScalePort = newSerialPorts.Length == 0
                         ? null

@@ -18,10 +18,10 @@ namespace SimplePackingPrinter
         {
             if (evt is ScannerEvent)
             {
-                var scannered = evt as ScannerEvent;
+                var scannerEvent = evt as ScannerEvent;
 
                 var taraObj = Items.OfType<TaraListViewItem>()
-                    .FirstOrDefault(x => x.DataRow["Identifier"].Equals(scannered.Data));
+                    .FirstOrDefault(x => x.DataRow["Identifier"].Equals(scannerEvent.Data));
 
                 // Unlike operator selection, a matching scan only moves the selection and leaves
                 // the form open.
