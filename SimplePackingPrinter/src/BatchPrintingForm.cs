@@ -343,7 +343,7 @@ namespace SimplePackingPrinter
             {
                 LabelTemplate = labelTemplate,
                 LabelTemplateBox = labelTemplateBox,
-                labelTemplatePallet = labelTemplatePallet,
+                LabelTemplatePallet = labelTemplatePallet,
                 NumberOfCopies = m_currentNumberOfCopies,
                 RequiredLabels = m_needToPrintLabels.Value
             };
@@ -570,8 +570,8 @@ namespace SimplePackingPrinter
             var container = m_registrator.BeginClosePallet();
             try
             {
-                Print.Engine.Instance.Print(parameters.labelTemplatePallet,
-                    parameters.labelTemplatePallet.CalculateLabelItemValues(),
+                Print.Engine.Instance.Print(parameters.LabelTemplatePallet,
+                    parameters.LabelTemplatePallet.CalculateLabelItemValues(),
                     m_project.ProjectSettings.ContainerRepeats);
             }
             catch (Exception)

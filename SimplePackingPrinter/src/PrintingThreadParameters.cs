@@ -9,7 +9,7 @@ namespace SimplePackingPrinter
     {
         public LabelTemplate LabelTemplate { get; set; }
         public LabelTemplate LabelTemplateBox { get; set; }
-        public LabelTemplate labelTemplatePallet { get; set; }
+        public LabelTemplate LabelTemplatePallet { get; set; }
         public int NumberOfCopies { get; set; }
         public int RequiredLabels { get; set; }
     }
