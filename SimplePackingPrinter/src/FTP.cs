@@ -56,12 +56,12 @@ namespace SimplePackingPrinter
             UriBuilder ftpUri = new UriBuilder(Uri.UriSchemeFtp, Settings.Instance.IPAddress, Settings.Instance.Port);
             Logger.Trace (ftpUri.Uri.ToString ());
             string folderPath = Path.Combine(ftpUri.Uri.ToString(), folderName);
-            if (!GetTmpFileList(ftpUri.Uri.ToString()).Contains(folderName))
+            if (!GetFileList(ftpUri.Uri.ToString()).Contains(folderName))
                 FtpMakeDirectory(folderPath);
 
             string subdirPath = Path.Combine(folderPath, printerFolderName);
             // The trailing slash makes the server list the contents of SP rather than SP itself.
-            if (!GetTmpFileList(folderPath + "/").Contains(printerFolderName))
+            if (!GetFileList(folderPath + "/").Contains(printerFolderName))
                 FtpMakeDirectory(subdirPath);
 
             m_path = subdirPath;
@@ -243,7 +243,7 @@ namespace SimplePackingPrinter
             return FtpDirectoryExist(Path.Combine(path, dirName));
         }
 
-        static List<string> GetTmpFileList (string path)
+        static List<string> GetFileList (string path)
         {
             Logger.Trace ("Getting files from path " + path);
             List<string> fileList = new List<string>();
@@ -274,12 +274,12 @@ namespace SimplePackingPrinter
             {
                 UriBuilder ftpUri = new UriBuilder(Uri.UriSchemeFtp, Settings.Instance.IPAddress, Settings.Instance.Port);
                 m_path = Path.Combine(ftpUri.Uri.ToString(), folderName);
-                var files = GetTmpFileList(m_path + "/").Where(f => Path.GetExtension(f) == ".spb").ToList();
+                var files = GetFileList(m_path + "/").Where(f => Path.GetExtension(f) == ".spb").ToList();
                 if (!string.IsNullOrEmpty(printerFolderName) 
                     && FtpDirectoryExist(m_path, printerFolderName))
                 {
                     m_path = Path.Combine(m_path, printerFolderName);
-                    foreach(var file in GetTmpFileList(m_path + "/").Where(f => Path.GetExtension(f) == ".spb").ToList())
+                    foreach(var file in GetFileList(m_path + "/").Where(f => Path.GetExtension(f) == ".spb").ToList())
                     {
                         files.Add(m_subPrefix + file);
                     }
