@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace SimplePackingPrinter
 {
     /// <summary>
-    /// Wrapper for libimage.so library (Intermed Image Manager)
+    /// Wrapper for libimage.so library (Intermec Image Manager)
     /// </summary>
     internal static class LibImage
     {
