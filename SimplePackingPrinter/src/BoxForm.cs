@@ -553,7 +553,7 @@ namespace SimplePackingPrinter
 			// SPPrintCountField overrides PortionRepeats only when the column exists and holds a
 			// value of 0 or more. DBNull or -1 keeps the project default.
 			if (m_project.DataSet.Tables["Products"].Columns.Contains("SPPrintCountField") &&
-			    m_project.SelectedProduct["SPPrintCountField"] != (object)DBNull.Value &&
+			    m_project.SelectedProduct["SPPrintCountField"] != DBNull.Value &&
 			    (int)m_project.SelectedProduct["SPPrintCountField"] > -1)
 			{
 				repeats = (int)m_project.SelectedProduct["SPPrintCountField"];

@@ -165,7 +165,7 @@ namespace SimplePackingPrinter
                     {
                         Logger.Trace($"Installing font {entry.FileName}");
                         
-                        var res = (int)FontManager.AutoInstall(targetPath);
+                        var res = FontManager.AutoInstall(targetPath);
                         Logger.Trace($"Installing font result is {res}");
                     }
                 }

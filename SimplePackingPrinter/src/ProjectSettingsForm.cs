@@ -183,7 +183,7 @@ namespace SimplePackingPrinter
             Directory.CreateDirectory(fontsDir);
             foreach (var fontFile in Directory.GetFiles(fontsDir, "*.ttf"))
             {
-                var res = (int)FontManager.AutoUninstall(fontsDir);
+                var res = FontManager.AutoUninstall(fontsDir);
                 Logger.Info($"UNINSTALLING FONT {fontsDir} RES: {res}");
                 File.Delete(fontFile);
             }

@@ -88,7 +88,7 @@ namespace SimplePackingPrinter
 				bool result;
 				// A missing key is null and falls back to "False"; text that does not parse also
 				// gives false.
-				if (!Boolean.TryParse(((object)Instance["SaveCounters"]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance["SaveCounters"] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -104,7 +104,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[AskNumberOfCopiesName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[AskNumberOfCopiesName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -120,7 +120,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[FastBoxClosingName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[FastBoxClosingName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -136,7 +136,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[FastPalletClosingName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[FastPalletClosingName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -154,7 +154,7 @@ namespace SimplePackingPrinter
 				decimal result;
 				// Only a sign and decimal point are allowed, with no group separators or exponent.
 				// The setter writes with the same format info, so values read back unchanged.
-				if (!Decimal.TryParse(((object) Instance[MinStableWeightName]) as string ?? "0.0",
+				if (!Decimal.TryParse(Instance[MinStableWeightName] ?? "0.0",
 				                      NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint,
 				                      NumericInputForm.FormatInfo, out result)) result = 0.0m;
 				return result;
@@ -171,7 +171,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[PrintOnScannerName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[PrintOnScannerName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -187,7 +187,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[PrintByStableName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[PrintByStableName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -238,7 +238,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[AutoLoadName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[AutoLoadName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -264,7 +264,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[ProjectByFTPName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[ProjectByFTPName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -280,7 +280,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[ReportByFTPName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[ReportByFTPName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -296,7 +296,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[LogByFTPName]) as string ?? "False", out result)) result = false;
+				if (!Boolean.TryParse(Instance[LogByFTPName] ?? "False", out result)) result = false;
 
 				return result;
 			}
@@ -313,7 +313,7 @@ namespace SimplePackingPrinter
 			{
 				int result;
 				// Only a missing key gives 21; a stored value that does not parse gives 0.
-				if (!Int32.TryParse(((object) Instance[PortName]) as string ?? "21", out result)) result = 0;
+				if (!Int32.TryParse(Instance[PortName] ?? "21", out result)) result = 0;
 
 				return result;
 			}
@@ -331,7 +331,7 @@ namespace SimplePackingPrinter
 			get
 			{
 				bool result;
-				if (!Boolean.TryParse(((object) Instance[EnableBeeper]) as string ?? "false", out result)) result = false;
+				if (!Boolean.TryParse(Instance[EnableBeeper] ?? "false", out result)) result = false;
 
 				return result;
 			}
