@@ -20,7 +20,7 @@ namespace SimplePackingPrinter
 
         Button m_portionButton;
         Button m_boxButton;
-        Button m_containterButton;
+        Button m_containerButton;
 
         public bool PortionTaraChanged { get; private set; }
         public bool BoxTaraChanged { get; private set; }
@@ -89,14 +89,14 @@ namespace SimplePackingPrinter
                     m_project.SelectedBoxTara?["Name"].ToString() ?? "По умолчанию");
 
             }
-            else if (sender == m_containterButton)
+            else if (sender == m_containerButton)
             {
                 m_project.SelectedContainerTara = SelectTaraForm.GetUserSelectedTara(this,
                     "ТАРА ДЛЯ ПАЛЛЕТА",
                     m_project.DataSet.Tables["Containers"].AsEnumerable().ToList(),
                     m_project.SelectedContainerTara);
 
-                UpdateButton(m_containterButton,
+                UpdateButton(m_containerButton,
                     "ПАЛЛЕТ:",
                     m_project.SelectedContainerTara?["Name"].ToString() ?? "По умолчанию");
             }
@@ -136,10 +136,10 @@ namespace SimplePackingPrinter
 
                 if (m_project.ProjectSettings.ContainerEnabled)
                 {
-                    m_containterButton = builder.AddButton(3, 1, 1);
-                    m_containterButton.Click += OnButton_Click;
+                    m_containerButton = builder.AddButton(3, 1, 1);
+                    m_containerButton.Click += OnButton_Click;
 
-                    UpdateButton(m_containterButton,
+                    UpdateButton(m_containerButton,
                         "ПАЛЛЕТ:",
                         m_project.SelectedContainerTara?["Name"].ToString() ?? "По умолчанию");                    
                 }

@@ -15,7 +15,7 @@ namespace SimplePackingPrinter
 		{
 			Caption = "НАСТРОЙКИ. ОБЩИЕ";
 			m_printByStableButton = new Button ();
-			m_printByStableButton.Click +=OnPrinByStable_Click;
+			m_printByStableButton.Click +=OnPrintByStable_Click;
 			UpdatePrintByStableButton();
 			
 			m_minStableWeightButton = new Button();
@@ -45,7 +45,7 @@ namespace SimplePackingPrinter
 			UpdatePrintOnScannerButton();
 		}
 		
-		void OnPrinByStable_Click (object sender, EventArgs args)
+		void OnPrintByStable_Click (object sender, EventArgs args)
 		{
 			Settings.Instance.PrintByStable = !Settings.Instance.PrintByStable;
 			UpdatePrintByStableButton();

@@ -24,7 +24,7 @@ namespace SimplePackingPrinter
             Caption = "НАСТРОЙКИ. ВЕСЫ";
         }
 
-        private void OnPrinByStable_Click(object sender, EventArgs args)
+        private void OnPrintByStable_Click(object sender, EventArgs args)
         {
             Settings.Instance.PrintByStable = !Settings.Instance.PrintByStable;
             UpdatePrintByStableButton();
@@ -42,7 +42,7 @@ namespace SimplePackingPrinter
         protected override void BuildLayout(FormLayoutBuilder builder)
         {
             m_buttonStable = builder.AddButton(1, 1, 1);
-            m_buttonStable.Click += OnPrinByStable_Click;
+            m_buttonStable.Click += OnPrintByStable_Click;
             UpdatePrintByStableButton();
 
             Button buttonScale = builder.AddButton(2, 1, 1);
