@@ -33,7 +33,7 @@ namespace SimplePackingPrinter
 			entries.ToList ().ForEach (Log.Print);
 			var matches = from x in entries
 						  select x.Replace ("/dev/", string.Empty) into x
-						  where regexp.Match (x) is Match && (regexp.Match (x) as Match).Length == x.Length
+						  where regexp.Match (x) is Match && regexp.Match (x).Length == x.Length
 						  select x;
 			string [] devices = matches.ToArray ();
 			// With no partition node, the operator is told the USB stick is not connected and
