@@ -72,7 +72,7 @@ namespace SimplePackingPrinter
 			m_externalKeyboardBoxFormProcessor.CommandEvent += OnKeyEvent;
 
 			m_registrator = new Registrator(m_project);
-			Print.Engine.Instance.ClearCashe();
+			Print.Engine.Instance.ClearCache();
 
 			Guid scaleId;
 			try
@@ -139,21 +139,21 @@ namespace SimplePackingPrinter
 			Logger.Trace($"Keyboard event. Action {e.Action}, Value {e.BufferisedString}");
 			switch (e.Action)
 			{
-				case ExternakLeyboardBoxFormProcessorActions.Cancel:
+				case ExternalKeyboardBoxFormProcessorActions.Cancel:
 					CancelCommand(true);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.CloseBox:
+				case ExternalKeyboardBoxFormProcessorActions.CloseBox:
 					CloseBoxCommand(true);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.Print:
+				case ExternalKeyboardBoxFormProcessorActions.Print:
 					// Keypad print uses the processor's current weight, or 0 when it has none. The
 					// range check then decides whether 0 is allowed.
 					RegisterPortionCommand(m_weightProcessor.Weight?.Weight ?? 0.0m);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.ProductSelect:
+				case ExternalKeyboardBoxFormProcessorActions.ProductSelect:
 					ProcessInputCommand(e.BufferisedString);
 					return;
-				case ExternakLeyboardBoxFormProcessorActions.Repeat:
+				case ExternalKeyboardBoxFormProcessorActions.Repeat:
 					RepeatCommand();
 					return;
 				default:
@@ -511,7 +511,7 @@ namespace SimplePackingPrinter
 		/// "Максимальный вес". If either is absent, that side is not checked. A non-decimal result
 		/// is treated as a broken formula and blocks the portion. Both bounds are inclusive.
 		/// </summary>
-		private bool CheckForPoritionWeightInRange(decimal portionWeight)
+		private bool CheckForPortionWeightInRange(decimal portionWeight)
 		{
 			try
 			{
@@ -553,7 +553,7 @@ namespace SimplePackingPrinter
 			// SPPrintCountField overrides PortionRepeats only when the column exists and holds a
 			// value of 0 or more. DBNull or -1 keeps the project default.
 			if (m_project.DataSet.Tables["Products"].Columns.Contains("SPPrintCountField") &&
-			    m_project.SelectedProduct["SPPrintCountField"] != (object)DBNull.Value &&
+			    m_project.SelectedProduct["SPPrintCountField"] != DBNull.Value &&
 			    (int)m_project.SelectedProduct["SPPrintCountField"] > -1)
 			{
 				repeats = (int)m_project.SelectedProduct["SPPrintCountField"];
@@ -566,7 +566,7 @@ namespace SimplePackingPrinter
 		{
 			using (Logger.InScope($"{nameof(portionGrossWeight)}, {nameof(portionGrossWeight)} = {portionGrossWeight}"))
 			{
-				if (!CheckForPoritionWeightInRange(portionGrossWeight))
+				if (!CheckForPortionWeightInRange(portionGrossWeight))
 				{
 					Logger.Warning("the command was aborted because the weight doesn't fit in the range");
 					return;

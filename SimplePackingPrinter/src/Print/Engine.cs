@@ -26,7 +26,7 @@ namespace SimplePackingPrinter.Print
         /// Cache keyed by template instance. Each entry holds the drawing and, per item, its
         /// drawing object and any PNG rendered from it.
         /// </summary>
-        private readonly Dictionary<LabelTemplate, CacheItem> m_cashe = new Dictionary<LabelTemplate, CacheItem>();
+        private readonly Dictionary<LabelTemplate, CacheItem> m_cache = new Dictionary<LabelTemplate, CacheItem>();
 
         #region Nested types
 
@@ -141,8 +141,8 @@ namespace SimplePackingPrinter.Print
 
         public void Dispose()
         {
-            m_cashe.Values.OfType<IDisposable>().ToList().ForEach(x => { x.Dispose(); });
-            m_cashe.Clear();
+            m_cache.Values.OfType<IDisposable>().ToList().ForEach(x => { x.Dispose(); });
+            m_cache.Clear();
             m_printControl.Dispose();
         }
 
@@ -398,22 +398,22 @@ namespace SimplePackingPrinter.Print
 
         private void PrintInternal(LabelTemplate labelTemplate, IDictionary<LabelItem, object> labelItemValues, int repeats)
         {
-            CacheItem cashedItems;
+            CacheItem cachedItems;
             var imageIndex = 0;
             var qrImageCounter = 0;
             var dmImageCounter = 0;
 
-            if (!m_cashe.TryGetValue(labelTemplate, out cashedItems))
-                cashedItems = m_cashe[labelTemplate] = MakeCacheItem(labelTemplate);
+            if (!m_cache.TryGetValue(labelTemplate, out cachedItems))
+                cachedItems = m_cache[labelTemplate] = MakeCacheItem(labelTemplate);
 
             // Pass one fills image items from each item's own Value bytes. imageIndex counts every
             // cached item, so each one keeps a fixed file name, img_field_N.png, which later
             // prints overwrite.
             foreach (var dynamicImageLabelItem in labelTemplate.Items.OfType<DynamicLabelItemEx>())
             {
-                if (cashedItems.Items.ContainsKey(dynamicImageLabelItem))
+                if (cachedItems.Items.ContainsKey(dynamicImageLabelItem))
                 {
-                    var drawingBaseObject = cashedItems.Items[dynamicImageLabelItem].Item1;
+                    var drawingBaseObject = cachedItems.Items[dynamicImageLabelItem].Item1;
                     var value = labelItemValues[dynamicImageLabelItem];
                     if (drawingBaseObject is Drawing.Image)
                     {
@@ -443,13 +443,13 @@ namespace SimplePackingPrinter.Print
             // Pass two fills text, text boxes, barcodes and 2D codes. The objects were cached
             // inside the template's one drawing, so changing them here changes what that drawing
             // prints.
-            foreach (var dynamicImageLabelItem in labelTemplate.Items.OfType<DynamicLabelItem>())
+            foreach (var dynamicLabelItem in labelTemplate.Items.OfType<DynamicLabelItem>())
             {
-                if (cashedItems.Items.ContainsKey(dynamicImageLabelItem))
+                if (cachedItems.Items.ContainsKey(dynamicLabelItem))
                 {
-                    var drawingInfoTuple = cashedItems.Items[dynamicImageLabelItem];
+                    var drawingInfoTuple = cachedItems.Items[dynamicLabelItem];
                     var drawingBaseObject = drawingInfoTuple.Item1;
-                    var labelValue = labelItemValues[dynamicImageLabelItem] as string;
+                    var labelValue = labelItemValues[dynamicLabelItem] as string;
                     if (drawingBaseObject is Drawing.Text)
                     {
                         (drawingBaseObject as Drawing.Text).Data = labelValue;
@@ -459,7 +459,7 @@ namespace SimplePackingPrinter.Print
                         var textBox = drawingBaseObject as Drawing.TextBox;
                         // The text box itself is never printed. It is taken out of the drawing
                         // every time, and a PNG rendered from it is printed in its place.
-                        cashedItems.DrawingObj.RemoveObject(textBox);
+                        cachedItems.DrawingObj.RemoveObject(textBox);
                         // On the first print, a value of length 0 or 1 (or null) puts nothing
                         // where the box was. Once a PNG exists, any later value re-renders it when
                         // it differs.
@@ -471,7 +471,7 @@ namespace SimplePackingPrinter.Print
                                     textBox.GetHashCode(), labelTemplate.Name));
                                 textBox.Data = labelValue;
                                 drawingInfoTuple.Item2 = CacheTextBoxField(textBox, labelTemplate.Name, imageIndex);
-                                cashedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
                             }
                             else if (!textBox.Data.Equals(labelValue))
                             {
@@ -481,11 +481,11 @@ namespace SimplePackingPrinter.Print
                                         textBox.GetHashCode(), labelTemplate.Name));
                                 // The old image is removed and disposed before the new one is
                                 // added, so the drawing never holds two images for one box.
-                                cashedItems.DrawingObj.RemoveObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.RemoveObject(drawingInfoTuple.Item2);
                                 drawingInfoTuple.Item2.Dispose();
                                 textBox.Data = labelValue;
                                 drawingInfoTuple.Item2 = CacheTextBoxField(textBox, labelTemplate.Name, imageIndex);
-                                cashedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
+                                cachedItems.DrawingObj.AddObject(drawingInfoTuple.Item2);
                             }
                         }
                         // imageIndex counts every text box, empty ones too, so file names stay
@@ -515,46 +515,46 @@ namespace SimplePackingPrinter.Print
                             barcode.Data = labelValue;
                         }
                     }
-                    else if (dynamicImageLabelItem is BarcodeLabelItem)
+                    else if (dynamicLabelItem is BarcodeLabelItem)
                     {
-                        switch ((dynamicImageLabelItem as BarcodeLabelItem).Type)
+                        switch ((dynamicLabelItem as BarcodeLabelItem).Type)
                         {
                             case @"QRCODE":
-                                var encoder1 = new QRCodeEncoder(Symbology.QRCode, labelValue, 2,
+                                var qrEncoder = new QRCodeEncoder(Symbology.QRCode, labelValue, 2,
                                     QRCodeErrorLevel.Medium, 0, EncodingMode.Standard);
                                 // The counter is per print, so the first QR item is qr_0.png on
                                 // every print. The old image is uninstalled before the file is
                                 // overwritten and installed again.
-                                var file1 = Path.Combine(m_cacheDir, string.Format(@"qr_{0}.png", qrImageCounter++));
-                                LibImage.UninstallImage(file1);
-                                Render2DBarcode(dynamicImageLabelItem as BarcodeLabelItem, encoder1,
-                                    file1);
-                                LibImage.InstallImage(file1);
-                                (drawingBaseObject as Drawing.Image).FileName = file1;
+                                var qrFile = Path.Combine(m_cacheDir, string.Format(@"qr_{0}.png", qrImageCounter++));
+                                LibImage.UninstallImage(qrFile);
+                                Render2DBarcode(dynamicLabelItem as BarcodeLabelItem, qrEncoder,
+                                    qrFile);
+                                LibImage.InstallImage(qrFile);
+                                (drawingBaseObject as Drawing.Image).FileName = qrFile;
                                 break;
                             case @"DATAMATRIX":
-                                var encoder2 = new DataMatrixEncoder(Symbology.DataMatrix, labelValue, 
+                                var dataMatrixEncoder = new DataMatrixEncoder(Symbology.DataMatrix, labelValue, 
                                     DataMatrixSize.Automatic, true, false, 0, EncodingMode.Standard);
-                                var file2 =
+                                var dataMatrixFile =
                                     Path.Combine(m_cacheDir, string.Format(@"dm_{0}.png", dmImageCounter++));
-                                LibImage.UninstallImage(file2);
-                                Render2DBarcode(dynamicImageLabelItem as BarcodeLabelItem, encoder2, file2);
-                                LibImage.InstallImage(file2);
-                                (drawingBaseObject as Drawing.Image).FileName = file2;
+                                LibImage.UninstallImage(dataMatrixFile);
+                                Render2DBarcode(dynamicLabelItem as BarcodeLabelItem, dataMatrixEncoder, dataMatrixFile);
+                                LibImage.InstallImage(dataMatrixFile);
+                                (drawingBaseObject as Drawing.Image).FileName = dataMatrixFile;
                                 break;
                             default:
                                 throw new NotSupportedException(@"Don't know how to encode " +
-                                    (dynamicImageLabelItem as BarcodeLabelItem).Type);
+                                    (dynamicLabelItem as BarcodeLabelItem).Type);
                         }
                     }
                 }
             }
             // Reprint keeps a reference to the cached drawing, not a copy. A later print of the
             // same template changes what RepeatLast prints.
-            m_lastPrinted = cashedItems.DrawingObj;
+            m_lastPrinted = cachedItems.DrawingObj;
 
             var t0 = DateTime.Now;
-            var printRes = m_printControl.PrintFeed(cashedItems.DrawingObj, repeats);
+            var printRes = m_printControl.PrintFeed(cachedItems.DrawingObj, repeats);
             var t1 = DateTime.Now;
             Logger.Trace(string.Format(@"PrintFeed took {0} ms", (t1 - t0).TotalMilliseconds));
             switch (printRes)
@@ -660,14 +660,14 @@ namespace SimplePackingPrinter.Print
         /// Clears and disposes every cached drawing and drops the reprint reference, so the next
         /// print rebuilds from the template using the current DemoMode.
         /// </summary>
-        public void ClearCashe()
+        public void ClearCache()
         {
-            m_cashe.Values.ToList().ForEach(x =>
+            m_cache.Values.ToList().ForEach(x =>
             {
                 x.DrawingObj.Clear();
                 x.DrawingObj.Dispose();
             });
-            m_cashe.Clear();
+            m_cache.Clear();
             m_lastPrinted = null;
         }
 
