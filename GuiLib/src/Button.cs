@@ -369,25 +369,23 @@ namespace GuiLib
                 // reflected in its position.
                 m_text.Size = Application2.MeasureString(Text, FontSize, FontName, false);
 
-                var screenPos1 = PointToScreen(Location);
-
                 switch (m_textAlignment)
                 {
                     case ButtonTextAlignment.Left:
                         // In all three alignments the caption is centred vertically using integer
                         // halves, e.g. height 40 with text 14 gives an offset of 13.
-                        m_text.Point = new Point(screenPos1.X + Application2.Theme.Padding, 
-                                                 screenPos1.Y + (Size.Height / 2 - m_text.Size.Height / 2));
+                        m_text.Point = new Point(screenPos.X + Application2.Theme.Padding, 
+                                                 screenPos.Y + (Size.Height / 2 - m_text.Size.Height / 2));
                         break;
                     case ButtonTextAlignment.Center:
                         // Centre adds Theme.Padding on top of the centred offset, which moves the
                         // caption right of the true centre by the padding.
-                        m_text.Point = new Point(screenPos1.X + Application2.Theme.Padding + (Size.Width / 2 - m_text.Size.Width / 2), 
-                                                 screenPos1.Y + (Size.Height / 2 - m_text.Size.Height / 2));
+                        m_text.Point = new Point(screenPos.X + Application2.Theme.Padding + (Size.Width / 2 - m_text.Size.Width / 2), 
+                                                 screenPos.Y + (Size.Height / 2 - m_text.Size.Height / 2));
                         break;
                     case ButtonTextAlignment.Right:
-                        m_text.Point = new Point(screenPos1.X + Size.Width - m_text.Size.Width - Application2.Theme.Padding, 
-                                                 screenPos1.Y + (Size.Height / 2 - m_text.Size.Height / 2));
+                        m_text.Point = new Point(screenPos.X + Size.Width - m_text.Size.Width - Application2.Theme.Padding, 
+                                                 screenPos.Y + (Size.Height / 2 - m_text.Size.Height / 2));
                         break;
                 }
             });
