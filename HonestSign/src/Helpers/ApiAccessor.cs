@@ -233,12 +233,12 @@ namespace HonestSign.Helpers
                     int totalReaded = 0;
                     while (totalReaded != resp2.Length)
                     {
-                        var reaeded = await stream.ReadAsync(resp2, totalReaded, resp2.Length - totalReaded);
-                        if (reaeded <= 0)
+                        var readed = await stream.ReadAsync(resp2, totalReaded, resp2.Length - totalReaded);
+                        if (readed <= 0)
                         {
                             break;
                         }
-                        totalReaded += reaeded;
+                        totalReaded += readed;
                     }
 
                     return new ApiRawResponse() { RawData = resp2 };
