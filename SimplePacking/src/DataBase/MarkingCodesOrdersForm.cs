@@ -32,12 +32,12 @@ public class MarkingCodesOrdersForm : XtraForm
     /// <summary>
     /// The project whose DataSet supplies Products and receives the downloaded codes.
     /// </summary>
-    Project nan_project;
+    Project m_project;
 
     public MarkingCodesOrdersForm (Project project)
     {
         InitializeComponent ();
-        nan_project = project;
+        m_project = project;
         // Replaces the designer's type-only data source with the live orders list, so it must come
         // after InitializeComponent.
         bindingSource.DataSource = Program.HonestSign.MarkingCodesOrders;
@@ -109,7 +109,7 @@ public class MarkingCodesOrdersForm : XtraForm
     {
         // The Products table must have a GTIN column, which the user adds by hand. Name is read
         // without a check.
-        if (!nan_project.DataSet.Tables ["Products"].Columns.Contains ("GTIN"))
+        if (!m_project.DataSet.Tables ["Products"].Columns.Contains ("GTIN"))
         {
             MessageBox.Show (
                 owner: this,
@@ -122,7 +122,7 @@ public class MarkingCodesOrdersForm : XtraForm
         }
 
         List<GtinComboBoxItem> gtins = [];
-        foreach (DataRow row in nan_project.DataSet.Tables ["Products"].Rows)
+        foreach (DataRow row in m_project.DataSet.Tables ["Products"].Rows)
         {
             if (row ["Name"] != DBNull.Value && row ["GTIN"] != DBNull.Value)
             {
@@ -224,11 +224,11 @@ public class MarkingCodesOrdersForm : XtraForm
                 token: Program.HonestSign.Settings.Token,
                 gtin: order.GTIN);
 
-            DataTable table = nan_project.DataSet.Tables ["HonestSigns"];
+            DataTable table = m_project.DataSet.Tables ["HonestSigns"];
             if (table is null)
             {
                 // Создание таблицы данных Честного знака
-                table = Helpers.CreateHonestSignTable (nan_project);
+                table = Helpers.CreateHonestSignTable (m_project);
             }
             DataRow headerRow = table.NewRow ();
             // The order id fills both Name and SourceFilePath, since these codes come from an
@@ -243,13 +243,13 @@ public class MarkingCodesOrdersForm : XtraForm
 
             // The codes table is checked only after HonestSigns is known to exist, because the
             // codes table is created together with its relation to HonestSigns.
-            if (!nan_project.DataSet.Tables.Contains ("HonestSignCodes"))
+            if (!m_project.DataSet.Tables.Contains ("HonestSignCodes"))
             {
                 // Создание таблицы кодов маркировки Честного знака
                 // и связи между ними
-                Helpers.CreateHonestSignCodesTable (nan_project);
+                Helpers.CreateHonestSignCodesTable (m_project);
             }
-            DataTable codesTable = nan_project.DataSet.Tables ["HonestSignCodes"];
+            DataTable codesTable = m_project.DataSet.Tables ["HonestSignCodes"];
             markingCodesFromOrderResponse.Codes.ForEach (x =>
             {
                 DataRow codeRow = codesTable.NewRow ();
